@@ -1,0 +1,10 @@
+using UnityEngine;
+using IO.Swagger.Model;
+
+public class SubstanceConfigDeletionHandler : IDataSetItemDeletionHandler<SubstanceConfig> {
+
+    public void Delete(SubstanceConfig item)
+    {
+        item.Delete();
+    }
+}
