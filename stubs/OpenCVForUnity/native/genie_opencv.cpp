@@ -1,0 +1,1 @@
+extern "C" int genie_opencv_version() { return 1; }
