@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.MeshRenderer: a Renderer (no mesh drawing).
+namespace UnityEngine
+{
+    public class MeshRenderer : Renderer
+    {
+    }
+}
