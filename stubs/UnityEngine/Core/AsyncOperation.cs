@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.AsyncOperation: a coroutine that yields it resumes once isDone is true.
+using System;
+
+namespace UnityEngine
+{
+    public class AsyncOperation : YieldInstruction
+    {
+        // Set by whoever runs the operation (for instance the UnityWebRequest stand-in).
+        internal bool m_IsDone;
+
+        public virtual bool isDone => m_IsDone;
+
+        public virtual float progress => isDone ? 1f : 0f;
+    }
+}

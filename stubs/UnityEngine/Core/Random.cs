@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Random: pseudo-random numbers.
+using System;
+
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static readonly System.Random s_Random = new System.Random();
+
+        // Inclusive of both ends, as Unity's float overload.
+        public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
+
+        // Max is exclusive, as Unity's int overload.
+        public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
+
+        public static float value => (float)s_Random.NextDouble();
+    }
+}

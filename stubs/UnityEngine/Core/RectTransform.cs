@@ -1,0 +1,106 @@
+// Stand-in for UnityEngine.RectTransform: a Transform with a UI rectangle. Layout is not computed:
+// the size is sizeDelta and anchoredPosition is the local position's x and y.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class RectTransform : Transform
+    {
+        public enum Axis
+        {
+            Horizontal = 0,
+            Vertical = 1
+        }
+
+        public enum Edge
+        {
+            Left = 0,
+            Right = 1,
+            Top = 2,
+            Bottom = 3
+        }
+
+        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        RectTransform() { }
+
+        public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
+
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
+            set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
+        }
+
+        public Vector3 anchoredPosition3D
+        {
+            get { return m_LocalPosition; }
+            set { m_LocalPosition = value; }
+        }
+
+        public Vector2 offsetMin
+        {
+            get { return anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                m_SizeDelta -= offset;
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
+            }
+        }
+
+        public Vector2 offsetMax
+        {
+            get { return anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                m_SizeDelta += offset;
+                anchoredPosition += Vector2.Scale(offset, m_Pivot);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            Vector2 s = m_SizeDelta;
+            s[(int)axis] = size;
+            m_SizeDelta = s;
+        }
+
+        // Corners in world space: bottom-left, top-left, top-right, bottom-right.
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            GetLocalCorners(fourCornersArray);
+            Matrix4x4 m = localToWorldMatrix;
+            for (int i = 0; i < 4; i++) fourCornersArray[i] = m.MultiplyPoint(fourCornersArray[i]);
+        }
+
+        public void GetLocalCorners(Vector3[] fourCornersArray)
+        {
+            Rect r = rect;
+            fourCornersArray[0] = new Vector3(r.x, r.y, 0f);
+            fourCornersArray[1] = new Vector3(r.x, r.yMax, 0f);
+            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+            fourCornersArray[3] = new Vector3(r.xMax, r.y, 0f);
+        }
+
+        internal override void CopyFrom(Transform source)
+        {
+            base.CopyFrom(source);
+            RectTransform rt = source as RectTransform;
+            if ((object)rt == null) return;
+            m_AnchorMin = rt.m_AnchorMin;
+            m_AnchorMax = rt.m_AnchorMax;
+            m_SizeDelta = rt.m_SizeDelta;
+            m_Pivot = rt.m_Pivot;
+        }
+    }
+}

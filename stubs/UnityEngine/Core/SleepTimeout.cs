@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.SleepTimeout: the constants for Screen.sleepTimeout.
+using System;
+
+namespace UnityEngine
+{
+    public sealed class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+}

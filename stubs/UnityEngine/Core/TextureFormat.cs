@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.TextureFormat: the pixel formats src uses.
+using System;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Events.UnityAction: the delegate of parameterless UnityEvent listeners.
+using System;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+}

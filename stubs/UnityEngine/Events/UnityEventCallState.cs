@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Events.UnityEventCallState: when a persistent listener is called.
+using System;
+
+namespace UnityEngine.Events
+{
+    public enum UnityEventCallState
+    {
+        Off = 0,
+        EditorAndRuntime = 1,
+        RuntimeOnly = 2
+    }
+}
