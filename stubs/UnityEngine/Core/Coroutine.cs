@@ -11,7 +11,7 @@ namespace UnityEngine
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;
-        internal int m_WaitFrame;
+        internal int m_ResumeFrame;
         internal float m_WaitUntil;
         internal bool m_Done;
 

@@ -123,14 +123,14 @@ namespace UnityEngine
             if ((object)old.m_Parent != null)
             {
                 List<Transform> siblings = old.m_Parent.m_Children;
-                siblings[siblings.IndexOf(old)] = rt;
+                siblings[IndexOfReference(siblings, old)] = rt;
             }
             rt.m_Children = old.m_Children;
             foreach (Transform child in rt.m_Children) child.m_Parent = rt;
             old.m_Children = new List<Transform>();
             old.m_Parent = null;
+            m_Components[IndexOfReference(m_Components, old)] = rt;
             old.m_Destroyed = true;
-            m_Components[m_Components.IndexOf(old)] = rt;
             m_Transform = rt;
             return rt;
         }

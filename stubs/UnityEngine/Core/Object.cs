@@ -117,6 +117,20 @@ namespace UnityEngine
             return copy;
         }
 
+        // List look-ups by reference: Equals treats every destroyed object as null.
+        internal static int IndexOfReference<T>(List<T> list, T item) where T : class
+        {
+            for (int i = 0; i < list.Count; i++)
+                if (ReferenceEquals(list[i], item)) return i;
+            return -1;
+        }
+
+        internal static void RemoveReference<T>(List<T> list, T item) where T : class
+        {
+            int index = IndexOfReference(list, item);
+            if (index >= 0) list.RemoveAt(index);
+        }
+
         internal string RawName { get { return m_Name; } set { m_Name = value ?? ""; } }
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Scripts = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         static readonly List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
+        static bool s_InFrame;
 
         struct PendingDestroy
         {
@@ -38,6 +39,20 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
+            s_InFrame = true;
+            try
+            {
+                RunFrameSteps();
+            }
+            finally
+            {
+                s_InFrame = false;
+            }
+            Time.Advance();
+        }
+
+        static void RunFrameSteps()
+        {
             // Start, before the first Update of each enabled script.
             foreach (MonoBehaviour script in s_Scripts.ToArray())
             {
@@ -60,7 +75,6 @@ namespace UnityEngine
 
             s_Scripts.RemoveAll(s => s.m_Destroyed);
             s_GameObjects.RemoveAll(g => g.m_Destroyed);
-            Time.Advance();
         }
 
         public static void RunFrames(int n)
@@ -207,7 +221,7 @@ namespace UnityEngine
                 if (script.m_Awoken) Lifecycle.Send(script, "OnDestroy");
             }
             component.m_Destroyed = true;
-            if ((object)component.m_GameObject != null) component.m_GameObject.m_Components.Remove(component);
+            if ((object)component.m_GameObject != null) Object.RemoveReference(component.m_GameObject.m_Components, component);
         }
 
         // Coroutines
@@ -278,7 +292,7 @@ namespace UnityEngine
                     continue;
                 }
                 co.m_Wait = value;
-                co.m_WaitFrame = Time.frameCount;
+                co.m_ResumeFrame = s_InFrame ? Time.frameCount + 1 : Time.frameCount;
                 if (value is WaitForSeconds wait) co.m_WaitUntil = Time.time + wait.m_Seconds;
                 return;
             }
@@ -299,7 +313,7 @@ namespace UnityEngine
             object wait = co.m_Wait;
             if (wait is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
-            if (co.m_WaitFrame >= Time.frameCount) return false;
+            if (Time.frameCount < co.m_ResumeFrame) return false;
             if (wait is WaitForSeconds) return Time.time >= co.m_WaitUntil;
             if (wait is CustomYieldInstruction custom) return !custom.keepWaiting;
             if (wait is AsyncOperation op) return op.isDone;

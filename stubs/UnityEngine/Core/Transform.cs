@@ -188,7 +188,7 @@ namespace UnityEngine
         // Re-links the hierarchy with no lifecycle calls and no change of the local values.
         internal void SetParentRaw(Transform p)
         {
-            if ((object)m_Parent != null) m_Parent.m_Children.Remove(this);
+            if ((object)m_Parent != null) RemoveReference(m_Parent.m_Children, this);
             m_Parent = p;
             if ((object)p != null) p.m_Children.Add(this);
         }
@@ -200,13 +200,13 @@ namespace UnityEngine
             return false;
         }
 
-        public int GetSiblingIndex() => (object)m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
+        public int GetSiblingIndex() => (object)m_Parent == null ? 0 : IndexOfReference(m_Parent.m_Children, this);
 
         public void SetSiblingIndex(int index)
         {
             if ((object)m_Parent == null) return;
             List<Transform> siblings = m_Parent.m_Children;
-            siblings.Remove(this);
+            RemoveReference(siblings, this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
         }
 
