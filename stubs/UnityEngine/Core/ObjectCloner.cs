@@ -120,48 +120,52 @@ namespace UnityEngine
                 || t == typeof(ScriptableObject);
         }
 
+        // The field types Unity serializes: engine objects (by reference), values, strings, one-dimensional
+        // arrays and List<T> of those, and [Serializable] classes of the app or plug-ins.
+        static bool IsSupported(Type type)
+        {
+            if (typeof(Object).IsAssignableFrom(type) || type.IsValueType || type == typeof(string)) return true;
+            if (type.IsArray) return type.GetArrayRank() == 1 && IsSupported(type.GetElementType());
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSupported(type.GetGenericArguments()[0]);
+            return IsSerializableClass(type);
+        }
+
         static object CopyValue(object value, Type type, Dictionary<object, object> map, int depth)
         {
-            if (typeof(Object).IsAssignableFrom(type))
-            {
-                if (value == null) return null;
-                return map.TryGetValue(value, out object mapped) ? mapped : value;
-            }
+            if (!IsSupported(type)) return Skip;
+            if (value == null) return null;
+            if (typeof(Object).IsAssignableFrom(type)) return map.TryGetValue(value, out object mapped) ? mapped : value;
             if (type.IsValueType || type == typeof(string)) return value;
-            if (typeof(Delegate).IsAssignableFrom(type)) return Skip;
+            if (depth >= MaxDepth) return Skip;
             if (type.IsArray)
             {
-                if (value == null || type.GetArrayRank() != 1) return type.GetArrayRank() == 1 ? null : Skip;
                 Type element = type.GetElementType();
                 Array source = (Array)value;
                 Array copy = Array.CreateInstance(element, source.Length);
-                for (int i = 0; i < source.Length; i++)
-                {
-                    object item = CopyValue(source.GetValue(i), element, map, depth + 1);
-                    if (!ReferenceEquals(item, Skip)) copy.SetValue(item, i);
-                }
+                for (int i = 0; i < source.Length; i++) copy.SetValue(CopyValue(source.GetValue(i), element, map, depth + 1), i);
                 return copy;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                if (value == null) return null;
                 Type element = type.GetGenericArguments()[0];
                 IList copy = (IList)Activator.CreateInstance(type);
-                foreach (object item in (IList)value)
-                {
-                    object itemCopy = CopyValue(item, element, map, depth + 1);
-                    copy.Add(ReferenceEquals(itemCopy, Skip) ? null : itemCopy);
-                }
+                foreach (object item in (IList)value) copy.Add(CopyValue(item, element, map, depth + 1));
                 return copy;
             }
-            if (type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && depth < MaxDepth)
-            {
-                if (value == null) return null;
-                object copy = NewInstance(value.GetType());
-                CopyFields(value, copy, map, typeof(object), depth + 1);
-                return copy;
-            }
-            return Skip;
+            // A [Serializable] class: like Unity, a new object of the field's declared type with its fields copied.
+            object result = NewInstance(type);
+            CopyFields(value, result, map, typeof(object), depth + 1);
+            return result;
+        }
+
+        // A [Serializable] class of the app or a plug-in (not a framework collection or System.Object).
+        static bool IsSerializableClass(Type type)
+        {
+            if (!type.IsClass || type.IsAbstract || type.IsGenericTypeDefinition) return false;
+            if (type.Assembly == typeof(object).Assembly) return false;
+            string ns = type.Namespace ?? "";
+            if (ns == "System" || ns.StartsWith("System.", StringComparison.Ordinal)) return false;
+            return type.IsDefined(typeof(SerializableAttribute), false);
         }
 
         static object NewInstance(Type type)

@@ -8,9 +8,9 @@ namespace UnityEngine
         internal int m_Width;
         internal int m_Height;
 
-        public virtual int width => m_Width;
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
 
-        public virtual int height => m_Height;
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
 
         public int anisoLevel { get; set; } = 1;
 
