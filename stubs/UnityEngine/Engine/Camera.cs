@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        static readonly List<Camera> enabledCameras = new List<Camera>();
-
         Rect normalizedRect = new Rect(0f, 0f, 1f, 1f);
 
         public float fieldOfView { get; set; } = 60f;
@@ -29,24 +27,17 @@ namespace UnityEngine
             }
         }
 
+        // The enabled cameras of the live scene, in scene order.
         internal static IEnumerable<Camera> EnabledCameras()
         {
-            foreach (Camera camera in enabledCameras.ToArray())
+            foreach (GameObject root in PlayerLoop.SceneObjects)
             {
-                if (camera != null && camera.enabled && camera.gameObject.activeInHierarchy)
-                    yield return camera;
+                foreach (Camera camera in root.GetComponentsInChildren<Camera>())
+                {
+                    if (camera.enabled)
+                        yield return camera;
+                }
             }
-        }
-
-        void OnEnable()
-        {
-            if (!enabledCameras.Contains(this))
-                enabledCameras.Add(this);
-        }
-
-        void OnDisable()
-        {
-            enabledCameras.Remove(this);
         }
 
         float TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;

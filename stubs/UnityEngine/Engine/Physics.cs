@@ -56,7 +56,7 @@ namespace UnityEngine
             RaycastHit hit = new RaycastHit();
             hit.point = point;
             hit.distance = distance;
-            hit.collider = collider;
+            hit.m_Collider = collider;
             return hit;
         }
     }

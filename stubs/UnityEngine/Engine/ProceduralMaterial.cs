@@ -8,9 +8,20 @@ namespace UnityEngine
     {
         Dictionary<string, object> inputs = new Dictionary<string, object>();
 
+        ProceduralMaterial()
+        {
+        }
+
         // HOST: Unity creates these only from Substance assets.
         public ProceduralMaterial(Shader shader) : base(shader)
         {
+        }
+
+        internal override Object CloneObject()
+        {
+            ProceduralMaterial copy = (ProceduralMaterial)base.CloneObject();
+            copy.inputs = new Dictionary<string, object>(inputs);
+            return copy;
         }
 
         public bool HasProceduralProperty(string inputName) => inputs.ContainsKey(inputName);

@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public static AsyncOperation UnloadUnusedAssets()
         {
-            return new AsyncOperation();
+            return new AsyncOperation { m_IsDone = true };
         }
     }
 }

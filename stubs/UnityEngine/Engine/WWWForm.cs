@@ -25,11 +25,11 @@ namespace UnityEngine
             get
             {
                 StringBuilder body = new StringBuilder();
-                foreach (KeyValuePair<string, string> field in fields)
+                foreach (KeyValuePair<string, string> pair in fields)
                 {
                     if (body.Length > 0)
                         body.Append('&');
-                    body.Append(WWW.EscapeURL(field.Key)).Append('=').Append(WWW.EscapeURL(field.Value ?? string.Empty));
+                    body.Append(WWW.EscapeURL(pair.Key)).Append('=').Append(WWW.EscapeURL(pair.Value ?? string.Empty));
                 }
                 return Encoding.UTF8.GetBytes(body.ToString());
             }

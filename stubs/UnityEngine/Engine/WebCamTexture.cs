@@ -5,22 +5,19 @@ using System.IO;
 
 namespace UnityEngine
 {
+    // width and height are the requested size until Play, then the frame's size.
     public sealed class WebCamTexture : Texture
     {
         const string ImageVariable = "GENIE_CAMERA_IMAGE";
         const string DeviceName = "Genie Camera";
 
-        readonly int requestedWidth;
-        readonly int requestedHeight;
         Color32[] frame;
-        int frameWidth;
-        int frameHeight;
         bool playing;
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight)
         {
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
+            m_Width = requestedWidth;
+            m_Height = requestedHeight;
         }
 
         public static WebCamDevice[] devices
@@ -43,19 +40,6 @@ namespace UnityEngine
         // True every frame while playing: the image is always a fresh frame.
         public bool didUpdateThisFrame => playing && frame != null;
 
-        // The frame's size once playing, the requested size before.
-        public override int width
-        {
-            get => frame != null ? frameWidth : requestedWidth;
-            set { }
-        }
-
-        public override int height
-        {
-            get => frame != null ? frameHeight : requestedHeight;
-            set { }
-        }
-
         public void Play()
         {
             string path = Environment.GetEnvironmentVariable(ImageVariable);
@@ -65,8 +49,8 @@ namespace UnityEngine
             if (image.LoadImage(File.ReadAllBytes(path)))
             {
                 frame = image.GetPixels32();
-                frameWidth = image.width;
-                frameHeight = image.height;
+                m_Width = image.width;
+                m_Height = image.height;
                 playing = true;
             }
             Destroy(image);
