@@ -25,7 +25,8 @@ namespace UnityEngine
                     {
                         if (m.Name != name || m.IsGenericMethodDefinition) continue;
                         ParameterInfo[] ps = m.GetParameters();
-                        if (ps.Length == 0 || (ps.Length == 1 && ps[0].ParameterType == typeof(bool)))
+                        bool wantsBool = name == "OnApplicationPause" || name == "OnApplicationFocus";
+                        if (wantsBool ? ps.Length == 1 && ps[0].ParameterType == typeof(bool) : ps.Length == 0)
                         {
                             found = m;
                             break;
@@ -37,8 +38,6 @@ namespace UnityEngine
                 return found;
             }
         }
-
-        internal static bool HasMessage(Object target, string name) => FindMessage(target.GetType(), name) != null;
 
         // Calls the message if the script declares it; exceptions are logged like Unity does.
         internal static void Send(Object target, string name) => Send(target, name, false);

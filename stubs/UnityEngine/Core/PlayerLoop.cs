@@ -97,9 +97,14 @@ namespace UnityEngine
         // coroutines, the PlayerPrefs cache and the HOST records are cleared.
         public static void Reset()
         {
-            foreach (GameObject go in SceneObjects) DestroyNow(go);
-            foreach (GameObject go in s_GameObjects.ToArray())
-                if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null) DestroyNow(go);
+            // Scene objects first (with their messages), then prefab assets; again for any object
+            // that an OnDisable/OnDestroy created.
+            for (int pass = 0; pass < 10 && s_GameObjects.Exists(g => !g.m_Destroyed); pass++)
+            {
+                foreach (GameObject go in SceneObjects) DestroyNow(go);
+                foreach (GameObject go in s_GameObjects.ToArray())
+                    if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null) DestroyNow(go);
+            }
             foreach (Coroutine c in s_Coroutines) Finish(c);
             s_Coroutines.Clear();
             s_PendingDestroys.Clear();
