@@ -16,6 +16,8 @@ namespace UnityEngine
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
+        public Collider collider => m_Collider as Collider;
+
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
     }
 }
