@@ -39,29 +39,34 @@ namespace UnityEngine
         {
             get
             {
-                Quaternion q = Normalize(this);
-                float r02 = 2f * (q.x * q.z + q.w * q.y);
-                float r12 = 2f * (q.y * q.z - q.w * q.x);
-                float r22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                float r10 = 2f * (q.x * q.y + q.w * q.z);
-                float r11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                float r00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-                float r20 = 2f * (q.x * q.z - q.w * q.y);
-                float ex, ey, ez;
-                float sx = Mathf.Clamp(-r12, -1f, 1f);
-                if (Math.Abs(sx) < 0.99999f)
+                // Rotation matrix of q = qY * qX * qZ: m12 = -sin(x), m02/m22 give y, m10/m11 give z.
+                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                if (n == 0.0) return Vector3.zero;
+                double qx = x / n, qy = y / n, qz = z / n, qw = w / n;
+                double m02 = 2.0 * (qx * qz + qw * qy);
+                double m12 = 2.0 * (qy * qz - qw * qx);
+                double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
+                double m10 = 2.0 * (qx * qy + qw * qz);
+                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
+                double m20 = 2.0 * (qx * qz - qw * qy);
+                double sx = Math.Max(-1.0, Math.Min(1.0, -m12));
+                double ex, ey, ez;
+                if (Math.Abs(sx) < 0.9999999)
                 {
-                    ex = (float)Math.Asin(sx);
-                    ey = (float)Math.Atan2(r02, r22);
-                    ez = (float)Math.Atan2(r10, r11);
+                    ex = Math.Asin(sx);
+                    ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
-                    ex = sx > 0f ? Mathf.PI * 0.5f : -Mathf.PI * 0.5f;
-                    ey = (float)Math.Atan2(-r20, r00);
-                    ez = 0f;
+                    // Gimbal lock: only y - z (or y + z) is defined; Unity puts it all in y.
+                    ex = sx > 0.0 ? Math.PI * 0.5 : -Math.PI * 0.5;
+                    ey = Math.Atan2(-m20, m00);
+                    ez = 0.0;
                 }
-                return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+                const double toDeg = 180.0 / Math.PI;
+                return new Vector3(Wrap360((float)(ex * toDeg)), Wrap360((float)(ey * toDeg)), Wrap360((float)(ez * toDeg)));
             }
             set { this = Euler(value); }
         }
