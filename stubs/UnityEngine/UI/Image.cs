@@ -1,0 +1,14 @@
+// Stand-in for UnityEngine.UI.Image: a Graphic showing a Sprite.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+    }
+}

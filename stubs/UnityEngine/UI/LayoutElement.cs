@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.UI.LayoutElement: preferred sizes a layout would read (-1 = not set).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class LayoutElement : UIBehaviour
+    {
+        [SerializeField] private float m_PreferredWidth = -1f;
+        [SerializeField] private float m_PreferredHeight = -1f;
+
+        public virtual float preferredWidth
+        {
+            get { return m_PreferredWidth; }
+            set { m_PreferredWidth = value; }
+        }
+
+        public virtual float preferredHeight
+        {
+            get { return m_PreferredHeight; }
+            set { m_PreferredHeight = value; }
+        }
+    }
+}
