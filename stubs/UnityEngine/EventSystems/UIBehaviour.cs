@@ -28,7 +28,7 @@ namespace UnityEngine.EventSystems
         // True while the component is enabled and its GameObject active in the hierarchy.
         public virtual bool IsActive()
         {
-            return enabled && gameObject.activeInHierarchy;
+            return isActiveAndEnabled;
         }
     }
 }
