@@ -6,15 +6,20 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        Rect normalizedRect = new Rect(0f, 0f, 1f, 1f);
+        // Kept as serialized fields so that Instantiate copies them, as Unity does.
+        [SerializeField] Rect m_NormalizedRect = new Rect(0f, 0f, 1f, 1f);
+        [SerializeField] float m_FieldOfView = 60f;
+        [SerializeField] float m_NearClipPlane = 0.3f;
+        [SerializeField] float m_FarClipPlane = 1000f;
+        [SerializeField] RenderTexture m_TargetTexture;
 
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
-        public float nearClipPlane { get; set; } = 0.3f;
+        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
 
-        internal float farClipPlane { get; set; } = 1000f;
+        internal float farClipPlane => m_FarClipPlane;
 
-        public RenderTexture targetTexture { get; set; }
+        public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
 
         // The first enabled camera of the live scene.
         public static Camera main
@@ -49,12 +54,13 @@ namespace UnityEngine
             get
             {
                 float w = TargetWidth, h = TargetHeight;
-                return new Rect(normalizedRect.x * w, normalizedRect.y * h, normalizedRect.width * w, normalizedRect.height * h);
+                Rect n = m_NormalizedRect;
+                return new Rect(n.x * w, n.y * h, n.width * w, n.height * h);
             }
             set
             {
                 float w = TargetWidth, h = TargetHeight;
-                normalizedRect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
+                m_NormalizedRect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
             }
         }
 

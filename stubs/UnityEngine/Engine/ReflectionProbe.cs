@@ -3,9 +3,12 @@ namespace UnityEngine
 {
     public sealed class ReflectionProbe : Behaviour
     {
-        public int resolution { get; set; } = 128;
+        [SerializeField] int m_Resolution = 128;
+        [SerializeField] float m_Intensity = 1f;
 
-        public float intensity { get; set; } = 1f;
+        public int resolution { get => m_Resolution; set => m_Resolution = value; }
+
+        public float intensity { get => m_Intensity; set => m_Intensity = value; }
 
         public int RenderProbe(RenderTexture targetTexture = null)
         {

@@ -6,12 +6,15 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        readonly List<Material> slots = new List<Material>();
-        readonly HashSet<Material> instances = new HashSet<Material>();
+        // Serialized so that Instantiate copies them; the copy shares the materials, as in Unity.
+        [SerializeField] List<Material> m_Materials = new List<Material>();
+        [SerializeField] bool m_Enabled = true;
+        [SerializeField] Transform m_ProbeAnchor;
+        readonly HashSet<Material> m_Instances = new HashSet<Material>();
 
-        public bool enabled { get; set; } = true;
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
 
-        public Transform probeAnchor { get; set; }
+        public Transform probeAnchor { get => m_ProbeAnchor; set => m_ProbeAnchor = value; }
 
         public Bounds bounds => Collider.UnitBoxBounds(transform);
 
@@ -33,21 +36,25 @@ namespace UnityEngine
 
         public Material sharedMaterial
         {
-            get => slots.Count > 0 ? slots[0] : null;
+            get => m_Materials.Count > 0 ? m_Materials[0] : null;
             set => SetFirst(value);
         }
 
-        public Material[] sharedMaterials => slots.ToArray();
+        public Material[] sharedMaterials => m_Materials.ToArray();
 
         // The renderer's own copy of its first material (a blank one when it has none).
         public Material material
         {
             get
             {
-                if (slots.Count == 0 || slots[0] == null)
-                    SetFirst(new Material(Shader.Find("Standard")));
-                slots[0] = Instanced(slots[0]);
-                return slots[0];
+                if (m_Materials.Count == 0 || m_Materials[0] == null)
+                {
+                    Material blank = new Material(Shader.Find("Standard"));
+                    m_Instances.Add(blank);
+                    SetFirst(blank);
+                }
+                m_Materials[0] = Instanced(m_Materials[0]);
+                return m_Materials[0];
             }
             set => SetFirst(value);
         }
@@ -56,29 +63,29 @@ namespace UnityEngine
         {
             get
             {
-                for (int i = 0; i < slots.Count; i++)
+                for (int i = 0; i < m_Materials.Count; i++)
                 {
-                    if (slots[i] != null)
-                        slots[i] = Instanced(slots[i]);
+                    if (m_Materials[i] != null)
+                        m_Materials[i] = Instanced(m_Materials[i]);
                 }
-                return slots.ToArray();
+                return m_Materials.ToArray();
             }
         }
 
         void SetFirst(Material value)
         {
-            if (slots.Count == 0)
-                slots.Add(value);
+            if (m_Materials.Count == 0)
+                m_Materials.Add(value);
             else
-                slots[0] = value;
+                m_Materials[0] = value;
         }
 
         Material Instanced(Material m)
         {
-            if (instances.Contains(m))
+            if (m_Instances.Contains(m))
                 return m;
             Material copy = (Material)Object.Instantiate(m);
-            instances.Add(copy);
+            m_Instances.Add(copy);
             return copy;
         }
     }
