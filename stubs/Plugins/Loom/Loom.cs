@@ -1,0 +1,72 @@
+// Stand-in for Loom: a queue of actions run on the main thread by the Update of a hidden "Loom"
+// object. Actions run in the order they were queued, each in the first frame (after the one in which
+// it was queued) by which its delay has passed on simulated time. Queueing is thread-safe.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Loom : MonoBehaviour
+{
+    // Frame times are sums of 1/30 s in float; this keeps "0.1 s" at three frames.
+    private const float TimeTolerance = 1e-4f;
+
+    private static Loom current;
+
+    private readonly List<QueuedAction> queue = new List<QueuedAction>();
+
+    private sealed class QueuedAction
+    {
+        public Action Action;
+        public float Delay;
+        public float Waited;
+        public int QueuedFrame;
+    }
+
+    public static void Initialize()
+    {
+        if (current == null)
+        {
+            current = new GameObject("Loom").AddComponent<Loom>();
+        }
+    }
+
+    public static void QueueOnMainThread(Action action)
+    {
+        QueueOnMainThread(action, 0f);
+    }
+
+    public static void QueueOnMainThread(Action action, float time)
+    {
+        Initialize();
+        Loom loom = current;
+        lock (loom.queue)
+        {
+            loom.queue.Add(new QueuedAction { Action = action, Delay = time, QueuedFrame = Time.frameCount });
+        }
+    }
+
+    private void Update()
+    {
+        List<Action> due = new List<Action>();
+        lock (queue)
+        {
+            foreach (QueuedAction item in queue.ToArray())
+            {
+                if (item.QueuedFrame == Time.frameCount)
+                {
+                    continue;
+                }
+                item.Waited += Time.deltaTime;
+                if (item.Waited >= item.Delay - TimeTolerance)
+                {
+                    queue.Remove(item);
+                    due.Add(item.Action);
+                }
+            }
+        }
+        foreach (Action action in due)
+        {
+            action();
+        }
+    }
+}

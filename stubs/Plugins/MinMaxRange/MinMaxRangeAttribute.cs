@@ -1,0 +1,14 @@
+// Stand-in for MinMaxRangeAttribute: the inspector limits of a MinMaxRange field.
+using UnityEngine;
+
+public class MinMaxRangeAttribute : PropertyAttribute
+{
+    public float minLimit;
+    public float maxLimit;
+
+    public MinMaxRangeAttribute(float minLimit, float maxLimit)
+    {
+        this.minLimit = minLimit;
+        this.maxLimit = maxLimit;
+    }
+}
