@@ -12,7 +12,6 @@ public class LTDescr
     private readonly bool hasTarget;
     private readonly float time;
     private readonly bool isCallback;
-    private readonly int startFrame;
     private readonly Func<Action<float>> begin;
 
     private Action<float> apply;
@@ -33,7 +32,6 @@ public class LTDescr
         this.begin = begin;
         isCallback = begin == null;
         onComplete = callback;
-        startFrame = Time.frameCount;
     }
 
     internal bool Finished { get; private set; }
@@ -87,11 +85,10 @@ public class LTDescr
         }
     }
 
-    // One frame: counting starts on the frame after the tween was made; a tween whose object has
-    // been destroyed stops.
+    // One frame of LeanTween's update; a tween whose object has been destroyed stops.
     internal void Step(float deltaTime)
     {
-        if (Finished || Time.frameCount == startFrame)
+        if (Finished)
         {
             return;
         }

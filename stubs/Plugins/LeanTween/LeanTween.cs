@@ -1,8 +1,9 @@
 // Stand-in for LeanTween: tweens and delayed calls run by the Update of a hidden "~LeanTween"
-// object on the frame loop, on simulated time. A delayed call runs its action in the first frame in
-// which its delay has passed (counting from the frame after the call); a tween moves its value
-// there over its time and ends on the end value, then calls setOnComplete's action. cancel drops an
-// object's tweens; a tween whose object is destroyed stops.
+// object on the frame loop, on simulated time. Each update adds the frame's time to the tweens made
+// before it (one made by a callback of this update starts with the next); a delayed call runs its
+// action in the update by which its delay has passed, a tween moves its value over its time, ends on
+// the end value and then calls setOnComplete's action. cancel drops an object's tweens; a tween
+// whose object is destroyed stops.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,7 @@
 // Stand-in for Loom: a queue of actions run on the main thread by the Update of a hidden "Loom"
-// object. Actions run in the order they were queued, each in the first frame (after the one in which
-// it was queued) by which its delay has passed on simulated time. Queueing is thread-safe.
+// object. Each update adds the frame's time to the actions queued before it and runs, in the order
+// they were queued, those whose delay has passed on simulated time (an action queued by one of them
+// waits for the next update). Queueing is thread-safe.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +20,6 @@ public class Loom : MonoBehaviour
         public Action Action;
         public float Delay;
         public float Waited;
-        public int QueuedFrame;
     }
 
     public static void Initialize()
@@ -41,7 +41,7 @@ public class Loom : MonoBehaviour
         Loom loom = current;
         lock (loom.queue)
         {
-            loom.queue.Add(new QueuedAction { Action = action, Delay = time, QueuedFrame = Time.frameCount });
+            loom.queue.Add(new QueuedAction { Action = action, Delay = time });
         }
     }
 
@@ -52,10 +52,6 @@ public class Loom : MonoBehaviour
         {
             foreach (QueuedAction item in queue.ToArray())
             {
-                if (item.QueuedFrame == Time.frameCount)
-                {
-                    continue;
-                }
                 item.Waited += Time.deltaTime;
                 if (item.Waited >= item.Delay - TimeTolerance)
                 {
