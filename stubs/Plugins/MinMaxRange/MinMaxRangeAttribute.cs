@@ -1,14 +1,10 @@
-// Stand-in for MinMaxRangeAttribute: the inspector limits of a MinMaxRange field.
+// Stand-in for MinMaxRangeAttribute: marks a MinMaxRange field with its inspector limits. There is
+// no inspector, so the limits are not kept.
 using UnityEngine;
 
 public class MinMaxRangeAttribute : PropertyAttribute
 {
-    public float minLimit;
-    public float maxLimit;
-
     public MinMaxRangeAttribute(float minLimit, float maxLimit)
     {
-        this.minLimit = minLimit;
-        this.maxLimit = maxLimit;
     }
 }
