@@ -42,9 +42,9 @@ namespace TouchScript.Gestures
             transforming = false;
         }
 
-        // HOST: the fingers move by deltaPos (screen pixels) and spread by deltaScale. Without a
-        // BeginTransform, fingers first go down where the gesture last was (one finger when
-        // deltaScale is 1, else two).
+        // HOST: the fingers move by deltaPos (screen pixels) and the step's scale change is
+        // deltaScale. Without a BeginTransform, fingers first go down where the gesture last was
+        // (one finger when deltaScale is 1, else two).
         public void Transform(Vector3 deltaPos, float deltaScale)
         {
             if (!ReceivesTouches)
