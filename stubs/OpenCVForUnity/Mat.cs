@@ -4,7 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-//TMP using UnityEngine;
+using UnityEngine;
 using static OpenCVForUnity.NativeMethods;
 
 namespace OpenCVForUnity
@@ -83,7 +83,7 @@ namespace OpenCVForUnity
                     foreach (Mat m in live)
                         text.Append('\n').Append(m.rows()).Append('x').Append(m.cols()).Append(" type ").Append(m.type());
             }
-            Console.Error.WriteLine(text.ToString()); //TMP
+            Debug.Log(text.ToString());
         }
 
         public int rows() { return genie_mat_rows(Handle); }
