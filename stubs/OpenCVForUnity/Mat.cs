@@ -81,7 +81,8 @@ namespace OpenCVForUnity
                 text.Append(label).Append(" remaining Mats: ").Append(live.Count);
                 if (verbose)
                     foreach (Mat m in live)
-                        text.Append('\n').Append(m.rows()).Append('x').Append(m.cols()).Append(" type ").Append(m.type());
+                        text.Append('\n').Append(genie_mat_rows(m.handle)).Append('x').Append(genie_mat_cols(m.handle))
+                            .Append(" type ").Append(genie_mat_type(m.handle));
             }
             Debug.Log(text.ToString());
         }

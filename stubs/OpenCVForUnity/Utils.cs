@@ -13,6 +13,8 @@ namespace OpenCVForUnity
         {
             CheckMat(mat, texture2D);
             Color32[] pixels = texture2D.GetPixels32();
+            if (pixels.Length != texture2D.width * texture2D.height)
+                throw new ArgumentException("The texture's pixels do not match its size.");
             fixed (Color32* p = pixels)
                 Check(genie_utils_rgba_to_mat(p, texture2D.width, texture2D.height, mat.Handle));
         }
