@@ -35,7 +35,7 @@ public class BaseAPIRequestHandler<T> : IAPIRequestHandler<T> where T : APIResul
 	protected bool busy;
 	
 	// Parameters for this specific api request.
-	public BaseAPIRequestHandler(MonoBehaviour requestRunner, string apiPath, Dictionary<string, string> apiParams, Action<bool, IAPIRequestHandler<T>> responseHandler)
+	public BaseAPIRequestHandler(MonoBehaviour requestRunner, string apiPath, Dictionary<string, string> apiParams = null, Action<bool, IAPIRequestHandler<T>> responseHandler = null)
 	{
 		this.requestRunner = requestRunner;
 

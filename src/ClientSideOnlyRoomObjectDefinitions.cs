@@ -114,8 +114,8 @@ public class ClientSideOnlyRoomObjectDefinitions : AbstractDataSet<RoomObjectDef
             }
 
             SizeItem sizeInCm = new SizeItem() {
-                Width = config.textureSizeInCm.width,
-                Length = config.textureSizeInCm.height
+                Width = (float)config.textureSizeInCm.width,
+                Length = (float)config.textureSizeInCm.height
             };
 
             TextureItem texture;

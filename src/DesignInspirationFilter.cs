@@ -6,7 +6,7 @@ public class DesignInspirationFilter : IServerObjectFilter<DesignInspiration> {
 	protected List<string> usages;
 	protected List<Brand> brands;
 
-	public DesignInspirationFilter (List<string> usages, List<Brand> brands) {
+	public DesignInspirationFilter (List<string> usages = null, List<Brand> brands = null) {
 		this.brands = brands;
 		this.usages = usages;
 	}

@@ -2,6 +2,12 @@ using System.Collections.Generic;
 using IO.Swagger.Model;
 using UnityEngine;
 
+// Reads a list of objects out of a server result.
+public interface IListResultParser<T, U>
+{
+  List<T> GetDataList(U source);
+}
+
 // For results that return a list of objects
 public class BrandResultParser : IListResultParser<Brand, BrandsAPIResult>
 {

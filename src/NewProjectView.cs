@@ -211,7 +211,7 @@ public class NewProjectView : StayInPlaceViewController {
 
 		if (roomPhoto != null)
 		{
-			Singleton<ProjectEditor>.Instance.Projects.AddProject(roomPhoto, startEditing: true);
+			Singleton<ProjectEditor>.Instance.Projects.AddProject(roomPhoto, makeCurrent: true);
             Singleton<ProjectEditor>.Instance.Settings.DefaultCameraSettings.IsPhotoFromCameraRoll = true;
 
             viewPanel.gameObject.SetActive(true);

@@ -196,7 +196,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
     }
 
 	public void SetModeWithUsages(ProjectViewMode mode,
-		List<IO.Swagger.Model.ProductCategory.Category> usages) 
+		List<ProductCategory.Category> usages) 
 	{
 		if (usages.Count > 0) {
 			MaterialSelector.CategoriesDisplayed = usages;

@@ -99,7 +99,7 @@ public class RoomEditorPhotoMatcherClient : MonoBehaviour {
 				var setVal = 50f;
 				IO.Swagger.Model.TransformItem view_transform = null;
 				if (view != null)
-					view.ExtractStartingCameraSettings (ref setVal, ref view_transform);
+					view.ExtractStartingCameraSettings (out setVal, out view_transform);
 				if (view_transform != null) {
 					view_transform.ApplyToTransform(this.room.GetRoomCamera().transform);
 					this.room.GetRoomCamera ().fieldOfView = setVal;

@@ -1,0 +1,9 @@
+// The loading state of the GenieDataLibrary.
+public enum DataLibraryState
+{
+	Uninitialized,
+	Initializing,
+	Loading,
+	Loaded,
+	Stale
+}
