@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+using System.ComponentModel.DataAnnotations;
+
+namespace IO.Swagger.Model {
+  /// <summary>
+  /// Wrapper to the API results to be able to deserialize base class and common data
+  /// </summary>
+  [DataContract]
+  public class SubstanceConfigsAPIResult : APIResult {
+
+    /// <summary>
+    /// Initializes the <see cref="SubstanceConfigsAPIResult" /> class.
+    /// </summary>
+    public SubstanceConfigsAPIResult() {}
+  
+    /// <summary>
+    /// Gets or Sets SubstanceConfigs
+    /// </summary>
+    [DataMember(Name="substanceConfigs", EmitDefaultValue=false)]
+    [JsonProperty(PropertyName = "substanceConfigs")]
+    public List<SubstanceConfig> SubstanceConfigs { get; set; }
+
+    /// <summary>
+    /// Gets the string presentation of the object
+    /// </summary>
+    /// <returns>String presentation of the object</returns>
+    public override string ToString()  {
+      var sb = new StringBuilder();
+      sb.Append("partial class SubstanceConfigsAPIResult {\n");
+      sb.Append("  Error: ").Append(Error).Append("\n");
+      sb.Append("  SubstanceConfigs: ").Append(SubstanceConfigs).Append("\n");
+      sb.Append("}\n");
+      return sb.ToString();
+    }
+
+    /// <summary>
+    /// Gets the JSON string presentation of the object
+    /// </summary>
+    /// <returns>JSON string presentation of the object</returns>
+    public string ToJson() {
+      return JsonConvert.SerializeObject(this, Formatting.Indented);
+    }
+  }
+}
