@@ -2,7 +2,7 @@ using UnityEngine;
 using OpenCVForUnity;
 using IO.Swagger.Model;
 
-public enum BlurStrategy { BlurDownsampleUpSample, DownsampleBlurUpsample, DownsampleUpsampleBlur };
+public enum BlurStrategy { BlurDownsampleUpSample, DownsampleBlurUpsample, DownsampleUpsampleBlur, DontUseSourceAtAll };
 public class ImageSimplifier : MonoBehaviour
 {
     public static Mat SimplifyLightingContributions(Mat mask, BlurSettings blurSettings, BlurStrategy blurStrategy, Mat blurTarget, Mat originalRGB, Mat originalHSV)

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EdgeType;
+using static EdgeType;
 
 public class ReflectionProbeHelper : MonoBehaviour
 {

@@ -118,7 +118,7 @@ public class RoomPhotoAnalyzer
         // Perform our analysis op
         if (indx < config.OrderedSteps.Count)
         {
-            if (config.OrderedSteps[indx].Op != RoomPhotoAnalysisConfig.AnalysisOperationType.NONE)
+            if (config.OrderedSteps[indx].Op != RoomPhotoAnalysisConfig.AnalysisOperationType.None)
             {
                 if (Ops.ContainsKey(config.OrderedSteps[indx].Op))
                 {

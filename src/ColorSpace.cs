@@ -1,0 +1,8 @@
+/// <summary>
+/// Colour space in which images are blurred and compared
+/// </summary>
+public enum ColorSpace
+{
+    HSV,
+    YUV
+}
