@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using OpenCVForUnity;
+using UnityEngine;
+using Xunit;
+using Point = OpenCVForUnity.Point;
+using Step = RoomPhotoAnalysisConfig.AnalysisStep;
+using Op = RoomPhotoAnalysisConfig.AnalysisOperationType;
+
+public class RoomPhotoAnalysisTests
+{
+    [Fact]
+    public void AnalyzeReturnsSegmentsOnTheDrawnEdges()
+    {
+        PlayerLoop.Reset();
+        // a lit back wall between darker side walls, standing on the floor at y = 160
+        Mat photo = new Mat(240, 320, CvType.CV_8UC3, new Scalar(60, 60, 60));
+        Imgproc.rectangle(photo, new Point(100, 0), new Point(220, 160), new Scalar(220, 220, 220), -1);
+        LineSegment[] edges =
+        {
+            new LineSegment(new Point(100, 0), new Point(100, 160)),
+            new LineSegment(new Point(220, 0), new Point(220, 160)),
+            new LineSegment(new Point(100, 160), new Point(220, 160))
+        };
+
+        // listed out of order: the analyzer must run them by Order
+        RoomPhotoAnalysisConfig config = new RoomPhotoAnalysisConfig();
+        config.RescaleSize = 0.5f;
+        config.OpsList = new List<Step>
+        {
+            new Step { Order = 2, Op = Op.Upscale },
+            new Step { Order = 0, Op = Op.Downscale },
+            new Step { Order = 1, Op = Op.Grayscale }
+        };
+
+        List<LineSegment> found = null;
+        new RoomPhotoAnalyzer(null, config).Analyze(photo, lines => found = lines);
+        Assert.True(PlayerLoop.RunUntil(() => found != null, 300));
+
+        Assert.NotEmpty(found);
+        foreach (LineSegment segment in found)
+        {
+            Assert.Contains(edges, edge => LiesOn(segment, edge));
+        }
+        foreach (LineSegment edge in edges)
+        {
+            Assert.Contains(found, segment => LiesOn(segment, edge) && segment.Length > 0.7 * edge.Length);
+        }
+    }
+
+    [Fact]
+    public void FilterJoinsPiecesOfOneEdgeAndKeepsOtherLinesApart()
+    {
+        List<LineSegment> input = new List<LineSegment>
+        {
+            new LineSegment(new Point(10, 100), new Point(150, 100), "a"),
+            new LineSegment(new Point(165, 101), new Point(300, 101), "b"),
+            new LineSegment(new Point(40, 140), new Point(280, 140), "parallel"),
+            new LineSegment(new Point(200, 10), new Point(200, 90), "upright")
+        };
+
+        List<LineSegment> output = new LineSegmentSetFilter(input).OutputSet;
+
+        Assert.Equal(3, output.Count);
+        LineSegment joined = output[0];
+        Assert.Equal(10, joined.Pt1.x, 1);
+        Assert.Equal(300, joined.Pt2.x, 1);
+        Assert.InRange(joined.Pt1.y, 99.5, 101.5);
+        Assert.Contains(output, s => s.Id == "parallel");
+        Assert.Contains(output, s => s.Id == "upright");
+    }
+
+    private static bool LiesOn(LineSegment segment, LineSegment edge)
+    {
+        return Distance(segment.Pt1, edge) < 3 && Distance(segment.Pt2, edge) < 3;
+    }
+
+    private static double Distance(Point p, LineSegment edge)
+    {
+        return CVUtils.DistSegmentToSegment(p, p, edge.Pt1, edge.Pt2);
+    }
+}
