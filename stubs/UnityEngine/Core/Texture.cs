@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.Texture: the base of textures (size and sampling settings as plain state).
+using System;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
+
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+
+        public int anisoLevel { get; set; } = 1;
+
+        public float mipMapBias { get; set; }
+    }
+}
