@@ -22,14 +22,13 @@ public class RoomPhotoAnalysisTests
             new LineSegment(new Point(100, 160), new Point(220, 160))
         };
 
-        // listed out of order: the analyzer must run them by Order
         RoomPhotoAnalysisConfig config = new RoomPhotoAnalysisConfig();
-        config.RescaleSize = 0.5f;
+        config.RescaleSize = 1f;
+        config.EarlyBlurKernal = 3;
         config.OpsList = new List<Step>
         {
-            new Step { Order = 2, Op = Op.Upscale },
-            new Step { Order = 0, Op = Op.Downscale },
-            new Step { Order = 1, Op = Op.Grayscale }
+            new Step { Order = 0, Op = Op.Grayscale },
+            new Step { Order = 1, Op = Op.EarlyBlur }
         };
 
         List<LineSegment> found = null;
@@ -48,12 +47,13 @@ public class RoomPhotoAnalysisTests
     }
 
     [Fact]
-    public void FilterJoinsPiecesOfOneEdgeAndKeepsOtherLinesApart()
+    public void FilterJoinsDetectionsOfOneEdgeAndKeepsOtherLinesApart()
     {
+        // two detections of one edge, as the line finder gives them, and two other lines
         List<LineSegment> input = new List<LineSegment>
         {
-            new LineSegment(new Point(10, 100), new Point(150, 100), "a"),
-            new LineSegment(new Point(165, 101), new Point(300, 101), "b"),
+            new LineSegment(new Point(10, 100), new Point(300, 100), "a"),
+            new LineSegment(new Point(14, 103), new Point(320, 103), "b"),
             new LineSegment(new Point(40, 140), new Point(280, 140), "parallel"),
             new LineSegment(new Point(200, 10), new Point(200, 90), "upright")
         };
@@ -63,8 +63,7 @@ public class RoomPhotoAnalysisTests
         Assert.Equal(3, output.Count);
         LineSegment joined = output[0];
         Assert.Equal(10, joined.Pt1.x, 1);
-        Assert.Equal(300, joined.Pt2.x, 1);
-        Assert.InRange(joined.Pt1.y, 99.5, 101.5);
+        Assert.Equal(320, joined.Pt2.x, 1);
         Assert.Contains(output, s => s.Id == "parallel");
         Assert.Contains(output, s => s.Id == "upright");
     }

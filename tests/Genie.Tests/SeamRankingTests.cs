@@ -17,15 +17,16 @@ public class SeamRankingTests
     [Fact]
     public void RankerPicksTheBestSegmentForEachEdge()
     {
-        // the back wall of a room, with a weaker candidate for some of its edges
+        // the back wall of a room, with a weaker candidate for some of its edges;
+        // upright seams are given bottom first, so that they point down (as the slope scorers expect)
         List<LineSegment> segments = new List<LineSegment>
         {
             Seg(60, 420, 580, 420, "floor"),
             Seg(260, 400, 380, 400, "short floor"),
             Seg(60, 50, 580, 50, "ceiling"),
-            Seg(110, 50, 110, 420, "left corner"),
-            Seg(150, 150, 150, 330, "short left"),
-            Seg(530, 50, 530, 420, "right corner")
+            Seg(110, 420, 110, 50, "left corner"),
+            Seg(150, 330, 150, 150, "short left"),
+            Seg(530, 420, 530, 50, "right corner")
         };
 
         Dictionary<Code, string> picked = new RoomSeamRanker(Photo).GetScoredSeams(segments)
@@ -43,18 +44,32 @@ public class SeamRankingTests
     [Fact]
     public void RankerDropsUnfitSegmentsAndTakesTheStrongerSideFloorAsBackFloor()
     {
-        // a corner-less view: two side floors and no back floor; a mid-height line fits no edge
+        // two side floors and no back floor; a steep line fits no edge
         List<LineSegment> segments = new List<LineSegment>
         {
             Seg(0, 470, 300, 330, "left floor"),
             Seg(420, 360, 640, 460, "right floor"),
-            Seg(200, 240, 440, 240, "middle")
+            Seg(300, 300, 305, 200, "steep")
         };
 
-        List<ImageSeam> seams = new RoomSeamRanker(Photo).GetScoredSeams(segments);
+        Dictionary<Code, string> picked = new RoomSeamRanker(Photo).GetScoredSeams(segments)
+            .ToDictionary(seam => seam.Code, seam => seam.Segment.Id);
 
-        ImageSeam back = Assert.Single(seams);
-        Assert.Equal(Code.BackFloor, back.Code);
-        Assert.Equal("left floor", back.Segment.Id);
+        Assert.Equal(new Dictionary<Code, string>
+        {
+            { Code.BackFloor, "left floor" },
+            { Code.RightFloor, "right floor" }
+        }, picked);
+    }
+
+    [Fact]
+    public void RankerBiasesAGentlyRisingFloorLineToTheBackFloor()
+    {
+        // fits both the back floor and the left floor; the back floor's constant bias decides
+        List<LineSegment> segments = new List<LineSegment> { Seg(0, 460, 300, 428, "gentle") };
+
+        ImageSeam seam = Assert.Single(new RoomSeamRanker(Photo).GetScoredSeams(segments));
+
+        Assert.Equal(Code.BackFloor, seam.Code);
     }
 }
