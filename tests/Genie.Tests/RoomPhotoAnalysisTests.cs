@@ -47,6 +47,20 @@ public class RoomPhotoAnalysisTests
     }
 
     [Fact]
+    public void AnalyzeOfAPhotoWithoutEdgesCompletesWithNoSegments()
+    {
+        PlayerLoop.Reset();
+        RoomPhotoAnalysisConfig config = new RoomPhotoAnalysisConfig();
+        config.OpsList = new List<Step> { new Step { Op = Op.Grayscale } };
+
+        List<LineSegment> found = null;
+        new RoomPhotoAnalyzer(null, config).Analyze(new Mat(120, 160, CvType.CV_8UC3, new Scalar(90, 90, 90)), lines => found = lines);
+
+        Assert.True(PlayerLoop.RunUntil(() => found != null, 300));
+        Assert.Empty(found);
+    }
+
+    [Fact]
     public void FilterJoinsDetectionsOfOneEdgeAndKeepsOtherLinesApart()
     {
         // two detections of one edge, as the line finder gives them, and two other lines

@@ -18,7 +18,8 @@ public class SeamRankingTests
     public void RankerPicksTheBestSegmentForEachEdge()
     {
         // the back wall of a room, with a weaker candidate for some of its edges;
-        // upright seams are given bottom first, so that they point down (as the slope scorers expect)
+        // LineSegment swaps the ends of an upright segment, so these are given bottom first
+        // to end up pointing down, as the upright slope scorer expects
         List<LineSegment> segments = new List<LineSegment>
         {
             Seg(60, 420, 580, 420, "floor"),
