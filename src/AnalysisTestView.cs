@@ -378,7 +378,7 @@ public class AnalysisTestView : ViewController
      }
      CloseCutterButton.gameObject.SetActive(true) ;
      CutTester.gameObject.SetActive(true) ;
-    ProjectManager projectManager = Singleton<ProjectEditor>.Instance.Projects ;
+    ProjectCache projectManager = Singleton<ProjectEditor>.Instance.Projects ;
     Project model =  projectManager.GetProject(projectId) ;
     if(model != null)
     {

@@ -54,7 +54,7 @@ public class Counter : RoomObject
 
             CounterConstants.CounterType counterType = this.CurrentRoomObjectSelection.GeometryDefinition.AsCounterType();
 
-            if (counterType != CounterConstants.CounterType.STANDARD)
+            if (counterType != CounterConstants.CounterType.RECTANGULAR)
             {
                 CompositeCounter compositeCounter = GetComponent<CompositeCounter>();
                 roomObjectItem.Children = new List<RoomObjectItem>();

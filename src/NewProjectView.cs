@@ -8,7 +8,7 @@ public class NewProjectView : StayInPlaceViewController {
 	public static HelpRequestCoordinator HelpRequestManager = new HelpRequestCoordinator();
 	protected static RoomPhoto photoToRestore = null;
 
-	public NatCamCameraPanel cameraPanel;
+	public CameraPanel cameraPanel;
 	public ViewComponent viewPanel;
     public FeatureIntroducerController AppIntro;
     public GameObject DefaultProjectViewPrefab;
@@ -47,7 +47,7 @@ public class NewProjectView : StayInPlaceViewController {
         if (AppIntro.CanShow)
         {
             AppIntro.OnFeatureHidden = HandleFeatureIntroHidden;
-            AppIntro.Show(skipAnim: false);
+            AppIntro.Show();
         }
         else
         {
@@ -211,7 +211,7 @@ public class NewProjectView : StayInPlaceViewController {
 
 		if (roomPhoto != null)
 		{
-			Singleton<ProjectEditor>.Instance.Projects.AddProject(roomPhoto, startEditing: true);
+			Singleton<ProjectEditor>.Instance.Projects.AddProject(roomPhoto, makeCurrent: true);
             Singleton<ProjectEditor>.Instance.Settings.DefaultCameraSettings.IsPhotoFromCameraRoll = true;
 
             viewPanel.gameObject.SetActive(true);

@@ -94,7 +94,7 @@ public class PaintingToolbar : MaterialToolbar {
   }
 
   private void UpdateButtonStates() {
-    if (AssignedTreatmentApplication == null || AssignedTreatmentApplication.Product == null || (Singleton<ProjectEditor>.Instance.CurrentlyActiveToolType != ProjectEditor.SurfaceToolType.PaintTool && Singleton<ProjectEditor>.Instance.CurrentlyActiveToolType != ProjectEditor.SurfaceToolType.EraseTool)) {
+    if (AssignedTreatmentApplication == null || AssignedTreatmentApplication.Product == null || (Singleton<ProjectEditor>.Instance.CurrentlyActiveToolType != ProjectEditor.SurfaceToolType.ApplyTool && Singleton<ProjectEditor>.Instance.CurrentlyActiveToolType != ProjectEditor.SurfaceToolType.EraseTool)) {
       // If there's no selected or stored treatment application, or no product in it,
       // or if not in the proper editing mode,
       // then everything should be off (not enabled).

@@ -47,7 +47,7 @@ public static class TextureExtensions
     LeanLoader.deleteCache(pathURL.AbsoluteUri);
   }
 
-  public static void LoadTexture(string filename, System.Action<Texture2D> onLoad = null)
+  public static void LoadTexture(this string filename, System.Action<Texture2D> onLoad = null)
   {
     if (filename == null)
     {

@@ -60,7 +60,7 @@ public class UILine : MonoBehaviour
 
     protected OpenCVForUnity.Point tempCVPoint = new OpenCVForUnity.Point (0, 0);
 
-    public void Reset (float width, float height, UnityEngine.Vector2[] startingUIPoints)
+    public void Reset (float width, float height, UnityEngine.Vector2[] startingUIPoints = null)
     {
         RectTransform rt = (RectTransform)transform;
         rt.sizeDelta = new UnityEngine.Vector2 (width, height);
