@@ -281,7 +281,7 @@ public class ApplicationModel : Singleton<ApplicationModel>
     }
 
 	// Alert with one or two buttons.
-	public void ShowAlert(string alertMessage, string buttonOneText, Action buttonOnePressed, string buttonTwoText = null, Action buttonTwoPressed = null)
+	public void ShowAlert(string alertMessage, string buttonOneText, Action buttonOnePressed = null, string buttonTwoText = null, Action buttonTwoPressed = null)
     {
         AlertDialog alertDialog = CreateAlertDialog();
         alertDialog.ShowAlert(alertMessage, buttonOneText, buttonOnePressed, buttonTwoText, buttonTwoPressed);

@@ -159,14 +159,14 @@ public class NewProjectView : StayInPlaceViewController {
 		cameraPanel.Show();
 		// snap camera panel onscreen
 		cameraPanel.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2 (0, 0);
-		NatCamCameraPanel.OnPhotoCaptured += PhotoCaptured;
-		NatCamCameraPanel.OnPhotoCancelled += HandlePhotoCancelled;
+		CameraPanel.OnPhotoCaptured += PhotoCaptured;
+		CameraPanel.OnPhotoCancelled += HandlePhotoCancelled;
 		viewPanel.gameObject.SetActive(true);
 	}
 
 	private void HandlePhotoCancelled() {
-		NatCamCameraPanel.OnPhotoCaptured -= PhotoCaptured;
-		NatCamCameraPanel.OnPhotoCancelled -= HandlePhotoCancelled;
+		CameraPanel.OnPhotoCaptured -= PhotoCaptured;
+		CameraPanel.OnPhotoCancelled -= HandlePhotoCancelled;
 	}
 
     public void GetPhotoFromCameraRollForNewProject() {
@@ -180,8 +180,8 @@ public class NewProjectView : StayInPlaceViewController {
 
 	// from camera panel callback
 	public void PhotoCaptured(RoomPhoto roomPhoto) {
-		NatCamCameraPanel.OnPhotoCaptured -= PhotoCaptured;
-		NatCamCameraPanel.OnPhotoCancelled -= HandlePhotoCancelled;
+		CameraPanel.OnPhotoCaptured -= PhotoCaptured;
+		CameraPanel.OnPhotoCancelled -= HandlePhotoCancelled;
 		SetLastPhotoAndShowUseScreen( roomPhoto );
 	}
 
