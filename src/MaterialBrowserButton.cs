@@ -61,11 +61,18 @@ public class MaterialBrowserButton : MonoBehaviour
     {
         set
         {
-            NameText.text = value;
-            assignedProduct = null;
-            ThumbnailImage.texture = null;
-            favoriteButton.IsFavorited = false;
-            favoriteButton.SetInteractive(false);
+            if (NameText.text != value)
+            {
+                NameText.text = value;
+                if (assignedProduct != null)
+                {
+                    Unload();
+                    assignedProduct = null;
+                }
+
+                favoriteButton.IsFavorited = false;
+                favoriteButton.SetInteractive(false);
+            }
         }
     }
 
@@ -123,6 +130,18 @@ public class MaterialBrowserButton : MonoBehaviour
                 ThumbnailImage.texture = thumbnailTexture;
             }
         });
+    }
+
+    /// <summary>
+    /// Shows the empty texture in place of the thumbnail and frees the thumbnail
+    /// </summary>
+    private void Unload()
+    {
+        ThumbnailImage.texture = ProjectEditor.Instance.DefaultNullTexture;
+        if (assignedProduct.HeroImage != null)
+        {
+            assignedProduct.HeroImage.UnloadThumbnail();
+        }
     }
 
     /// <summary>
