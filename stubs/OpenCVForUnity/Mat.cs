@@ -4,7 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-//TMP using UnityEngine;
+using UnityEngine;
 using static OpenCVForUnity.NativeMethods;
 
 namespace OpenCVForUnity
@@ -81,9 +81,10 @@ namespace OpenCVForUnity
                 text.Append(label).Append(" remaining Mats: ").Append(live.Count);
                 if (verbose)
                     foreach (Mat m in live)
-                        text.Append('\n').Append(m.rows()).Append('x').Append(m.cols()).Append(" type ").Append(m.type());
+                        text.Append('\n').Append(genie_mat_rows(m.handle)).Append('x').Append(genie_mat_cols(m.handle))
+                            .Append(" type ").Append(genie_mat_type(m.handle));
             }
-            Console.Error.WriteLine(text.ToString()); //TMP
+            Debug.Log(text.ToString());
         }
 
         public int rows() { return genie_mat_rows(Handle); }
