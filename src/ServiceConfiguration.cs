@@ -11,9 +11,9 @@ public class ServiceConfiguration : Singleton<ServiceConfiguration>
     public string Environment = ProductionEnvironment;
 
     /// <summary>
-    /// Base URL of the Genie API, without a trailing slash.
+    /// Base URL of the Genie API, without a trailing slash; set by the host.
     /// </summary>
-    public string ApiUrlBase = "http://127.0.0.1:8080";
+    public string ApiUrlBase = string.Empty;
 
     /// <summary>
     /// Build number, compared with the server's minimum version for the forced update.
