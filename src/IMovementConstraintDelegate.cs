@@ -1,0 +1,7 @@
+/// <summary>
+/// Decides whether a surface may stay where it was just moved.
+/// </summary>
+public interface IMovementConstraintDelegate
+{
+    bool ValidateMove();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Controller for "assetbundle_pd" geometry: a paper doll prefab with its bundle dependency.
+/// </summary>
+public class PaperDollController : BaseGeometryController
+{
+}
