@@ -8,7 +8,7 @@ public class NewProjectView : StayInPlaceViewController {
 	public static HelpRequestCoordinator HelpRequestManager = new HelpRequestCoordinator();
 	protected static RoomPhoto photoToRestore = null;
 
-	public NatCamCameraPanel cameraPanel;
+	public CameraPanel cameraPanel;
 	public ViewComponent viewPanel;
     public FeatureIntroducerController AppIntro;
     public GameObject DefaultProjectViewPrefab;
@@ -47,7 +47,7 @@ public class NewProjectView : StayInPlaceViewController {
         if (AppIntro.CanShow)
         {
             AppIntro.OnFeatureHidden = HandleFeatureIntroHidden;
-            AppIntro.Show(skipAnim: false);
+            AppIntro.Show();
         }
         else
         {
