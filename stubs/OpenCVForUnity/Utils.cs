@@ -38,10 +38,19 @@ namespace OpenCVForUnity
             texture2D.Apply();
         }
 
-        static void CheckMat(Mat mat, Texture2D texture2D)
+        // bufferColors, when given, receives the camera frame.
+        public static unsafe void webCamTextureToMat(WebCamTexture webCamTexture, Mat mat, Color32[] bufferColors)
+        {
+            CheckMat(mat, webCamTexture);
+            Color32[] pixels = webCamTexture.GetPixels32(bufferColors);
+            fixed (Color32* p = pixels)
+                Check(genie_utils_rgba_to_mat(p, webCamTexture.width, webCamTexture.height, mat.Handle));
+        }
+
+        static void CheckMat(Mat mat, Texture texture2D)
         {
             if (mat == null || texture2D == null)
-                throw new ArgumentNullException(mat == null ? "mat" : "texture2D");
+                throw new ArgumentNullException(mat == null ? "mat" : "texture");
             if (mat.cols() != texture2D.width || mat.rows() != texture2D.height)
                 throw new ArgumentException("The Mat and the Texture2D must have the same size.");
             int t = mat.type();

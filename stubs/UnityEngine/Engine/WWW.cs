@@ -66,6 +66,16 @@ namespace UnityEngine
             }
         }
 
+        public byte[] bytes
+        {
+            get
+            {
+                if (!isDone)
+                    return new byte[0];
+                return (request != null ? request.downloadHandler.Bytes : fileData.Bytes) ?? new byte[0];
+            }
+        }
+
         // Null when the download succeeded.
         public string error
         {

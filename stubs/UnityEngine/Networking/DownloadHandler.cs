@@ -19,6 +19,11 @@ namespace UnityEngine.Networking
             }
         }
 
+        internal byte[] Bytes
+        {
+            get { return data; }
+        }
+
         internal void SetData(byte[] body)
         {
             data = body;
