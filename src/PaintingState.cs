@@ -90,7 +90,7 @@ public class PaintingState : ScriptableObject
         }
     }
 
-    public static PaintingState Create(SurfaceRenderFragmentPainter selectedSurfaceRenderFragmentPainter)
+    public static PaintingState Create(SurfaceRenderFragmentPainter selectedSurfaceRenderFragmentPainter = null)
     {
         PaintingState ps = PaintingState.CreateInstance<PaintingState>();
         ps.SelectedSurfaceRenderFragmentPainter = selectedSurfaceRenderFragmentPainter;
