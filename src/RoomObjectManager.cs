@@ -355,7 +355,10 @@ public class RoomObjectManager : MonoBehaviour
         {
             sessionProductIds.Add(ProductId(item.RoomObjectSelection));
         }
-        Editor.UndoManager.PushUndoableCommand(RoomObjectChangeCommand.Create(this, lastSnapshot, current));
+        if (Editor.UndoManager != null)
+        {
+            Editor.UndoManager.PushUndoableCommand(RoomObjectChangeCommand.Create(this, lastSnapshot, current));
+        }
         lastSnapshot = current;
     }
 
