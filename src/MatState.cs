@@ -13,6 +13,7 @@ public class MatState : ScriptableObject
     protected bool isLoaded = true;
 
     private Mat mat;
+    private int matType = CvType.CV_8UC1;
     private int references;
 
     public Mat MatForState
@@ -44,9 +45,12 @@ public class MatState : ScriptableObject
             bool matLoaded = false;
             TextureExtensions.LoadTexture(MatFilename, loadedTexture =>
             {
-                mat = new Mat(loadedTexture.height, loadedTexture.width, CvType.CV_8UC1);
-                Utils.texture2DToMat(loadedTexture, mat);
-                Destroy(loadedTexture);
+                if (loadedTexture != null)
+                {
+                    mat = new Mat(loadedTexture.height, loadedTexture.width, matType);
+                    Utils.texture2DToMat(loadedTexture, mat);
+                    Destroy(loadedTexture);
+                }
                 matLoaded = true;
             });
 
@@ -121,6 +125,7 @@ public class MatState : ScriptableObject
         if (m != null)
         {
             state.mat = m.clone();
+            state.matType = m.type();
         }
         return state;
     }
