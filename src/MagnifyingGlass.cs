@@ -20,24 +20,19 @@ public class MagnifyingGlass : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the region of the source around a point given in normalized UI coordinates, zoom being the visible fraction:
-    /// the magnified images are scaled up by 1/zoom about that point, which stays at their place in the (masked) glass.
+    /// Shows the region of the source around a point given in normalized UI coordinates, zoom being the visible fraction.
     /// </summary>
     public void Focus(Vector2 normalizedUIPoint, float zoom)
     {
-        ShowMagnified(MagnifiedImage, source, normalizedUIPoint, zoom);
+        Rect region = new Rect(normalizedUIPoint.x - zoom / 2f, normalizedUIPoint.y - zoom / 2f, zoom, zoom);
+        MagnifiedImage.texture = source.texture;
+        MagnifiedImage.uvRect = region;
         if (source2 != null)
         {
-            ShowMagnified(MagnifiedImage2, source2, normalizedUIPoint, zoom);
+            MagnifiedImage2.texture = source2.texture;
+            MagnifiedImage2.uvRect = region;
         }
         gameObject.SetActive(true);
-    }
-
-    private static void ShowMagnified(RawImage magnified, RawImage sourceImage, Vector2 normalizedUIPoint, float zoom)
-    {
-        magnified.texture = sourceImage.texture;
-        magnified.rectTransform.pivot = normalizedUIPoint;
-        magnified.rectTransform.localScale = new Vector3(1f / zoom, 1f / zoom, 1f);
     }
 
     public void Hide()
