@@ -9,7 +9,5 @@ namespace UnityEngine
         internal bool m_IsDone;
 
         public virtual bool isDone => m_IsDone;
-
-        public virtual float progress => isDone ? 1f : 0f;
     }
 }

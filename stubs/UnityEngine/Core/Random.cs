@@ -12,7 +12,5 @@ namespace UnityEngine
 
         // Max is exclusive, as Unity's int overload.
         public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
-
-        public static float value => (float)s_Random.NextDouble();
     }
 }

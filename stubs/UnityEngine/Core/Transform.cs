@@ -20,12 +20,6 @@ namespace UnityEngine
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
@@ -38,20 +32,10 @@ namespace UnityEngine
             set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         // Like Unity, an approximation that ignores skew from rotated, non-uniformly scaled parents.
         public Vector3 lossyScale => (object)m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
-        }
+        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 up
         {
@@ -59,11 +43,7 @@ namespace UnityEngine
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-        }
+        public Vector3 right => rotation * Vector3.right;
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -82,8 +62,6 @@ namespace UnityEngine
             return (object)m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = (object)m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
@@ -91,26 +69,12 @@ namespace UnityEngine
             return new Vector3(SafeDivide(p.x, m_LocalScale.x), SafeDivide(p.y, m_LocalScale.y), SafeDivide(p.z, m_LocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
         static float SafeDivide(float value, float divisor) => divisor == 0f ? 0f : value / divisor;
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-        public Vector3 TransformVector(Vector3 vector) => localToWorldMatrix.MultiplyVector(vector);
-        public Vector3 InverseTransformVector(Vector3 vector) => worldToLocalMatrix.MultiplyVector(vector);
 
         public void Rotate(Vector3 axis, float angle)
         {
             m_LocalRotation = Quaternion.Normalize(m_LocalRotation * Quaternion.AngleAxis(angle, axis));
         }
-
-        public void Rotate(Vector3 eulers)
-        {
-            m_LocalRotation = Quaternion.Normalize(m_LocalRotation * Quaternion.Euler(eulers));
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
@@ -120,32 +84,12 @@ namespace UnityEngine
             rotation = Quaternion.Normalize(q * rotation);
         }
 
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
         // Hierarchy
 
         public Transform parent
         {
             get { return m_Parent; }
             set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while ((object)t.m_Parent != null) t = t.m_Parent;
-                return t;
-            }
         }
 
         public int childCount => m_Children.Count;
@@ -193,16 +137,14 @@ namespace UnityEngine
             if ((object)p != null) p.m_Children.Add(this);
         }
 
-        public bool IsChildOf(Transform p)
+        internal bool IsChildOf(Transform p)
         {
             for (Transform t = this; (object)t != null; t = t.m_Parent)
                 if ((object)t == p) return true;
             return false;
         }
 
-        public int GetSiblingIndex() => (object)m_Parent == null ? 0 : IndexOfReference(m_Parent.m_Children, this);
-
-        public void SetSiblingIndex(int index)
+        void SetSiblingIndex(int index)
         {
             if ((object)m_Parent == null) return;
             List<Transform> siblings = m_Parent.m_Children;
@@ -213,20 +155,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform found = null;
-                foreach (Transform child in current.m_Children)
-                    if (child.name == part) { found = child; break; }
-                if ((object)found == null) return null;
-                current = found;
-            }
-            return current;
-        }
 
         // Enumerates a snapshot of the direct children, so children may be destroyed or moved in the loop.
         public IEnumerator GetEnumerator() => new List<Transform>(m_Children).GetEnumerator();

@@ -13,10 +13,6 @@ namespace UnityEngine.Events
 
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
-        public int GetPersistentEventCount() => 0;
-
-        public void RemoveAllListeners() => m_Listeners.Clear();
-
         protected void AddDelegate(Delegate listener)
         {
             if (listener != null) m_Listeners.Add(listener);
