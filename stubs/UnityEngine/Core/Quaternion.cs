@@ -39,29 +39,34 @@ namespace UnityEngine
         {
             get
             {
-                Quaternion q = Normalize(this);
-                float r02 = 2f * (q.x * q.z + q.w * q.y);
-                float r12 = 2f * (q.y * q.z - q.w * q.x);
-                float r22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                float r10 = 2f * (q.x * q.y + q.w * q.z);
-                float r11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                float r00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-                float r20 = 2f * (q.x * q.z - q.w * q.y);
-                float ex, ey, ez;
-                float sx = Mathf.Clamp(-r12, -1f, 1f);
-                if (Math.Abs(sx) < 0.99999f)
+                // Rotation matrix of q = qY * qX * qZ: m12 = -sin(x), m02/m22 give y, m10/m11 give z.
+                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                if (n == 0.0) return Vector3.zero;
+                double qx = x / n, qy = y / n, qz = z / n, qw = w / n;
+                double m02 = 2.0 * (qx * qz + qw * qy);
+                double m12 = 2.0 * (qy * qz - qw * qx);
+                double m22 = 1.0 - 2.0 * (qx * qx + qy * qy);
+                double m10 = 2.0 * (qx * qy + qw * qz);
+                double m11 = 1.0 - 2.0 * (qx * qx + qz * qz);
+                double m00 = 1.0 - 2.0 * (qy * qy + qz * qz);
+                double m20 = 2.0 * (qx * qz - qw * qy);
+                double sx = Math.Max(-1.0, Math.Min(1.0, -m12));
+                double ex, ey, ez;
+                if (Math.Abs(sx) < 0.9999999)
                 {
-                    ex = (float)Math.Asin(sx);
-                    ey = (float)Math.Atan2(r02, r22);
-                    ez = (float)Math.Atan2(r10, r11);
+                    ex = Math.Asin(sx);
+                    ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
-                    ex = sx > 0f ? Mathf.PI * 0.5f : -Mathf.PI * 0.5f;
-                    ey = (float)Math.Atan2(-r20, r00);
-                    ez = 0f;
+                    // Gimbal lock: only y - z (or y + z) is defined; Unity puts it all in y.
+                    ex = sx > 0.0 ? Math.PI * 0.5 : -Math.PI * 0.5;
+                    ey = Math.Atan2(-m20, m00);
+                    ez = 0.0;
                 }
-                return new Vector3(Wrap360(ex * Mathf.Rad2Deg), Wrap360(ey * Mathf.Rad2Deg), Wrap360(ez * Mathf.Rad2Deg));
+                const double toDeg = 180.0 / Math.PI;
+                return new Vector3(Wrap360((float)(ex * toDeg)), Wrap360((float)(ey * toDeg)), Wrap360((float)(ez * toDeg)));
             }
             set { this = Euler(value); }
         }
@@ -90,12 +95,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
             Vector3 from = fromDirection.normalized;
@@ -109,50 +108,6 @@ namespace UnityEngine
                 return AngleAxis(180f, axis);
             }
             return AngleAxis(Vector3.Angle(from, to), Vector3.Cross(from, to));
-        }
-
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-        {
-            Vector3 f = forward.normalized;
-            if (f.sqrMagnitude == 0f) return identity;
-            Vector3 r = Vector3.Cross(upwards, f);
-            if (r.sqrMagnitude < 1e-10f) return FromToRotation(Vector3.forward, f);
-            r.Normalize();
-            Vector3 u = Vector3.Cross(f, r);
-            return FromBasis(r, u, f);
-        }
-
-        // Quaternion of the rotation matrix whose columns are the given axes.
-        internal static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
-        {
-            float m00 = c0.x, m10 = c0.y, m20 = c0.z;
-            float m01 = c1.x, m11 = c1.y, m21 = c1.z;
-            float m02 = c2.x, m12 = c2.y, m22 = c2.z;
-            float trace = m00 + m11 + m22;
-            Quaternion q;
-            if (trace > 0f)
-            {
-                float s = (float)Math.Sqrt(trace + 1f) * 2f;
-                q = new Quaternion((m21 - m12) / s, (m02 - m20) / s, (m10 - m01) / s, 0.25f * s);
-            }
-            else if (m00 > m11 && m00 > m22)
-            {
-                float s = (float)Math.Sqrt(1f + m00 - m11 - m22) * 2f;
-                q = new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
-            }
-            else if (m11 > m22)
-            {
-                float s = (float)Math.Sqrt(1f + m11 - m00 - m22) * 2f;
-                q = new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
-            }
-            else
-            {
-                float s = (float)Math.Sqrt(1f + m22 - m00 - m11) * 2f;
-                q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
-            }
-            return Normalize(q);
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
