@@ -249,7 +249,7 @@ public class RoomObjectManager : MonoBehaviour
         {
             return;
         }
-        float distance = Vector3.Distance(camera.transform.position, target.GetCentroid());
+        float distance = (camera.transform.position - target.GetCentroid()).magnitude;
         float sceneUnitsPerPixel = 2f * distance * Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad) / camera.pixelHeight;
         target.HandleLiftRequest(FloorLocalPosition(target.transform.parent), totalMove * sceneUnitsPerPixel, Room.Surfaces);
     }
@@ -614,8 +614,9 @@ public class RoomObjectManager : MonoBehaviour
         {
             Vector3 up = room.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.up;
             Plane wall = new Plane(backWall.transform.up, backWall.transform.position);
-            roomObject.transform.position = wall.ClosestPointOnPlane(spot + up * (WallArtHeightInCm / CmPerSceneUnit));
-            roomObject.transform.rotation = Quaternion.LookRotation(backWall.transform.up, up);
+            Vector3 above = spot + up * (WallArtHeightInCm / CmPerSceneUnit);
+            roomObject.transform.position = above - wall.normal * UserMovableObject.DistanceToPlane(wall, above);
+            roomObject.transform.rotation = UserMovableObject.FacingRotation(backWall.transform.up, up);
         }
         else
         {

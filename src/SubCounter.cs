@@ -143,7 +143,7 @@ public class SubCounter : Counter
             return prefabPosition;
         }
         float beyondPerSize = (Mathf.Abs(prefabPosition) - 0.5f) / prefabSize;
-        return Mathf.Sign(prefabPosition) * (0.5f + beyondPerSize * size);
+        return (prefabPosition < 0f ? -1f : 1f) * (0.5f + beyondPerSize * size);
     }
 
     private void RememberPrefabLayout()

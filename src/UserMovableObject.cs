@@ -158,7 +158,7 @@ public class UserMovableObject : MonoBehaviour
             bool hit = false;
             foreach (RaycastHit raycastHit in Physics.RaycastAll(ray))
             {
-                if (raycastHit.transform != null && raycastHit.transform.IsChildOf(transform))
+                if (IsPartOfThis(raycastHit.transform))
                 {
                     hit = true;
                     break;
@@ -239,7 +239,7 @@ public class UserMovableObject : MonoBehaviour
         }
         else
         {
-            transform.rotation = Quaternion.LookRotation(target.transform.up, up);
+            transform.rotation = FacingRotation(target.transform.up, up);
             transform.position = targetPoint;
             OnRotationChanged();
         }
@@ -311,7 +311,7 @@ public class UserMovableObject : MonoBehaviour
             float deepest = 0f;
             foreach (Transform detector in PenetrationDetectors)
             {
-                deepest = Mathf.Min(deepest, plane.GetDistanceToPoint(detector.position));
+                deepest = Mathf.Min(deepest, DistanceToPlane(plane, detector.position));
             }
             correction -= plane.normal * deepest;
         }
@@ -327,7 +327,7 @@ public class UserMovableObject : MonoBehaviour
         float nearest = float.MaxValue;
         foreach (Transform detector in PenetrationDetectors)
         {
-            nearest = Mathf.Min(nearest, plane.GetDistanceToPoint(detector.position));
+            nearest = Mathf.Min(nearest, DistanceToPlane(plane, detector.position));
         }
         return -plane.normal * nearest;
     }
@@ -409,12 +409,48 @@ public class UserMovableObject : MonoBehaviour
     {
         foreach (SurfaceManager surface in surfaces.Values)
         {
-            if (surface != null && surface != except && SurfacePlane(surface).GetDistanceToPoint(point) < -INSIDE_ROOM_TOLERANCE)
+            if (surface != null && surface != except && DistanceToPlane(SurfacePlane(surface), point) < -INSIDE_ROOM_TOLERANCE)
             {
                 return false;
             }
         }
         return true;
+    }
+
+    /// <summary>
+    /// The rotation that turns the object's forward to the given direction, with its up as close to the given up as it can be.
+    /// </summary>
+    internal static Quaternion FacingRotation(Vector3 forward, Vector3 up)
+    {
+        Quaternion turn = Quaternion.FromToRotation(Vector3.forward, forward);
+        Vector3 turnedUp = turn * Vector3.up;
+        Vector3 wantedUp = up - Vector3.Project(up, forward);
+        float angle = Vector3.Angle(turnedUp, wantedUp);
+        if (Vector3.Dot(Vector3.Cross(turnedUp, wantedUp), forward) < 0f)
+        {
+            angle = -angle;
+        }
+        return Quaternion.AngleAxis(angle, forward) * turn;
+    }
+
+    /// <summary>
+    /// Signed distance of a point in front of (positive) or behind (negative) the plane.
+    /// </summary>
+    internal static float DistanceToPlane(Plane plane, Vector3 point)
+    {
+        return Vector3.Dot(plane.normal, point) + plane.distance;
+    }
+
+    private bool IsPartOfThis(Transform hit)
+    {
+        for (Transform t = hit; t != null; t = t.parent)
+        {
+            if (t == transform)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private static Plane SurfacePlane(SurfaceManager surface)
