@@ -23,7 +23,7 @@ public class RoomObjectManager : MonoBehaviour
     /// <summary>
     /// Wall art is first hung this high on the back wall.
     /// </summary>
-    public float WallArtHeightInCm = 150f;
+    private const float WALL_ART_HEIGHT_IN_CM = 150f;
 
     [SerializeField]
     private Camera roomObjectsCamera;
@@ -614,7 +614,7 @@ public class RoomObjectManager : MonoBehaviour
         {
             Vector3 up = room.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.up;
             Plane wall = new Plane(backWall.transform.up, backWall.transform.position);
-            Vector3 above = spot + up * (WallArtHeightInCm / CmPerSceneUnit);
+            Vector3 above = spot + up * (WALL_ART_HEIGHT_IN_CM / CmPerSceneUnit);
             roomObject.transform.position = above - wall.normal * UserMovableObject.DistanceToPlane(wall, above);
             roomObject.transform.rotation = UserMovableObject.FacingRotation(backWall.transform.up, up);
         }
