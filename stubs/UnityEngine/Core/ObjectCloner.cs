@@ -18,17 +18,17 @@ namespace UnityEngine
         internal static Object Clone(Object original, Transform parent)
         {
             Object clone;
-            if (original is GameObject go) clone = CloneHierarchy(go, parent, go);
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            if (original is GameObject go) clone = CloneHierarchy(go, parent, map);
             else if (original is Component component)
             {
-                Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-                CloneHierarchy(component.m_GameObject, parent, component.m_GameObject, map);
+                CloneHierarchy(component.m_GameObject, parent, map);
                 return (Object)map[component];
             }
             else if (original is ScriptableObject so)
             {
                 ScriptableObject copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
-                CopyFields(so, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance), typeof(ScriptableObject));
+                CopyFields(so, copy, map, typeof(ScriptableObject));
                 Lifecycle.Send(copy, "Awake");
                 copy.m_EnableCalled = true;
                 Lifecycle.Send(copy, "OnEnable");
@@ -39,12 +39,7 @@ namespace UnityEngine
             return clone;
         }
 
-        static GameObject CloneHierarchy(GameObject original, Transform parent, GameObject root)
-        {
-            return CloneHierarchy(original, parent, root, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
-        }
-
-        static GameObject CloneHierarchy(GameObject original, Transform parent, GameObject root, Dictionary<object, object> map)
+        static GameObject CloneHierarchy(GameObject original, Transform parent, Dictionary<object, object> map)
         {
             GameObject copy = new GameObject(original.name + "(Clone)");
             // While it is being built the copy is an asset, so no script gets a call yet.
