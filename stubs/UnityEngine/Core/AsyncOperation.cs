@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.AsyncOperation: a coroutine that yields it resumes once isDone is true.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Behaviour: a component that can be enabled; toggling calls OnEnable/OnDisable.
-using System;
 
 namespace UnityEngine
 {

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Coroutine: a running coroutine (a stack of nested IEnumerators),
 // stepped by the HOST PlayerLoop; yielding it waits until it finishes.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.CustomYieldInstruction: a coroutine waits while keepWaiting is true.
-using System;
 using System.Collections;
 
 namespace UnityEngine

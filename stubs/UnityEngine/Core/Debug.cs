@@ -5,12 +5,14 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void Log(object message) => Console.Error.WriteLine(message);
+        public static void Log(object message) => Console.Error.WriteLine(Text(message));
 
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
+        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + Text(message));
 
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+        public static void LogError(object message) => Console.Error.WriteLine("Error: " + Text(message));
 
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
+
+        static string Text(object message) => message == null ? "Null" : message.ToString();
     }
 }

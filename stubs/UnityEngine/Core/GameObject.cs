@@ -2,7 +2,6 @@
 // the component look-ups (AddComponent honours [RequireComponent]).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Plane: a plane (normal, distance) with ray casts and side tests.
-using System;
 
 namespace UnityEngine
 {

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.PlayerPrefs: key/value preferences kept in
 // <persistentDataPath>/PlayerPrefs.json, written on every Set, reloaded when the path changes.
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text.Json;
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Random: pseudo-random numbers.
-using System;
 
 namespace UnityEngine
 {

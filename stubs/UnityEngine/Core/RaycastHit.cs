@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.RaycastHit: the result of a physics ray cast (filled by the Physics stand-in).
-using System;
 
 namespace UnityEngine
 {

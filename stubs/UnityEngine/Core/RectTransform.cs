@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.RectTransform: a Transform with a UI rectangle. Layout is not computed:
 // the size is sizeDelta and anchoredPosition is the local position's x and y.
-using System;
 
 namespace UnityEngine
 {

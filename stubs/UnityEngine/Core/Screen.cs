@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Screen: the display size (a portrait phone unless SetResolution is called).
-using System;
 
 namespace UnityEngine
 {

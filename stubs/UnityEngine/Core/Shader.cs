@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Shader: a named shader (no rendering).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.SleepTimeout: the constants for Screen.sleepTimeout.
-using System;
 
 namespace UnityEngine
 {

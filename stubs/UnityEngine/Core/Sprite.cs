@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Sprite: a region of a texture (no rendering).
-using System;
 
 namespace UnityEngine
 {

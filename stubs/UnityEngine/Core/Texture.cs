@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Texture: the base of textures (size and sampling settings as plain state).
-using System;
 
 namespace UnityEngine
 {

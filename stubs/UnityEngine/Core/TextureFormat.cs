@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.TextureFormat: the pixel formats src uses.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Time: simulated time; each HOST PlayerLoop frame lasts 1/30 s.
-using System;
 
 namespace UnityEngine
 {

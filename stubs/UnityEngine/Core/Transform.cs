@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform: the hierarchy (parent, children, siblings) and real
 // local/world maths (position, rotation, scale, matrices, directions).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

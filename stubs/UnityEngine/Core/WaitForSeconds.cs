@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.WaitForSeconds: suspends a coroutine for a span of simulated time.
-using System;
 
 namespace UnityEngine
 {

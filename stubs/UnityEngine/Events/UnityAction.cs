@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Events.UnityAction: the delegate of parameterless UnityEvent listeners.
-using System;
 
 namespace UnityEngine.Events
 {

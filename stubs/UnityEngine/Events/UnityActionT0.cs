@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Events.UnityAction<T0>: the delegate of one-argument UnityEvent listeners.
-using System;
 
 namespace UnityEngine.Events
 {

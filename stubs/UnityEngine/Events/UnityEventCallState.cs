@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Events.UnityEventCallState: when a persistent listener is called.
-using System;
 
 namespace UnityEngine.Events
 {
