@@ -80,7 +80,7 @@ public class FloodFiller {
 			
 			Imgproc.threshold(maskFilter, maskFilter, 50, 255, Imgproc.THRESH_BINARY);
 			
-			mask = new Mat(maskFilter, new Rect(1, 1, floodTarget.cols(), floodTarget.rows()));
+			mask = new Mat(maskFilter, new OpenCVForUnity.Rect(1, 1, floodTarget.cols(), floodTarget.rows()));
 			mask.copyTo(floodTarget, mask);
 		}
 		

@@ -16,7 +16,7 @@ public class PainterSelectedSurfaceFeedback : MaskableGraphic
     public Color FlashColor;
     public Color SelectedColor;
 
-    protected SurfaceManager.SurfaceType selectedSurface = SurfaceManager.SurfaceType.None;
+    protected SurfaceManager.SurfaceType selectedSurface = SurfaceManager.SurfaceType.NONE;
     public float FlashTime=1;
     
 	public void SelectedSurfaceChanged(SurfaceManager.SurfaceType type)
@@ -29,7 +29,7 @@ public class PainterSelectedSurfaceFeedback : MaskableGraphic
 
         LeanTween.cancel(this.gameObject);
 
-        if (room == null || type == SurfaceManager.SurfaceType.None)
+        if (room == null || type == SurfaceManager.SurfaceType.NONE)
         {
             ReInit(null);
             return;

@@ -97,7 +97,7 @@ public class RenderGenerator : Singleton<RenderGenerator>
             originalRenderTexture = RenderTexture.active;
             RenderTexture.active = renderTexture;
             Texture2D textureCopy = new Texture2D(renderTexture.width, renderTexture.height, TextureFormat.ARGB32, renderTexture.autoGenerateMips);
-            textureCopy.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
+            textureCopy.ReadPixels(new UnityEngine.Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
             textureCopy.Apply();
             RenderTexture.active = originalRenderTexture;
             Mat renderMat = new Mat((int)textureSize.y, (int)textureSize.x, type);

@@ -138,10 +138,10 @@ public class RoomRulerRenderer : MonoBehaviour
 		{
 			case RulerPosEdge.LeftCornerBack:
 				deltas[0] = defaultDelta;
-				var otherLeft = OtherSurface();
-				if (otherLeft != null)
+				var otherLeft1 = OtherSurface();
+				if (otherLeft1 != null)
 				{
-					var otherRight = otherLeft.transform.right;
+					var otherRight = otherLeft1.transform.right;
 					deltas[1] = new Vector3(otherRight.x * -xdelta, otherRight.y * -xdelta, otherRight.z * -xdelta);
 				}
 				else
@@ -177,10 +177,10 @@ public class RoomRulerRenderer : MonoBehaviour
 				break;
 			case RulerPosEdge.RightCornerRight:
 				deltas[0] = defaultDelta;
-				var otherRight = OtherSurface();
-				if (otherRight != null)
+				var otherRight1 = OtherSurface();
+				if (otherRight1 != null)
 				{
-					var otherLeft = otherRight.transform.right * -1;
+					var otherLeft = otherRight1.transform.right * -1;
 					deltas[1] = new Vector3(otherLeft.x * xdelta, otherLeft.y * xdelta, otherLeft.z * xdelta);
 				}
 				else

@@ -10,7 +10,7 @@ namespace UnityEngine
             Ray ray = cam == null
                 ? new Ray(new Vector3(screenPoint.x, screenPoint.y, -1000f), Vector3.forward)
                 : cam.ScreenPointToRay(screenPoint);
-            Plane plane = new Plane(rect.rotation * Vector3.back, rect.position);
+            Plane plane = new Plane(rect.rotation * -Vector3.forward, rect.position);
             float distance;
             if (!plane.Raycast(ray, out distance))
                 return false;
