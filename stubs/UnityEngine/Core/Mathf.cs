@@ -43,6 +43,8 @@ namespace UnityEngine
             return m;
         }
 
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+
         public static float Clamp(float value, float min, float max)
         {
             if (value < min) value = min;

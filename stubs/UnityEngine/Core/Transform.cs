@@ -136,7 +136,7 @@ namespace UnityEngine
             if ((object)p != null) p.m_Children.Add(this);
         }
 
-        internal bool IsChildOf(Transform p)
+        public bool IsChildOf(Transform p)
         {
             for (Transform t = this; (object)t != null; t = t.m_Parent)
                 if ((object)t == p) return true;
