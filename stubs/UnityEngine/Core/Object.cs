@@ -73,9 +73,6 @@ namespace UnityEngine
         [Obsolete("use Object.Destroy instead.")]
         public static void DestroyObject(Object obj) => Destroy(obj, 0f);
 
-        [Obsolete("use Object.Destroy instead.")]
-        public static void DestroyObject(Object obj, float t) => Destroy(obj, t);
-
         public static Object Instantiate(Object original)
         {
             if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");

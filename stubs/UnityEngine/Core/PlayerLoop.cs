@@ -308,7 +308,9 @@ namespace UnityEngine
             foreach (Coroutine co in s_Coroutines.ToArray())
             {
                 if (co.m_Done) continue;
-                if (IsReady(co, endOfFrame)) Step(co);
+                MonoBehaviour owner = co.m_Owner;
+                if (owner.m_Destroyed || !owner.m_GameObject.IsLive) Finish(co);
+                else if (IsReady(co, endOfFrame)) Step(co);
             }
             s_Coroutines.RemoveAll(c => c.m_Done);
         }
