@@ -101,7 +101,11 @@ namespace GenieServer
                 NameValueCollection query = HttpUtility.ParseQueryString(context.Request.Url.Query);
                 NameValueCollection form = ReadForm(context.Request);
                 JObject answer;
-                if (string.IsNullOrEmpty(query["app_identifier"]))
+                if (path.Length == 0)
+                {
+                    answer = Envelope(0, "Genie API");
+                }
+                else if (string.IsNullOrEmpty(query["app_identifier"]))
                 {
                     status = 400;
                     answer = Envelope(400, "app_identifier is required");

@@ -1,0 +1,73 @@
+// The boot scene that Unity would load: the canvases, ApplicationModel with its prefabs, and the
+// singletons that ApplicationModel.Start reaches, wired as the inspector would have them.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class BootScene
+    {
+        public const int ScreenWidth = 1080;
+        public const int ScreenHeight = 1920;
+
+        /// <summary>
+        /// Builds the scene with the API server at apiUrl. Its objects are made inactive and then
+        /// activated together, as when Unity loads a scene: every Awake and OnEnable runs after all the
+        /// fields are set, and Start runs on the first frame.
+        /// </summary>
+        public static ApplicationModel Build(string apiUrl)
+        {
+            Placeholders.Reset();
+            Screen.SetResolution(ScreenWidth, ScreenHeight, true);
+            List<GameObject> scene = new List<GameObject>();
+
+            GameObject rootCanvas = Canvas("RootCanvas", scene);
+            GameObject alertCanvas = Canvas("AlertCanvas", scene);
+            Add<EventSystem>(scene);
+
+            ServiceConfiguration service = Add<ServiceConfiguration>(scene);
+            service.ApiUrlBase = apiUrl;
+            Add<LocalData>(scene);
+            Add<InternetChecker>(scene);
+            Placeholders.Fill(Add<GenieDataLibrary>(scene));
+            ProjectEditor editor = Add<ProjectEditor>(scene);
+            editor.gameObject.AddComponent<PanZoomable>();
+            editor.gameObject.AddComponent<ProjectCache>();
+            editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>();
+            Placeholders.Fill(editor);
+            editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
+
+            ApplicationModel app = Add<ApplicationModel>(scene);
+            app.RootCanvas = rootCanvas;
+            app.AlertCanvas = alertCanvas;
+            Placeholders.Fill(app);
+
+            foreach (GameObject go in scene)
+            {
+                go.SetActive(true);
+            }
+            return app;
+        }
+
+        private static T Add<T>(List<GameObject> scene) where T : Component
+        {
+            GameObject go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            scene.Add(go);
+            return go.AddComponent<T>();
+        }
+
+        // A screen-space canvas: its rectangle covers the screen, whose pixels are its world units.
+        private static GameObject Canvas(string name, List<GameObject> scene)
+        {
+            Canvas canvas = Add<Canvas>(scene);
+            canvas.gameObject.name = name;
+            RectTransform rect = canvas.GetComponent<RectTransform>();
+            rect.sizeDelta = new Vector2(ScreenWidth, ScreenHeight);
+            rect.position = new Vector3(ScreenWidth / 2f, ScreenHeight / 2f, 0f);
+            return canvas.gameObject;
+        }
+    }
+}

@@ -1,0 +1,223 @@
+// The prefabs and inspector wiring of the app's scenes, which are not in the repository: each prefab is
+// a blank placeholder made from the component that its field's callers look for, and the serialized
+// fields that the inspector would have set hold blank objects, as Unity's serialization leaves them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Placeholders
+    {
+        // Prefab fields (by name) -> the component their callers look for in the instance.
+        public static readonly Dictionary<string, Type> PrefabComponents = new Dictionary<string, Type>
+        {
+            { "HomeViewPrefab", typeof(NewProjectView) },
+            { "AlertDialogPrefab", typeof(AlertDialog) },
+            { "BusyDialogPrefab", typeof(BusyDialog) },
+            { "TextPromptDialogPrefab", typeof(TextPromptDialog) },
+            { "SaveDialogPrefab", typeof(SaveChangesAlertController) },
+            { "MyProjectsViewPrefab", typeof(ProjectsView) },
+            { "MyProjectsView", typeof(ProjectsView) },
+            { "SampleProjectsView", typeof(ProjectsView) },
+            { "DefaultProjects", typeof(DefaultProjectSet) },
+            { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
+            { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
+            { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
+        };
+
+        // Fields that the app's code sets or looks up itself: the inspector left them empty.
+        private static readonly HashSet<string> SetByCode = new HashSet<string>
+        {
+            "CurrentViewController", "RoomPainter", "zoomable", "TestControls",
+        };
+
+        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+        /// <summary>
+        /// Forgets the prefabs made for an earlier scene.
+        /// </summary>
+        public static void Reset()
+        {
+            prefabs.Clear();
+        }
+
+        /// <summary>
+        /// The placeholder prefab for a prefab field, made once per scene.
+        /// </summary>
+        public static GameObject Prefab(string fieldName)
+        {
+            GameObject prefab;
+            if (!prefabs.TryGetValue(fieldName, out prefab))
+            {
+                Type component = PrefabComponents[fieldName];
+                prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
+                prefabs[fieldName] = prefab;
+                Fill(prefab.AddComponent(component));
+            }
+            return prefab;
+        }
+
+        /// <summary>
+        /// Gives the component's serialized fields the values a scene or prefab file would: blank children
+        /// for unassigned object references (or the ancestor of that type the reference points back to),
+        /// placeholder prefabs, blank art, empty lists and strings, new serializable classes.
+        /// </summary>
+        public static void Fill(Component component)
+        {
+            foreach (FieldInfo field in SerializedFields(component.GetType()))
+            {
+                if (SetByCode.Contains(field.Name))
+                {
+                    continue;
+                }
+                object value = field.GetValue(component);
+                if (value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null))
+                {
+                    object blank = Blank(field.FieldType, field.Name, component);
+                    if (blank != null)
+                    {
+                        field.SetValue(component, blank);
+                    }
+                }
+            }
+        }
+
+        private static object Blank(Type type, string name, Component owner)
+        {
+            if (type == typeof(string))
+            {
+                return string.Empty;
+            }
+            if (type == typeof(GameObject))
+            {
+                return PrefabComponents.ContainsKey(name) ? Prefab(name) : Child(owner, name).gameObject;
+            }
+            if (type == typeof(Texture2D) || type == typeof(Texture))
+            {
+                return BlankTexture();
+            }
+            if (type == typeof(Sprite))
+            {
+                return Sprite.Create(BlankTexture(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            }
+            if (type == typeof(Material))
+            {
+                return new Material(Shader.Find("Standard"));
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
+                {
+                    return null;
+                }
+                for (Transform t = owner.transform.parent; t != null; t = t.parent)
+                {
+                    Component ancestor = t.GetComponent(type);
+                    if (ancestor != null)
+                    {
+                        return ancestor;
+                    }
+                }
+                Transform child = Child(owner, name);
+                if (type == typeof(RectTransform) && !(child is RectTransform))
+                {
+                    child.gameObject.AddComponent<RectTransform>();
+                    child = child.gameObject.transform;
+                }
+                if (type == typeof(Transform) || type == typeof(RectTransform))
+                {
+                    return child;
+                }
+                Component created = child.gameObject.AddComponent(type);
+                Fill(created);
+                return created;
+            }
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)
+                && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object instance = Activator.CreateInstance(type);
+                FillValues(instance);
+                return instance;
+            }
+            return null;
+        }
+
+        // A serializable class's own fields: lists, strings, nested classes and placeholder prefabs; other
+        // object references stay empty.
+        private static void FillValues(object instance)
+        {
+            foreach (FieldInfo field in SerializedFields(instance.GetType()))
+            {
+                if (field.GetValue(instance) != null)
+                {
+                    continue;
+                }
+                if (field.FieldType == typeof(GameObject) && PrefabComponents.ContainsKey(field.Name))
+                {
+                    field.SetValue(instance, Prefab(field.Name));
+                    continue;
+                }
+                if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+                {
+                    continue;
+                }
+                if (field.FieldType == typeof(string) || field.FieldType.IsArray
+                    || (field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    || field.FieldType.IsDefined(typeof(SerializableAttribute), false))
+                {
+                    field.SetValue(instance, Blank(field.FieldType, field.Name, null));
+                }
+            }
+        }
+
+        private static Transform Child(Component owner, string name)
+        {
+            GameObject child = new GameObject(name);
+            if (owner.transform is RectTransform)
+            {
+                child.AddComponent<RectTransform>();
+            }
+            child.transform.SetParent(owner.transform, false);
+            return child.transform;
+        }
+
+        private static Texture2D BlankTexture()
+        {
+            Texture2D texture = new Texture2D(4, 4);
+            texture.SetPixels(Enumerable.Repeat(Color.white, 16).ToArray());
+            texture.Apply();
+            return texture;
+        }
+
+        // Public fields and [SerializeField] ones, as Unity serializes them, from the class down to its bases.
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false))
+                    {
+                        continue;
+                    }
+                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
+                    {
+                        yield return field;
+                    }
+                }
+            }
+        }
+    }
+}
