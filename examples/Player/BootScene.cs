@@ -32,7 +32,8 @@ namespace Player
             Add<LocalData>(scene);
             Add<InternetChecker>(scene);
             Placeholders.Fill(Add<GenieDataLibrary>(scene));
-            ProjectEditor editor = Add<ProjectEditor>(scene);
+            // The editor's room image and painting tools are drawn on its own screen canvas.
+            ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
             editor.gameObject.AddComponent<ProjectCache>();
             editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>();

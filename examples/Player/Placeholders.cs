@@ -27,12 +27,43 @@ namespace Player
             { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
             { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
+            { "DefaultProjectViewPrefab", typeof(ProjectView) },
+            { "DefaultProjectSummaryViewPrefab", typeof(ProjectSummaryView) },
+            { "ProjectSelectButtonPrefab", typeof(ProjectSelectButton) },
+            { "DefaultRoomPrefab", typeof(RoomManager) },
+            { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
+        };
+
+        // Prefabs with more than one component, built whole.
+        private static readonly Dictionary<string, Func<GameObject>> Builders = new Dictionary<string, Func<GameObject>>
+        {
+            { "DefaultRoomPrefab", RoomBox.BuildRoom },
+            { "DefaultRoomRendererPrefab", RoomBox.BuildRenderer },
+        };
+
+        // What the inspector set on a prefab beyond blanks.
+        private static readonly Dictionary<string, Action<GameObject>> Settings = new Dictionary<string, Action<GameObject>>
+        {
+            { "MyProjectsViewPrefab", prefab => prefab.GetComponent<ProjectsView>().ShowMyProjectsOnly = true },
+            { "MyProjectsView", prefab => prefab.GetComponent<ProjectsView>().ShowMyProjectsOnly = true },
+            { "DefaultProjects", prefab => prefab.GetComponent<DefaultProjectSet>().Projects.Add(SampleProject) },
+            { "DefaultProjectViewPrefab", SetUpProjectView },
+        };
+
+        // The sample project shipped in StreamingAssets.
+        private static readonly DefaultProjectSet.DefaultProject SampleProject = new DefaultProjectSet.DefaultProject
+        {
+            Id = "sample-living-room",
+            DateFile = "sample-living-room.json",
+            ImageFile = "FileItem.sample-living-room-photo.png",
+            ThumbnailFile = "FileItem.sample-living-room-thumb.png",
+            Type = DefaultProjectSet.Type.Tile,
         };
 
         // Fields that the app's code sets or looks up itself: the inspector left them empty.
         private static readonly HashSet<string> SetByCode = new HashSet<string>
         {
-            "CurrentViewController", "RoomPainter", "zoomable", "TestControls",
+            "CurrentViewController", "RoomPainter", "zoomable", "TestControls", "ProjectSelectButton",
         };
 
         private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
@@ -53,10 +84,23 @@ namespace Player
             GameObject prefab;
             if (!prefabs.TryGetValue(fieldName, out prefab))
             {
-                Type component = PrefabComponents[fieldName];
-                prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
-                prefabs[fieldName] = prefab;
-                Fill(prefab.AddComponent(component));
+                Func<GameObject> build;
+                if (Builders.TryGetValue(fieldName, out build))
+                {
+                    prefab = build();
+                    prefabs[fieldName] = prefab;
+                }
+                else
+                {
+                    prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
+                    prefabs[fieldName] = prefab;
+                    Fill(prefab.AddComponent(PrefabComponents[fieldName]));
+                }
+                Action<GameObject> set;
+                if (Settings.TryGetValue(fieldName, out set))
+                {
+                    set(prefab);
+                }
             }
             return prefab;
         }
@@ -180,6 +224,14 @@ namespace Player
                     field.SetValue(instance, Blank(field.FieldType, field.Name, null));
                 }
             }
+        }
+
+        // The project view holds the substance test controls, and its quad editor's image keeps its aspect.
+        private static void SetUpProjectView(GameObject prefab)
+        {
+            Fill(Child(prefab.GetComponent<ProjectView>(), "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
+            quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
         }
 
         private static Transform Child(Component owner, string name)
