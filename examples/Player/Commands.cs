@@ -1,7 +1,8 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
-//                                 TARGET is a component type, or Type:ObjectName. An ARG that names a
-//                                 field of that component passes the field's value (a prefab, say).
+//                                 TARGET is a component type, or Type:ObjectName, and #N picks the Nth.
+//                                 An ARG that names a field of that component passes the field's value
+//                                 (a prefab, say); one that names a prefab of the scene passes that prefab.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   quit                          leaves.
@@ -64,14 +65,24 @@ namespace Player
         }
 
         /// <summary>
-        /// The first active component that TARGET names: a type name, or Type:ObjectName.
+        /// The first active component that TARGET names: a type name, or Type:ObjectName;
+        /// TARGET#N is the Nth of them (from 1), as in a list of like buttons.
         /// </summary>
         public static Component Find(string target)
         {
+            int index = 1;
+            int hash = target.LastIndexOf('#');
+            if (hash > 0)
+            {
+                index = int.Parse(target.Substring(hash + 1), CultureInfo.InvariantCulture);
+                target = target.Substring(0, hash);
+            }
             string[] parts = target.Split(new[] { ':' }, 2);
             return LiveObjects()
                 .SelectMany(go => go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go))
-                .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]));
+                .Where(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]))
+                .Skip(index - 1)
+                .FirstOrDefault();
         }
 
         private static string Call(string target, string methodName, List<string> args)
@@ -103,6 +114,10 @@ namespace Player
             if (field != null && type.IsAssignableFrom(field.FieldType))
             {
                 return field.GetValue(component);
+            }
+            if (type == typeof(GameObject) && Placeholders.PrefabComponents.ContainsKey(text))
+            {
+                return Placeholders.Prefab(text);
             }
             if (text == "null")
             {

@@ -30,8 +30,15 @@ namespace Player
             { "DefaultProjectViewPrefab", typeof(ProjectView) },
             { "DefaultProjectSummaryViewPrefab", typeof(ProjectSummaryView) },
             { "ProjectSelectButtonPrefab", typeof(ProjectSelectButton) },
+            { "ProductSelectionButtonPrefab", typeof(ProductSelectionButton) },
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
+        };
+
+        // Component fields (by name) of a base type that hold a subclass in the prefab.
+        private static readonly Dictionary<string, Type> FieldComponents = new Dictionary<string, Type>
+        {
+            { "PaintingEditorView", typeof(PaintingEditorView) },
         };
 
         // Prefabs with more than one component, built whole.
@@ -152,6 +159,11 @@ namespace Player
             {
                 return new Material(Shader.Find("Standard"));
             }
+            Type concrete;
+            if (FieldComponents.TryGetValue(name, out concrete) && type.IsAssignableFrom(concrete))
+            {
+                type = concrete;
+            }
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
@@ -226,13 +238,30 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls, and its quad editor's image keeps its aspect.
+        // The project view holds the substance test controls, its quad editor's image keeps its aspect, and
+        // its tray offers a choice of products per editing mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
         {
             Fill(Child(prefab.GetComponent<ProjectView>(), "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
             ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
+            ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
+            foreach (UsageChoiceData choice in TrayChoices)
+            {
+                trayModes.OrderedChoices.Add(choice);
+                trayModes.DefaultsCategories.Add(new ExpandableTrayModeControl.DefaultSetting { label = choice.Label, mode = choice.RequiresMode });
+                UsageChoiceControl button = Child(trayModes, choice.Label + "Choice").gameObject.AddComponent<UsageChoiceControl>();
+                Fill(button);
+                trayModes.ChoiceButtons.Add(button);
+            }
         }
+
+        private static readonly UsageChoiceData[] TrayChoices =
+        {
+            new UsageChoiceData { Label = "Tiles", RequiresMode = ProjectView.ProjectViewMode.PaintingRoom, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Tile, ProductCategory.Category.Carpet, ProductCategory.Category.Wallpaper } },
+            new UsageChoiceData { Label = "Counters", RequiresMode = ProjectView.ProjectViewMode.EditingCounters, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Counter } },
+            new UsageChoiceData { Label = "Furniture", RequiresMode = ProjectView.ProjectViewMode.EditingFurniture, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Furniture, ProductCategory.Category.Arearug, ProductCategory.Category.Wallart } },
+        };
 
         private static Transform Child(Component owner, string name)
         {
