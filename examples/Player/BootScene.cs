@@ -26,6 +26,7 @@ namespace Player
             GameObject rootCanvas = Canvas("RootCanvas", scene);
             GameObject alertCanvas = Canvas("AlertCanvas", scene);
             Add<EventSystem>(scene);
+            Add<Camera>(scene).gameObject.name = "Main Camera";
 
             ServiceConfiguration service = Add<ServiceConfiguration>(scene);
             service.ApiUrlBase = apiUrl;

@@ -104,7 +104,17 @@ namespace Player
             {
                 values[i] = i < args.Count ? Convert(args[i], parameters[i].ParameterType, component) : parameters[i].DefaultValue;
             }
-            object result = method.Invoke(component, values);
+            object result;
+            try
+            {
+                result = method.Invoke(component, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As in Unity, an exception in a button's listener is logged and the app goes on.
+                Debug.LogException(e.InnerException);
+                return string.Empty;
+            }
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 

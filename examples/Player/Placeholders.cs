@@ -55,6 +55,8 @@ namespace Player
             { "MyProjectsView", prefab => prefab.GetComponent<ProjectsView>().ShowMyProjectsOnly = true },
             { "DefaultProjects", prefab => prefab.GetComponent<DefaultProjectSet>().Projects.Add(SampleProject) },
             { "DefaultProjectViewPrefab", SetUpProjectView },
+            { "TextPromptDialogPrefab", SetUpTextPrompt },
+            { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
         };
 
         // The sample project shipped in StreamingAssets.
@@ -100,6 +102,10 @@ namespace Player
                 else
                 {
                     prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
+                    if (typeof(ViewController).IsAssignableFrom(PrefabComponents[fieldName]))
+                    {
+                        prefab.AddComponent<RectTransform>();
+                    }
                     prefabs[fieldName] = prefab;
                     Fill(prefab.AddComponent(PrefabComponents[fieldName]));
                 }
@@ -254,6 +260,15 @@ namespace Player
                 Fill(button);
                 trayModes.ChoiceButtons.Add(button);
             }
+        }
+
+        // The text prompt's field has a placeholder text, and its field and buttons call the dialog.
+        private static void SetUpTextPrompt(GameObject prefab)
+        {
+            TextPromptDialog prompt = prefab.GetComponent<TextPromptDialog>();
+            prompt.TextInput.placeholder = Child(prompt.TextInput, "Placeholder").gameObject.AddComponent<UnityEngine.UI.Text>();
+            PersistentListener.Add(prompt.TextInput, prompt, "TextChanged");
+            PersistentListener.Add(prompt.AcceptButton, prompt, "AcceptButtonPressed");
         }
 
         private static readonly UsageChoiceData[] TrayChoices =
