@@ -173,6 +173,7 @@ public class NewProjectView : StayInPlaceViewController {
 		HelpRequestManager.ExecuteResignActiveHelpRequest();
 
         // subscribe to the delegate
+		CameraRoll.OnCameraRollEvent -= CreateProjectFromCameraRoll;
 		CameraRoll.OnCameraRollEvent += CreateProjectFromCameraRoll;
 		// trigger event
 		CameraRoll.PromptForPhoto();

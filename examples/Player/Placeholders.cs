@@ -31,6 +31,8 @@ namespace Player
             { "DefaultProjectSummaryViewPrefab", typeof(ProjectSummaryView) },
             { "ProjectSelectButtonPrefab", typeof(ProjectSelectButton) },
             { "ProductSelectionButtonPrefab", typeof(ProductSelectionButton) },
+            { "MaterialBrowserButtonPrefab", typeof(MaterialBrowserButton) },
+            { "MaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
         };
@@ -244,11 +246,17 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls, its quad editor's image keeps its aspect, and
-        // its tray offers a choice of products per editing mode, with a button for each choice.
+        // The project view holds the substance test controls and its editors, hidden until their mode;
+        // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
+        // mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
         {
-            Fill(Child(prefab.GetComponent<ProjectView>(), "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            ProjectView view = prefab.GetComponent<ProjectView>();
+            Fill(Child(view, "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            foreach (Component editor in new Component[] { view.RoomEditorView, view.CounterEditorView, view.FurnitureEditorView, view.PaintingEditorView })
+            {
+                editor.gameObject.SetActive(false);
+            }
             ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);

@@ -1,0 +1,254 @@
+using System;
+using System.IO;
+using System.Linq;
+using IO.Swagger.Model;
+using Player;
+using UnityEngine;
+using Xunit;
+
+public class ProjectsTests
+{
+    private static ProjectCache Projects
+    {
+        get { return Singleton<ProjectEditor>.Instance.Projects; }
+    }
+
+    private static string CurrentView
+    {
+        get
+        {
+            ViewController view = Singleton<ApplicationModel>.Instance.CurrentViewController;
+            return view != null ? view.GetType().Name : string.Empty;
+        }
+    }
+
+    // The project view has loaded its project: its room is built and nothing is busy.
+    private static bool ProjectOpen(AppScene scene)
+    {
+        return CurrentView == "ProjectView" && Singleton<ProjectEditor>.Instance.SharedRoomInstance != null && !scene.Do("screen").Contains("BusyDialog");
+    }
+
+    // The app as the Player starts it: the home view is up.
+    private static AppScene Started()
+    {
+        AppScene scene = new AppScene();
+        Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
+        return scene;
+    }
+
+    // A small room photo in the temporary data folder's parent, as a device would hold it.
+    private static string Photo(AppScene scene, int width, int height)
+    {
+        Texture2D texture = new Texture2D(width, height, TextureFormat.RGB24, false);
+        texture.SetPixels(Enumerable.Range(0, width * height).Select(i => i / width < height / 3 ? new Color(0.6f, 0.4f, 0.3f) : new Color(0.9f, 0.85f, 0.7f)).ToArray());
+        string path = scene.DataPath + "-photo.png";
+        File.WriteAllBytes(path, texture.EncodeToPNG());
+        return path;
+    }
+
+    private static void OpenSampleAndSave(AppScene scene)
+    {
+        scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+        scene.Do("call ProjectSelectButton Select");
+        Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+        scene.Do("call ProjectView SaveProjectAndFinishEditing");
+        Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
+    }
+
+    [Fact]
+    public void CameraPhotoIsTakenWhenSteadyAndRetakeDiscardsIt()
+    {
+        using (AppScene scene = Started())
+        {
+            Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", Photo(scene, 640, 360));
+            try
+            {
+                scene.Do("call NewProjectView TakePhotoForNewProject");
+                scene.Do("frames 3");
+                Input.SetAcceleration(new Vector3(0f, -1f, 0f));
+                scene.Do("frames 1");
+                Input.SetAcceleration(new Vector3(0.5f, -0.5f, 0f));
+                scene.Do("call CameraPanel TakePhoto");
+                Assert.Contains("NoiseMeter", scene.Do("screen"));
+                Assert.DoesNotContain("UsePhotoRetakePanel", scene.Do("screen"));
+
+                Input.SetAcceleration(new Vector3(0f, -1f, 0f));
+                Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("UsePhotoRetakePanel"), 60));
+                int photoFiles = Directory.GetFiles(scene.DataPath, "FileItem.*").Length;
+                scene.Do("call NewProjectView RetakePhotoForNewProject");
+                Assert.Equal(photoFiles - 2, Directory.GetFiles(scene.DataPath, "FileItem.*").Length);
+                scene.Do("frames 2");
+                scene.Do("call CameraPanel TakePhoto");
+                scene.Do("call NewProjectView CreateProjectFromLastPhotoTaken");
+                Assert.True(scene.RunUntil(() => CurrentView == "ProjectView" && Projects.CurrentProject != null));
+                Assert.True(Projects.CurrentProjectIsNew);
+                Assert.Equal(640, Projects.CurrentProject.DefaultView().Photo.Image.ImageTexture.width);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", null);
+                Input.SetAcceleration(Vector3.zero);
+            }
+        }
+    }
+
+    [Fact]
+    public void AlbumPhotoIsCroppedToTheScreenAndCancelMakesNoProject()
+    {
+        using (AppScene scene = Started())
+        {
+            string photo = Photo(scene, 640, 480);
+            scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
+            scene.Do("frames 5");
+            Assert.DoesNotContain(Projects.Keys, id => !Projects.IsDefault(id));
+
+            Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", photo);
+            try
+            {
+                scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
+                Assert.True(scene.RunUntil(() => CurrentView == "ProjectView" && Projects.CurrentProject != null));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", null);
+            }
+            Assert.Single(Projects.Keys, id => !Projects.IsDefault(id));
+            Texture2D image = null;
+            Projects.CurrentProject.DefaultRoomImage(texture => image = texture);
+            Assert.Equal(new[] { 1024, 1820 }, new[] { image.width, image.height });
+            Assert.True(Singleton<ProjectEditor>.Instance.Settings.DefaultCameraSettings.IsPhotoFromCameraRoll);
+        }
+    }
+
+    [Fact]
+    public void SampleIsCopiedOnFirstStartAndOpensAsANewProjectOfMine()
+    {
+        using (AppScene scene = Started())
+        {
+            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("projectButtonImage <256x256>")));
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, "sample-living-room.json")));
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, "Surface.sample-living-room-floor.mask.png")));
+
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => CurrentView == "ProjectView"));
+            Project clone = Projects.CurrentProject;
+            Assert.NotEqual("sample-living-room", clone.Id);
+            Assert.True(clone.IsSampleClone);
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, clone.DefaultView().Surfaces[0].GetMaskTextureFilename())));
+        }
+    }
+
+    [Fact]
+    public void SavedProjectListsAsMineAndReopensWithItsRoom()
+    {
+        using (AppScene scene = Started())
+        {
+            OpenSampleAndSave(scene);
+            Project saved = Projects.CurrentProject;
+            Assert.True(saved.DefaultView().CompositeImage.ImageTextureFileExists());
+            Assert.Contains("\"Living Room\"", scene.Do("screen"));
+
+            scene.Start();
+            Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
+            scene.Do("call NewProjectView TransitionToNewView MyProjectsViewPrefab");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            RoomManager room = Singleton<ProjectEditor>.Instance.SharedRoomInstance;
+            Assert.Equal(Projects.CurrentProject.DefaultView().GetCameraFov(), room.GetRoomCamera().fieldOfView);
+            Assert.Equal(-50f, room.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, 3);
+        }
+    }
+
+    [Fact]
+    public void ProjectWithProductsOpensItsSummaryAndAProductItsDetail()
+    {
+        using (AppScene scene = Started())
+        {
+            OpenSampleAndSave(scene);
+            Assert.True(scene.RunUntil(() => Singleton<GenieDataLibrary>.Instance.IsAvailable()));
+            Product product = Singleton<GenieDataLibrary>.Instance.GetFavoriteProducts(new ProductFilter(new System.Collections.Generic.List<ProductCategory.Category>())).First();
+            Projects.CurrentProject.DefaultView().Surfaces[0].SurfaceTreatmentApplication = new SurfaceTreatmentApplication { Product = product };
+            Projects.SaveProject();
+
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => CurrentView == "ProjectSummaryView"));
+            Assert.Contains("\"LIVING ROOM\"", scene.Do("screen"));
+            scene.Do("call MaterialBrowserButton MaterialButtonPressed");
+            Assert.True(scene.RunUntil(() => CurrentView == "MaterialDetailView"));
+            Assert.Equal(product.Id, Singleton<ProjectEditor>.Instance.CurrentlySelectedProduct.Id);
+        }
+    }
+
+    [Fact]
+    public void RenameRefusesAnEmptyNameAndDeleteRemovesTheFiles()
+    {
+        using (AppScene scene = Started())
+        {
+            OpenSampleAndSave(scene);
+            Project project = Projects.CurrentProject;
+            scene.Do("call ProjectSelectButton TogglePopdownMenu");
+            scene.Do("call ProjectSelectButtonSubmenu RenameButtonPressed");
+            scene.Do("call InputField:TextInput set_text \"\"");
+            scene.Do("call Button:AcceptButton OnPointerClick null");
+            Assert.Equal("Living Room", Projects.LoadProject(project.Id).Name);
+            scene.Do("call InputField:TextInput set_text Kitchen");
+            scene.Do("call Button:AcceptButton OnPointerClick null");
+            Assert.Equal("Kitchen", Projects.LoadProject(project.Id).Name);
+
+            scene.Do("call AlertDialog ButtonOnePressed");
+            scene.Do("frames 1");
+            scene.Do("call ProjectSelectButton TogglePopdownMenu");
+            scene.Do("call ProjectSelectButtonSubmenu DeleteButtonPressed");
+            Assert.Contains("Delete Project?", scene.Do("screen"));
+            scene.Do("call AlertDialog ButtonOnePressed");
+            scene.Do("frames 2");
+            Assert.Null(Projects.GetProject(project.Id));
+            Assert.DoesNotContain(Directory.GetFiles(scene.DataPath), f => f.Contains(project.Id) || f.Contains(project.DefaultView().Photo.Image.Image.Id));
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, "sample-living-room.json")));
+        }
+    }
+
+    [Fact]
+    public void ClosingWithoutSavingDropsASampleCloneAndRestoresANewCameraPhoto()
+    {
+        using (AppScene scene = Started())
+        {
+            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            string clone = Projects.CurrentProjectId;
+            scene.Do("call ProjectView ShareButtonPressed");
+            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 1));
+            Assert.True(File.Exists(NativeShare.Shares[0].FilePath));
+            scene.Do("call ProjectView CleanupProjectAndTransitionBack");
+            Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
+            Assert.Null(Projects.GetProject(clone));
+            Assert.False(File.Exists(Path.Combine(scene.DataPath, clone + ".json")));
+
+            Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", Photo(scene, 640, 360));
+            try
+            {
+                scene.Start();
+                Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
+                scene.Do("call NewProjectView TakePhotoForNewProject");
+                scene.Do("frames 3");
+                scene.Do("call CameraPanel TakePhoto");
+                scene.Do("call NewProjectView CreateProjectFromLastPhotoTaken");
+                Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", null);
+            }
+            string photoProject = Projects.CurrentProjectId;
+            scene.Do("call ProjectView CleanupProjectAndTransitionBack");
+            Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
+            Assert.Null(Projects.GetProject(photoProject));
+            Assert.Contains("UsePhotoRetakePanel", scene.Do("screen"));
+        }
+    }
+}
