@@ -5,6 +5,7 @@
 //                                 (a prefab, say); one that names a prefab of the scene passes that prefab.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
+//   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -44,6 +45,14 @@ namespace Player
                 case "frames":
                     int count = words.Count > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1;
                     Frames(count);
+                    return string.Empty;
+                case "acceleration":
+                    if (words.Count < 2)
+                    {
+                        return "usage: acceleration X,Y,Z";
+                    }
+                    float[] xyz = words[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+                    Input.SetAcceleration(new Vector3(xyz[0], xyz[1], xyz[2]));
                     return string.Empty;
                 case "quit":
                     PlayerLoop.QuitRequested = true;
