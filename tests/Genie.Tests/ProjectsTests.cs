@@ -149,6 +149,10 @@ public class ProjectsTests
             Project saved = Projects.CurrentProject;
             Assert.True(saved.DefaultView().CompositeImage.ImageTextureFileExists());
             Assert.Contains("\"Living Room\"", scene.Do("screen"));
+            ImageItem paint = new ImageItem { Id = "paint", Image = new FileItem { Id = "paint-image", Type = "image/png" } };
+            paint.SaveImageTexture(new Texture2D(360, 640));
+            saved.DefaultView().OutputImage = paint;
+            Projects.SaveProject(saved);
 
             scene.Start();
             Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
@@ -159,6 +163,7 @@ public class ProjectsTests
             RoomManager room = Singleton<ProjectEditor>.Instance.SharedRoomInstance;
             Assert.Equal(Projects.CurrentProject.DefaultView().GetCameraFov(), room.GetRoomCamera().fieldOfView);
             Assert.Equal(-50f, room.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, 3);
+            Assert.False(Singleton<ProjectEditor>.Instance.OutputImageIsEmpty);
         }
     }
 
@@ -221,9 +226,6 @@ public class ProjectsTests
             scene.Do("call ProjectSelectButton Select");
             Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
             string clone = Projects.CurrentProjectId;
-            scene.Do("call ProjectView ShareButtonPressed");
-            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 1));
-            Assert.True(File.Exists(NativeShare.Shares[0].FilePath));
             scene.Do("call ProjectView CleanupProjectAndTransitionBack");
             Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
             Assert.Null(Projects.GetProject(clone));
@@ -249,6 +251,37 @@ public class ProjectsTests
             Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
             Assert.Null(Projects.GetProject(photoProject));
             Assert.Contains("UsePhotoRetakePanel", scene.Do("screen"));
+        }
+    }
+
+    [Fact]
+    public void SharingADirtyProjectSavesItFirstAndSharesTheMarkedComposite()
+    {
+        using (AppScene scene = Started())
+        {
+            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            scene.Do("call ProjectView ShareButtonPressed");
+            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 1));
+            Texture2D shared = new Texture2D(2, 2);
+            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares[0].FilePath));
+            Assert.Equal(640, shared.height);
+            Assert.Null(Projects.CurrentProject.DefaultView().CompositeImage);
+
+            Singleton<ProjectEditor>.Instance.UndoManager.DirtyButNotUndoable = true;
+            scene.Do("call ProjectView ShareButtonPressed");
+            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 2));
+            Assert.True(Projects.LoadProject(Projects.CurrentProjectId).DefaultView().CompositeImage.ImageTextureFileExists());
+            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares[1].FilePath));
+            Assert.Equal(1024, shared.height);
+
+            string project = Projects.CurrentProjectId;
+            scene.Do("call ProjectView CleanupProjectAndTransitionBack");
+            Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
+            Assert.Contains("MyProjectsView", scene.Do("screen"));
+            Assert.NotNull(Projects.GetProject(project));
         }
     }
 }
