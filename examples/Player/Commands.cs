@@ -1,7 +1,10 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
-//                                 TARGET is a component type, or Type:ObjectName. An ARG that names a
-//                                 field of that component passes the field's value (a prefab, say).
+//                                 TARGET is a component type, or Type:ObjectName, or Type:Label (the one
+//                                 whose object or children show that text). An ARG that names a
+//                                 field of that component passes the field's value (a prefab, say); an
+//                                 ARG naming a prefab of Placeholders passes that prefab, as a button
+//                                 wired to it in the inspector does.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   quit                          leaves.
@@ -64,14 +67,26 @@ namespace Player
         }
 
         /// <summary>
-        /// The first active component that TARGET names: a type name, or Type:ObjectName.
+        /// The first active component that TARGET names: a type name, or Type:ObjectName, or Type:Label for
+        /// the one whose object or children show the text Label (when no object has that name).
         /// </summary>
         public static Component Find(string target)
         {
             string[] parts = target.Split(new[] { ':' }, 2);
-            return LiveObjects()
+            List<Component> candidates = LiveObjects()
                 .SelectMany(go => go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go))
-                .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]));
+                .Where(c => c.GetType().Name == parts[0]).ToList();
+            if (parts.Length == 1)
+            {
+                return candidates.FirstOrDefault();
+            }
+            return candidates.FirstOrDefault(c => c.gameObject.name == parts[1]) ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]));
+        }
+
+        // Whether a text of the object or of its children reads text: a button known by its label.
+        private static bool Shows(GameObject go, string text)
+        {
+            return go.GetComponentsInChildren<Text>().Any(t => t.text == text);
         }
 
         private static string Call(string target, string methodName, List<string> args)
@@ -103,6 +118,10 @@ namespace Player
             if (field != null && type.IsAssignableFrom(field.FieldType))
             {
                 return field.GetValue(component);
+            }
+            if (type == typeof(GameObject) && Placeholders.PrefabComponents.ContainsKey(text))
+            {
+                return Placeholders.Prefab(text);
             }
             if (text == "null")
             {

@@ -27,6 +27,27 @@ namespace Player
             { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
             { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
+            { "MyMaterialsBrowserViewPrefab", typeof(MyMaterialsBrowserView) },
+            { "MaterialDetailViewPrefab", typeof(MaterialDetailView) },
+            { "MaterialPageCellViewPrefab", typeof(MaterialPageCellView) },
+            { "MaterialBrowserButtonPrefab", typeof(MaterialBrowserButton) },
+            { "MaterialTileSizePrefab", typeof(ResizeableTextTableRow) },
+            { "FilterDropdownButtonPrefab", typeof(FilterDropdownButton) },
+            { "FilterTagButtonPrefab", typeof(FilterTagButton) },
+            { "FilterTagHighlightedButtonPrefab", typeof(FilterTagHighlightedButton) },
+            { "RequestInformationDialogPrefab", typeof(RequestInformationDialog) },
+            { "DesignBrowserViewPrefab", typeof(PagedDesignBrowserView) },
+            { "MyDesignBrowserViewPrefab", typeof(MyPagedDesignBrowserView) },
+            { "DesignDetailViewPrefab", typeof(DesignIdeaDetailView) },
+            { "DesignPageCellViewPrefab", typeof(DesignPageCellView) },
+            { "InspirationCardPrefab", typeof(InspirationCard) },
+            { "PartnerSettingsViewPrefab", typeof(PartnerSettingsView) },
+        };
+
+        // Prefabs of the 3D scene and assets; every other prefab is a piece of UI, with a RectTransform.
+        private static readonly HashSet<Type> WorldPrefabs = new HashSet<Type>
+        {
+            typeof(DefaultProjectSet), typeof(RoomObjectManager),
         };
 
         // Fields that the app's code sets or looks up itself: the inspector left them empty.
@@ -55,6 +76,10 @@ namespace Player
             {
                 Type component = PrefabComponents[fieldName];
                 prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
+                if (!WorldPrefabs.Contains(component))
+                {
+                    prefab.AddComponent<RectTransform>();
+                }
                 prefabs[fieldName] = prefab;
                 Fill(prefab.AddComponent(component));
             }
@@ -83,6 +108,42 @@ namespace Player
                         field.SetValue(component, blank);
                     }
                 }
+            }
+            UsageChoices(component as UsageButtonsControl);
+            HelpTargets(component as HelpPanelTargets);
+        }
+
+        // The targets a view's help points at: the browsers' second one is their first tile's like button,
+        // which they set themselves.
+        private static void HelpTargets(HelpPanelTargets targets)
+        {
+            if (targets != null && targets.HelpPanelRectTransformTargets.Length == 0)
+            {
+                targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
+            }
+        }
+
+        // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per
+        // category, each with its toggle (a child named after the choice's label).
+        private static void UsageChoices(UsageButtonsControl control)
+        {
+            if (control == null || control.OrderedChoices.Count > 0)
+            {
+                return;
+            }
+            control.OrderedChoices.Add(new UsageChoiceData { Label = "All", Usages = new List<ProductCategory.Category>() });
+            foreach (ProductCategory.Category category in Enum.GetValues(typeof(ProductCategory.Category)))
+            {
+                if (category != ProductCategory.Category.Unknown)
+                {
+                    control.OrderedChoices.Add(new UsageChoiceData { Label = category.ToString(), Usages = new List<ProductCategory.Category> { category } });
+                }
+            }
+            foreach (UsageChoiceData choice in control.OrderedChoices)
+            {
+                UsageChoiceToggle toggle = Child(control, choice.Label).gameObject.AddComponent<UsageChoiceToggle>();
+                Fill(toggle);
+                control.ChoiceButtons.Add(toggle);
             }
         }
 
@@ -113,6 +174,10 @@ namespace Player
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;
+                }
+                if (PrefabComponents.ContainsKey(name))
+                {
+                    return Prefab(name).GetComponent(type);
                 }
                 for (Transform t = owner.transform.parent; t != null; t = t.parent)
                 {
