@@ -1,7 +1,8 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
 //                                 TARGET is a component type, or Type:ObjectName, or Type:Label (the one
-//                                 whose object or children show that text). An ARG that names a
+//                                 whose object or children show that text, else the one on a card
+//                                 showing it). An ARG that names a
 //                                 field of that component passes the field's value (a prefab, say); an
 //                                 ARG naming a prefab of Placeholders passes that prefab, as a button
 //                                 wired to it in the inspector does.
@@ -68,7 +69,8 @@ namespace Player
 
         /// <summary>
         /// The first active component that TARGET names: a type name, or Type:ObjectName, or Type:Label for
-        /// the one whose object or children show the text Label (when no object has that name).
+        /// the one whose object or children show the text Label (when no object has that name), else the one
+        /// on a card that shows it (a tile's favourite button).
         /// </summary>
         public static Component Find(string target)
         {
@@ -80,7 +82,9 @@ namespace Player
             {
                 return candidates.FirstOrDefault();
             }
-            return candidates.FirstOrDefault(c => c.gameObject.name == parts[1]) ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]));
+            return candidates.FirstOrDefault(c => c.gameObject.name == parts[1])
+                ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]))
+                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
         }
 
         // Whether a text of the object or of its children reads text: a button known by its label.

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -111,6 +112,32 @@ namespace Player
             }
             UsageChoices(component as UsageButtonsControl);
             HelpTargets(component as HelpPanelTargets);
+            TableCells(component as ResizeableTextTableRow);
+            DetailTable(component as MaterialDetailView);
+        }
+
+        // A row of the product detail table: four cells, a text with its width each; columns not used are hidden.
+        private static void TableCells(ResizeableTextTableRow row)
+        {
+            if (row == null || row.CellTexts.Count > 0)
+            {
+                return;
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                Transform cell = Child(row, "Cell" + i);
+                row.CellTexts.Add(cell.gameObject.AddComponent<Text>());
+                row.CellWidthControls.Add(cell.gameObject.AddComponent<LayoutElement>());
+            }
+        }
+
+        // The detail table's header row is the first row of the table's grid.
+        private static void DetailTable(MaterialDetailView view)
+        {
+            if (view != null)
+            {
+                view.VariationsTableHeader.transform.SetParent(view.GridContent.transform, false);
+            }
         }
 
         // The targets a view's help points at: the browsers' second one is their first tile's like button,

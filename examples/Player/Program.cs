@@ -50,6 +50,8 @@ namespace Player
                 }
                 Commands.Frames(1);
             }
+            // Leaving the app destroys the scene, as Unity does on quitting: OnDestroy saves what is kept.
+            PlayerLoop.Reset();
             return 0;
         }
     }
