@@ -26,7 +26,10 @@ namespace GenieServer
             { "tilepatterns", "tilePatterns" },
         };
 
-        private static readonly string[] RequiredInformationFields = { "firstName", "lastName", "email", "country", "surfaceTreatmentId" };
+        private static readonly string[] RequiredInformationFields = 
+        {
+            "firstName", "lastName", "email", "streetAddress", "city", "postCode", "country", "userMessage", "surfaceTreatmentId"
+        };
 
         private readonly HttpListener listener = new HttpListener();
         private readonly JObject catalog;
