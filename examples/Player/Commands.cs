@@ -2,10 +2,9 @@
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
 //                                 TARGET is a component type, or Type:ObjectName, or Type:Label (the one
 //                                 whose object or children show that text, else the one on a card
-//                                 showing it). An ARG that names a
-//                                 field of that component passes the field's value (a prefab, say); an
-//                                 ARG naming a prefab of Placeholders passes that prefab, as a button
-//                                 wired to it in the inspector does.
+//                                 showing it). An ARG that names a field of that component passes the
+//                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
+//                                 passes that prefab, as a button wired to it in the inspector does.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   quit                          leaves.
