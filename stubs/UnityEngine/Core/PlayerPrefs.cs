@@ -30,7 +30,16 @@ namespace UnityEngine
         {
             Dictionary<string, object> values = new Dictionary<string, object>();
             if (!File.Exists(path)) return values;
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+            JsonDocument doc;
+            try
+            {
+                doc = JsonDocument.Parse(File.ReadAllText(path));
+            }
+            catch (JsonException)
+            {
+                return values;
+            }
+            using (doc)
             {
                 foreach (JsonProperty entry in doc.RootElement.EnumerateObject())
                 {

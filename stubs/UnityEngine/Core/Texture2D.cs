@@ -85,7 +85,8 @@ namespace UnityEngine
             }
         }
 
-        // Decodes a PNG or JPG; the texture takes the image's size (RGBA32 for PNG, RGB24 for JPG).
+        // Decodes a PNG or JPG; the texture takes the image's size and, as Unity documents, the format
+        // ARGB32 for PNG and RGB24 for JPG.
         public bool LoadImage(byte[] data) => LoadImage(data, false);
 
         public bool LoadImage(byte[] data, bool markNonReadable)
@@ -101,7 +102,7 @@ namespace UnityEngine
                 return false;
             }
             bool isPng = data.Length >= 8 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G';
-            m_Format = isPng ? TextureFormat.RGBA32 : TextureFormat.RGB24;
+            m_Format = isPng ? TextureFormat.ARGB32 : TextureFormat.RGB24;
             m_Width = image.Width;
             m_Height = image.Height;
             m_Pixels = new Color32[m_Width * m_Height];
