@@ -13,18 +13,18 @@ namespace UnityEngine.Events
 
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 
-        protected void AddDelegate(Delegate listener)
+        internal void AddDelegate(Delegate listener)
         {
             if (listener != null) m_Listeners.Add(listener);
         }
 
-        protected void RemoveDelegate(Delegate listener)
+        // Removes every registration of the same method on the same target, as Unity does.
+        internal void RemoveDelegate(Delegate listener)
         {
-            int index = m_Listeners.LastIndexOf(listener);
-            if (index >= 0) m_Listeners.RemoveAt(index);
+            if (listener != null) m_Listeners.RemoveAll(d => d.Equals(listener));
         }
 
         // A snapshot, so listeners may add or remove listeners while the event runs.
-        protected Delegate[] Snapshot() => m_Listeners.ToArray();
+        internal Delegate[] Snapshot() => m_Listeners.ToArray();
     }
 }
