@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Transform: the hierarchy (parent, children, siblings) and real
 // local/world maths (position, rotation, scale, matrices, directions).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -95,7 +96,7 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
-            if (index < 0 || index >= m_Children.Count) throw new UnityException("Transform child out of bounds");
+            if (index < 0 || index >= m_Children.Count) throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return m_Children[index];
         }
 
