@@ -91,7 +91,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
 
-        public static Object FindObjectOfType(Type type)
+        internal static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in PlayerLoop.LiveGameObjects())
             {
