@@ -379,6 +379,7 @@ public class PagedMaterialBrowserView : ViewController, IPointerDownHandler
         }
         else
         {
+            FilterUseStrings = null;
             ResetUseCriteria(null);
         }
     }

@@ -30,12 +30,15 @@ public class CatalogueTests
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
             Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Slate Grey", "Terracotta" }, Cards(scene, "NameText"));
 
+            scene.Do("call UsageChoiceToggle:All UsageToggle true");
+            Cards(scene, "NameText");
+
+            // Clearing the filters returns to the list of the usage chosen last (all products).
             scene.Do("call FilterDropdownButton:Brand DropdownSelected");
             scene.Do("call FilterTagButton:Cotto OnPointerClick null");
             Assert.Equal(new[] { "Blue Mosaic", "Terracotta" }, Cards(scene, "NameText"));
-
             scene.Do("call PagedMaterialBrowserFilters ClearAllFilterTags");
-            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Slate Grey", "Terracotta" }, Cards(scene, "NameText"));
+            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Forest Print", "Kilim Rug" }, Cards(scene, "NameText"));
         }
     }
 
