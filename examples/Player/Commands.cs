@@ -1,8 +1,10 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
-//                                 TARGET is a component type, or Type:ObjectName, and #N picks the Nth.
-//                                 An ARG that names a field of that component passes the field's value
-//                                 (a prefab, say); one that names a prefab of the scene passes that prefab.
+//                                 TARGET is a component type, or Type:ObjectName, or Type:Label (the one
+//                                 whose object or children show that text, else the one on a card
+//                                 showing it). An ARG that names a field of that component passes the
+//                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
+//                                 passes that prefab, as a button wired to it in the inspector does.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
@@ -74,24 +76,29 @@ namespace Player
         }
 
         /// <summary>
-        /// The first active component that TARGET names: a type name, or Type:ObjectName;
-        /// TARGET#N is the Nth of them (from 1), as in a list of like buttons.
+        /// The first active component that TARGET names: a type name, or Type:ObjectName, or Type:Label for
+        /// the one whose object or children show the text Label (when no object has that name), else the one
+        /// on a card that shows it (a tile's favourite button).
         /// </summary>
         public static Component Find(string target)
         {
-            int index = 1;
-            int hash = target.LastIndexOf('#');
-            if (hash > 0)
-            {
-                index = int.Parse(target.Substring(hash + 1), CultureInfo.InvariantCulture);
-                target = target.Substring(0, hash);
-            }
             string[] parts = target.Split(new[] { ':' }, 2);
-            return LiveObjects()
+            List<Component> candidates = LiveObjects()
                 .SelectMany(go => go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go))
-                .Where(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]))
-                .Skip(index - 1)
-                .FirstOrDefault();
+                .Where(c => c.GetType().Name == parts[0]).ToList();
+            if (parts.Length == 1)
+            {
+                return candidates.FirstOrDefault();
+            }
+            return candidates.FirstOrDefault(c => c.gameObject.name == parts[1])
+                ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]))
+                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
+        }
+
+        // Whether a text of the object or of its children reads text: a button known by its label.
+        private static bool Shows(GameObject go, string text)
+        {
+            return go.GetComponentsInChildren<Text>().Any(t => t.text == text);
         }
 
         private static string Call(string target, string methodName, List<string> args)

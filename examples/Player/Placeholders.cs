@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -27,12 +28,25 @@ namespace Player
             { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
             { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
+            { "MyMaterialsBrowserViewPrefab", typeof(MyMaterialsBrowserView) },
+            { "MaterialDetailViewPrefab", typeof(MaterialDetailView) },
+            { "MaterialPageCellViewPrefab", typeof(MaterialPageCellView) },
+            { "MaterialBrowserButtonPrefab", typeof(MaterialBrowserButton) },
+            { "MaterialTileSizePrefab", typeof(ResizeableTextTableRow) },
+            { "FilterDropdownButtonPrefab", typeof(FilterDropdownButton) },
+            { "FilterTagButtonPrefab", typeof(FilterTagButton) },
+            { "FilterTagHighlightedButtonPrefab", typeof(FilterTagHighlightedButton) },
+            { "RequestInformationDialogPrefab", typeof(RequestInformationDialog) },
+            { "DesignBrowserViewPrefab", typeof(PagedDesignBrowserView) },
+            { "MyDesignBrowserViewPrefab", typeof(MyPagedDesignBrowserView) },
+            { "DesignDetailViewPrefab", typeof(DesignIdeaDetailView) },
+            { "DesignPageCellViewPrefab", typeof(DesignPageCellView) },
+            { "InspirationCardPrefab", typeof(InspirationCard) },
+            { "PartnerSettingsViewPrefab", typeof(PartnerSettingsView) },
             { "DefaultProjectViewPrefab", typeof(ProjectView) },
             { "DefaultProjectSummaryViewPrefab", typeof(ProjectSummaryView) },
             { "ProjectSelectButtonPrefab", typeof(ProjectSelectButton) },
             { "ProductSelectionButtonPrefab", typeof(ProductSelectionButton) },
-            { "MaterialBrowserButtonPrefab", typeof(MaterialBrowserButton) },
-            { "MaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
         };
@@ -71,6 +85,12 @@ namespace Player
             Type = DefaultProjectSet.Type.Tile,
         };
 
+        // Prefabs of the 3D scene and assets; every other prefab is a piece of UI, with a RectTransform.
+        private static readonly HashSet<Type> WorldPrefabs = new HashSet<Type>
+        {
+            typeof(DefaultProjectSet), typeof(RoomObjectManager),
+        };
+
         // Fields that the app's code sets or looks up itself: the inspector left them empty.
         private static readonly HashSet<string> SetByCode = new HashSet<string>
         {
@@ -104,7 +124,7 @@ namespace Player
                 else
                 {
                     prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
-                    if (typeof(ViewController).IsAssignableFrom(PrefabComponents[fieldName]))
+                    if (!WorldPrefabs.Contains(PrefabComponents[fieldName]))
                     {
                         prefab.AddComponent<RectTransform>();
                     }
@@ -143,6 +163,68 @@ namespace Player
                     }
                 }
             }
+            UsageChoices(component as UsageButtonsControl);
+            HelpTargets(component as HelpPanelTargets);
+            TableCells(component as ResizeableTextTableRow);
+            DetailTable(component as MaterialDetailView);
+        }
+
+        // A row of the product detail table: four cells, a text with its width each; columns not used are hidden.
+        private static void TableCells(ResizeableTextTableRow row)
+        {
+            if (row == null || row.CellTexts.Count > 0)
+            {
+                return;
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                Transform cell = Child(row, "Cell" + i);
+                row.CellTexts.Add(cell.gameObject.AddComponent<Text>());
+                row.CellWidthControls.Add(cell.gameObject.AddComponent<LayoutElement>());
+            }
+        }
+
+        // The detail table's header row is the first row of the table's grid.
+        private static void DetailTable(MaterialDetailView view)
+        {
+            if (view != null)
+            {
+                view.VariationsTableHeader.transform.SetParent(view.GridContent.transform, false);
+            }
+        }
+
+        // The targets a view's help points at: the browsers' second one is their first tile's like button,
+        // which they set themselves.
+        private static void HelpTargets(HelpPanelTargets targets)
+        {
+            if (targets != null && targets.HelpPanelRectTransformTargets.Length == 0)
+            {
+                targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
+            }
+        }
+
+        // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per
+        // category, each with its toggle (a child named after the choice's label).
+        private static void UsageChoices(UsageButtonsControl control)
+        {
+            if (control == null || control.OrderedChoices.Count > 0)
+            {
+                return;
+            }
+            control.OrderedChoices.Add(new UsageChoiceData { Label = "All", Usages = new List<ProductCategory.Category>() });
+            foreach (ProductCategory.Category category in Enum.GetValues(typeof(ProductCategory.Category)))
+            {
+                if (category != ProductCategory.Category.Unknown)
+                {
+                    control.OrderedChoices.Add(new UsageChoiceData { Label = category.ToString(), Usages = new List<ProductCategory.Category> { category } });
+                }
+            }
+            foreach (UsageChoiceData choice in control.OrderedChoices)
+            {
+                UsageChoiceToggle toggle = Child(control, choice.Label).gameObject.AddComponent<UsageChoiceToggle>();
+                Fill(toggle);
+                control.ChoiceButtons.Add(toggle);
+            }
         }
 
         private static object Blank(Type type, string name, Component owner)
@@ -177,6 +259,10 @@ namespace Player
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;
+                }
+                if (PrefabComponents.ContainsKey(name))
+                {
+                    return Prefab(name).GetComponent(type);
                 }
                 for (Transform t = owner.transform.parent; t != null; t = t.parent)
                 {

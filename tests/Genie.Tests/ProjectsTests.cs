@@ -263,18 +263,19 @@ public class ProjectsTests
             Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
             scene.Do("call ProjectSelectButton Select");
             Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            int shares = NativeShare.Shares.Count;
             scene.Do("call ProjectView ShareButtonPressed");
-            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 1));
+            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == shares + 1));
             Texture2D shared = new Texture2D(2, 2);
-            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares[0].FilePath));
+            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares.Last().FilePath));
             Assert.Equal(640, shared.height);
             Assert.Null(Projects.CurrentProject.DefaultView().CompositeImage);
 
             Singleton<ProjectEditor>.Instance.UndoManager.DirtyButNotUndoable = true;
             scene.Do("call ProjectView ShareButtonPressed");
-            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == 2));
+            Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == shares + 2));
             Assert.True(Projects.LoadProject(Projects.CurrentProjectId).DefaultView().CompositeImage.ImageTextureFileExists());
-            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares[1].FilePath));
+            shared.LoadImage(File.ReadAllBytes(NativeShare.Shares.Last().FilePath));
             Assert.Equal(1024, shared.height);
 
             string project = Projects.CurrentProjectId;
