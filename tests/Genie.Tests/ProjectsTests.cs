@@ -46,12 +46,17 @@ public class ProjectsTests
         return path;
     }
 
-    private static void OpenSampleAndSave(AppScene scene)
+    private static void OpenSample(AppScene scene)
     {
         scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
         scene.Do("call ProjectSelectButton Select");
         Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+    }
+
+    private static void OpenSampleAndSave(AppScene scene)
+    {
+        OpenSample(scene);
         scene.Do("call ProjectView SaveProjectAndFinishEditing");
         Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
     }
@@ -221,10 +226,7 @@ public class ProjectsTests
     {
         using (AppScene scene = Started())
         {
-            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
-            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
-            scene.Do("call ProjectSelectButton Select");
-            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            OpenSample(scene);
             string clone = Projects.CurrentProjectId;
             scene.Do("call ProjectView CleanupProjectAndTransitionBack");
             Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
@@ -259,10 +261,7 @@ public class ProjectsTests
     {
         using (AppScene scene = Started())
         {
-            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
-            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
-            scene.Do("call ProjectSelectButton Select");
-            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
+            OpenSample(scene);
             int shares = NativeShare.Shares.Count;
             scene.Do("call ProjectView ShareButtonPressed");
             Assert.True(scene.RunUntil(() => NativeShare.Shares.Count == shares + 1));
