@@ -73,7 +73,8 @@ namespace Player
 
         /// <summary>
         /// The room renderer: RoomViewPainter with its compositor and input image, the render camera,
-        /// the parent of the surface copies it paints, a surface prefab and a light per surface.
+        /// the parent of the surface copies it paints, a surface prefab (a plane with its reflection probe)
+        /// and a light per surface.
         /// </summary>
         public static GameObject BuildRenderer()
         {
@@ -94,6 +95,9 @@ namespace Player
             }
             GameObject surface = PlayerLoop.MakePrefab(new GameObject("Surface"));
             surface.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            GameObject probe = Child(surface, "ReflectionProbe");
+            probe.AddComponent<ReflectionProbe>();
+            probe.AddComponent<ReflectionProbeUpdater>();
             painter.SurfacePrefab = surface;
             Placeholders.Fill(painter);
             Placeholders.Fill(painter.Compositor);
