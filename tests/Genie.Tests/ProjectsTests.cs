@@ -186,6 +186,8 @@ public class ProjectsTests
             scene.Do("call ProjectSelectButton Select");
             Assert.True(scene.RunUntil(() => CurrentView == "ProjectSummaryView"));
             Assert.Contains("\"LIVING ROOM\"", scene.Do("screen"));
+            ProjectSummaryView summary = (ProjectSummaryView)Singleton<ApplicationModel>.Instance.CurrentViewController;
+            Assert.True(scene.RunUntil(() => summary.ProjectImage.sprite.texture.height == 1024));
             scene.Do("call MaterialBrowserButton MaterialButtonPressed");
             Assert.True(scene.RunUntil(() => CurrentView == "MaterialDetailView"));
             Assert.Equal(product.Id, Singleton<ProjectEditor>.Instance.CurrentlySelectedProduct.Id);
