@@ -36,14 +36,23 @@ public class ProjectsTests
         return scene;
     }
 
-    // A small room photo in the temporary data folder's parent, as a device would hold it.
-    private static string Photo(AppScene scene, int width, int height)
+    // The camera or the album (GENIE_CAMERA_IMAGE, GENIE_ALBUM_IMAGE) holds a small room photo while use runs.
+    private static void WithDevice(AppScene scene, string variable, int width, int height, Action use)
     {
         Texture2D texture = new Texture2D(width, height, TextureFormat.RGB24, false);
         texture.SetPixels(Enumerable.Range(0, width * height).Select(i => i / width < height / 3 ? new Color(0.6f, 0.4f, 0.3f) : new Color(0.9f, 0.85f, 0.7f)).ToArray());
-        string path = scene.DataPath + "-photo.png";
+        string path = Path.Combine(scene.DataPath, "device-photo.png");
         File.WriteAllBytes(path, texture.EncodeToPNG());
-        return path;
+        Environment.SetEnvironmentVariable(variable, path);
+        try
+        {
+            use();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable(variable, null);
+            Input.SetAcceleration(Vector3.zero);
+        }
     }
 
     private static void OpenSample(AppScene scene)
@@ -66,8 +75,7 @@ public class ProjectsTests
     {
         using (AppScene scene = Started())
         {
-            Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", Photo(scene, 640, 360));
-            try
+            WithDevice(scene, "GENIE_CAMERA_IMAGE", 640, 360, () =>
             {
                 scene.Do("call NewProjectView TakePhotoForNewProject");
                 scene.Do("frames 3");
@@ -89,12 +97,7 @@ public class ProjectsTests
                 Assert.True(scene.RunUntil(() => CurrentView == "ProjectView" && Projects.CurrentProject != null));
                 Assert.True(Projects.CurrentProjectIsNew);
                 Assert.Equal(640, Projects.CurrentProject.DefaultView().Photo.Image.ImageTexture.width);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", null);
-                Input.SetAcceleration(Vector3.zero);
-            }
+            });
         }
     }
 
@@ -103,21 +106,15 @@ public class ProjectsTests
     {
         using (AppScene scene = Started())
         {
-            string photo = Photo(scene, 640, 480);
             scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
             scene.Do("frames 5");
             Assert.DoesNotContain(Projects.Keys, id => !Projects.IsDefault(id));
 
-            Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", photo);
-            try
+            WithDevice(scene, "GENIE_ALBUM_IMAGE", 640, 480, () =>
             {
                 scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
                 Assert.True(scene.RunUntil(() => CurrentView == "ProjectView" && Projects.CurrentProject != null));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", null);
-            }
+            });
             Assert.Single(Projects.Keys, id => !Projects.IsDefault(id));
             Texture2D image = null;
             Projects.CurrentProject.DefaultRoomImage(texture => image = texture);
@@ -235,8 +232,7 @@ public class ProjectsTests
             Assert.Null(Projects.GetProject(clone));
             Assert.False(File.Exists(Path.Combine(scene.DataPath, clone + ".json")));
 
-            Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", Photo(scene, 640, 360));
-            try
+            WithDevice(scene, "GENIE_CAMERA_IMAGE", 640, 360, () =>
             {
                 scene.Start();
                 Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
@@ -245,11 +241,7 @@ public class ProjectsTests
                 scene.Do("call CameraPanel TakePhoto");
                 scene.Do("call NewProjectView CreateProjectFromLastPhotoTaken");
                 Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GENIE_CAMERA_IMAGE", null);
-            }
+            });
             string photoProject = Projects.CurrentProjectId;
             scene.Do("call ProjectView CleanupProjectAndTransitionBack");
             Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
