@@ -561,7 +561,7 @@ public class ProjectEditor : Singleton<ProjectEditor>, IProjectRoomConfigurator
 		p.DefaultView().Warmth = Settings.DefaultFilterSettings.DefaultWarmth;
 		p.DefaultView().Shadows = Settings.DefaultFilterSettings.DefaultShadows;
 
-		p.DefaultView().Brightness = Settings.DefaultFilterSettings.DefaultBrightnessCounters;
+		p.DefaultView().BrightnessCounters = Settings.DefaultFilterSettings.DefaultBrightnessCounters;
 		p.DefaultView().ColorCounters = new ColorItem().Apply(Settings.DefaultFilterSettings.DefaultColorCounters);
 
 		//Create fake room, set defaults on it, then destroy it

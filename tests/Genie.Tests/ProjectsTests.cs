@@ -102,7 +102,7 @@ public class ProjectsTests
     }
 
     [Fact]
-    public void AlbumPhotoIsCroppedToTheScreenAndCancelMakesNoProject()
+    public void AlbumPhotoIsCroppedToTheScreenWithTheDefaultLookAndCancelMakesNoProject()
     {
         using (AppScene scene = Started())
         {
@@ -110,6 +110,9 @@ public class ProjectsTests
             scene.Do("frames 5");
             Assert.DoesNotContain(Projects.Keys, id => !Projects.IsDefault(id));
 
+            FilterSettings look = Singleton<ProjectEditor>.Instance.Settings.DefaultFilterSettings;
+            look.DefaultBrightness = 0.1f;
+            look.DefaultBrightnessCounters = 0.8f;
             WithDevice(scene, "GENIE_ALBUM_IMAGE", 640, 480, () =>
             {
                 scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
@@ -120,6 +123,7 @@ public class ProjectsTests
             Projects.CurrentProject.DefaultRoomImage(texture => image = texture);
             Assert.Equal(new[] { 1024, 1820 }, new[] { image.width, image.height });
             Assert.True(Singleton<ProjectEditor>.Instance.Settings.DefaultCameraSettings.IsPhotoFromCameraRoll);
+            Assert.Equal(new[] { 0.1f, 0.8f }, new[] { Projects.CurrentProject.DefaultView().GetBrightness(), Projects.CurrentProject.DefaultView().GetBrightnessCounters() });
         }
     }
 
