@@ -21,7 +21,8 @@ public class ApplicationStateTransition
 
     /// <summary>
     /// Turns this transition into the one that undoes it: the views swap and FORWARD becomes BACK
-    /// (and BACK becomes FORWARD).
+    /// (and BACK becomes FORWARD). The NOOP that opened the home view becomes BACK too: undoing it
+    /// leaves the app.
     /// </summary>
     public void Reverse()
     {
@@ -29,13 +30,8 @@ public class ApplicationStateTransition
         FromViewController = ToViewController;
         ToViewController = from;
 
-        if (Direction == ApplicationStateTransitionDirection.FORWARD)
-        {
-            Direction = ApplicationStateTransitionDirection.BACK;
-        }
-        else if (Direction == ApplicationStateTransitionDirection.BACK)
-        {
-            Direction = ApplicationStateTransitionDirection.FORWARD;
-        }
+        Direction = Direction == ApplicationStateTransitionDirection.BACK
+            ? ApplicationStateTransitionDirection.FORWARD
+            : ApplicationStateTransitionDirection.BACK;
     }
 }

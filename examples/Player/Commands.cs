@@ -1,7 +1,10 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
 //                                 TARGET is a component type, or Type:ObjectName. An ARG that names a
-//                                 field of that component passes the field's value (a prefab, say).
+//                                 field of that component passes the field's value (a prefab, say); one
+//                                 that names a placeholder prefab (Placeholders) passes that prefab, as
+//                                 a button wired to a view's prefab in the scene does.
+//   pause / resume                the user leaves the app / comes back to it.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   quit                          leaves.
@@ -43,6 +46,14 @@ namespace Player
                 case "frames":
                     int count = words.Count > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1;
                     Frames(count);
+                    return string.Empty;
+                case "pause":
+                    PlayerLoop.SendApplicationFocus(false);
+                    PlayerLoop.SendApplicationPause(true);
+                    return string.Empty;
+                case "resume":
+                    PlayerLoop.SendApplicationPause(false);
+                    PlayerLoop.SendApplicationFocus(true);
                     return string.Empty;
                 case "quit":
                     PlayerLoop.QuitRequested = true;
@@ -93,7 +104,17 @@ namespace Player
             {
                 values[i] = i < args.Count ? Convert(args[i], parameters[i].ParameterType, component) : parameters[i].DefaultValue;
             }
-            object result = method.Invoke(component, values);
+            object result;
+            try
+            {
+                result = method.Invoke(component, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As Unity does for a listener that throws: the error is logged and the app goes on.
+                Debug.LogException(e.InnerException ?? e);
+                return string.Empty;
+            }
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 
@@ -103,6 +124,10 @@ namespace Player
             if (field != null && type.IsAssignableFrom(field.FieldType))
             {
                 return field.GetValue(component);
+            }
+            if (type == typeof(GameObject) && Placeholders.PrefabComponents.ContainsKey(text))
+            {
+                return Placeholders.Prefab(text);
             }
             if (text == "null")
             {

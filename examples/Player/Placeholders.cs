@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -27,6 +28,15 @@ namespace Player
             { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
             { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
+            // A view that no field holds: a button in the scene opens it with its prefab.
+            { "AboutViewPrefab", typeof(AboutView) },
+        };
+
+        // Fields of an abstract type (by name) -> the component the scene puts there (the text prompt
+        // reads its InputField's placeholder as a Text).
+        private static readonly Dictionary<string, Type> ConcreteComponents = new Dictionary<string, Type>
+        {
+            { "m_Placeholder", typeof(Text) },
         };
 
         // Fields that the app's code sets or looks up itself: the inspector left them empty.
@@ -110,6 +120,11 @@ namespace Player
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
+                Type concrete;
+                if (ConcreteComponents.TryGetValue(name, out concrete))
+                {
+                    type = concrete;
+                }
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;

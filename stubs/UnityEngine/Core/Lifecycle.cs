@@ -59,11 +59,13 @@ namespace UnityEngine
             if (result is IEnumerator routine && target is MonoBehaviour script) script.StartCoroutine(routine);
         }
 
-        // The object became active in a scene: Awake (once) then OnEnable.
+        // The object became active in a scene: Awake (once) then OnEnable. As in Unity, a script also
+        // gets OnApplicationPause(false) once, after its Awake.
         internal static void Activate(MonoBehaviour script)
         {
             if (script.m_Destroyed) return;
-            if (!script.m_Awoken)
+            bool starting = !script.m_Awoken;
+            if (starting)
             {
                 script.m_Awoken = true;
                 Send(script, "Awake");
@@ -73,6 +75,7 @@ namespace UnityEngine
                 script.m_EnableCalled = true;
                 Send(script, "OnEnable");
             }
+            if (starting && !script.m_Destroyed) Send(script, "OnApplicationPause", false);
         }
 
         // The object stopped being active: OnDisable; its coroutines stop.
