@@ -17,7 +17,8 @@ public sealed class AppScene : IDisposable
     public CatalogServer Server { get; private set; }
     public ApplicationModel App { get; private set; }
 
-    public AppScene(bool serverRunning = true)
+    /// <param name="catalogPath">The server's catalogue; the one beside the server when null.</param>
+    public AppScene(bool serverRunning = true, string catalogPath = null)
     {
         DataPath = Path.Combine(Path.GetTempPath(), "genie-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataPath);
@@ -29,7 +30,7 @@ public sealed class AppScene : IDisposable
         ApiUrl = "http://127.0.0.1:" + port;
         if (serverRunning)
         {
-            Server = new CatalogServer(port, Path.Combine(AppContext.BaseDirectory, "catalog.json"));
+            Server = new CatalogServer(port, catalogPath ?? Path.Combine(AppContext.BaseDirectory, "catalog.json"));
             Server.Start();
         }
         Start();
