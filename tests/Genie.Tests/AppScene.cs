@@ -42,6 +42,8 @@ public sealed class AppScene : IDisposable
     public void Start()
     {
         PlayerLoop.Reset();
+        // A new process: the earlier app's handler of the version check is gone.
+        GenieDataLibrary.OnAppClientRefreshed = null;
         App = BootScene.Build(ApiUrl);
     }
 
