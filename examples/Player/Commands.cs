@@ -1,9 +1,10 @@
 // The user's side of the Player: typed commands that stand for taps, and a print of the screen.
 //   call TARGET METHOD [ARG ...]  calls a public method of a live component, as a button's listener does.
-//                                 TARGET is a component type, or Type:ObjectName. An ARG that names a
-//                                 field of that component passes the field's value (a prefab, say); one
-//                                 that names a placeholder prefab (Placeholders) passes that prefab, as
-//                                 a button wired to a view's prefab in the scene does.
+//                                 TARGET is a component type, or Type:ObjectName, or Type:Label (the one
+//                                 whose object or children show that text, else the one on a card
+//                                 showing it). An ARG that names a field of that component passes the
+//                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
+//                                 passes that prefab, as a button wired to it in the inspector does.
 //   pause / resume                the user leaves the app / comes back to it.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
@@ -75,14 +76,29 @@ namespace Player
         }
 
         /// <summary>
-        /// The first active component that TARGET names: a type name, or Type:ObjectName.
+        /// The first active component that TARGET names: a type name, or Type:ObjectName, or Type:Label for
+        /// the one whose object or children show the text Label (when no object has that name), else the one
+        /// on a card that shows it (a tile's favourite button).
         /// </summary>
         public static Component Find(string target)
         {
             string[] parts = target.Split(new[] { ':' }, 2);
-            return LiveObjects()
+            List<Component> candidates = LiveObjects()
                 .SelectMany(go => go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go))
-                .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]));
+                .Where(c => c.GetType().Name == parts[0]).ToList();
+            if (parts.Length == 1)
+            {
+                return candidates.FirstOrDefault();
+            }
+            return candidates.FirstOrDefault(c => c.gameObject.name == parts[1])
+                ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]))
+                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
+        }
+
+        // Whether a text of the object or of its children reads text: a button known by its label.
+        private static bool Shows(GameObject go, string text)
+        {
+            return go.GetComponentsInChildren<Text>().Any(t => t.text == text);
         }
 
         private static string Call(string target, string methodName, List<string> args)

@@ -28,7 +28,21 @@ namespace Player
             { "DefaultMaterialBrowserPrefab", typeof(PagedMaterialBrowserView) },
             { "DefaultMaterialDetailViewPrefab", typeof(MaterialDetailView) },
             { "DefaultRoomObjectManagerPrefab", typeof(RoomObjectManager) },
-            // A view that no field holds: a button in the scene opens it with its prefab.
+            { "MyMaterialsBrowserViewPrefab", typeof(MyMaterialsBrowserView) },
+            { "MaterialDetailViewPrefab", typeof(MaterialDetailView) },
+            { "MaterialPageCellViewPrefab", typeof(MaterialPageCellView) },
+            { "MaterialBrowserButtonPrefab", typeof(MaterialBrowserButton) },
+            { "MaterialTileSizePrefab", typeof(ResizeableTextTableRow) },
+            { "FilterDropdownButtonPrefab", typeof(FilterDropdownButton) },
+            { "FilterTagButtonPrefab", typeof(FilterTagButton) },
+            { "FilterTagHighlightedButtonPrefab", typeof(FilterTagHighlightedButton) },
+            { "RequestInformationDialogPrefab", typeof(RequestInformationDialog) },
+            { "DesignBrowserViewPrefab", typeof(PagedDesignBrowserView) },
+            { "MyDesignBrowserViewPrefab", typeof(MyPagedDesignBrowserView) },
+            { "DesignDetailViewPrefab", typeof(DesignIdeaDetailView) },
+            { "DesignPageCellViewPrefab", typeof(DesignPageCellView) },
+            { "InspirationCardPrefab", typeof(InspirationCard) },
+            { "PartnerSettingsViewPrefab", typeof(PartnerSettingsView) },
             { "AboutViewPrefab", typeof(AboutView) },
         };
 
@@ -37,6 +51,12 @@ namespace Player
         private static readonly Dictionary<string, Type> ConcreteComponents = new Dictionary<string, Type>
         {
             { "m_Placeholder", typeof(Text) },
+        };
+
+        // Prefabs of the 3D scene and assets; every other prefab is a piece of UI, with a RectTransform.
+        private static readonly HashSet<Type> WorldPrefabs = new HashSet<Type>
+        {
+            typeof(DefaultProjectSet), typeof(RoomObjectManager),
         };
 
         // Fields that the app's code sets or looks up itself: the inspector left them empty.
@@ -65,6 +85,10 @@ namespace Player
             {
                 Type component = PrefabComponents[fieldName];
                 prefab = PlayerLoop.MakePrefab(new GameObject(fieldName.Replace("Prefab", string.Empty)));
+                if (!WorldPrefabs.Contains(component))
+                {
+                    prefab.AddComponent<RectTransform>();
+                }
                 prefabs[fieldName] = prefab;
                 Fill(prefab.AddComponent(component));
             }
@@ -93,6 +117,68 @@ namespace Player
                         field.SetValue(component, blank);
                     }
                 }
+            }
+            UsageChoices(component as UsageButtonsControl);
+            HelpTargets(component as HelpPanelTargets);
+            TableCells(component as ResizeableTextTableRow);
+            DetailTable(component as MaterialDetailView);
+        }
+
+        // A row of the product detail table: four cells, a text with its width each; columns not used are hidden.
+        private static void TableCells(ResizeableTextTableRow row)
+        {
+            if (row == null || row.CellTexts.Count > 0)
+            {
+                return;
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                Transform cell = Child(row, "Cell" + i);
+                row.CellTexts.Add(cell.gameObject.AddComponent<Text>());
+                row.CellWidthControls.Add(cell.gameObject.AddComponent<LayoutElement>());
+            }
+        }
+
+        // The detail table's header row is the first row of the table's grid.
+        private static void DetailTable(MaterialDetailView view)
+        {
+            if (view != null)
+            {
+                view.VariationsTableHeader.transform.SetParent(view.GridContent.transform, false);
+            }
+        }
+
+        // The targets a view's help points at: the browsers' second one is their first tile's like button,
+        // which they set themselves.
+        private static void HelpTargets(HelpPanelTargets targets)
+        {
+            if (targets != null && targets.HelpPanelRectTransformTargets.Length == 0)
+            {
+                targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
+            }
+        }
+
+        // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per
+        // category, each with its toggle (a child named after the choice's label).
+        private static void UsageChoices(UsageButtonsControl control)
+        {
+            if (control == null || control.OrderedChoices.Count > 0)
+            {
+                return;
+            }
+            control.OrderedChoices.Add(new UsageChoiceData { Label = "All", Usages = new List<ProductCategory.Category>() });
+            foreach (ProductCategory.Category category in Enum.GetValues(typeof(ProductCategory.Category)))
+            {
+                if (category != ProductCategory.Category.Unknown)
+                {
+                    control.OrderedChoices.Add(new UsageChoiceData { Label = category.ToString(), Usages = new List<ProductCategory.Category> { category } });
+                }
+            }
+            foreach (UsageChoiceData choice in control.OrderedChoices)
+            {
+                UsageChoiceToggle toggle = Child(control, choice.Label).gameObject.AddComponent<UsageChoiceToggle>();
+                Fill(toggle);
+                control.ChoiceButtons.Add(toggle);
             }
         }
 
@@ -128,6 +214,10 @@ namespace Player
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;
+                }
+                if (PrefabComponents.ContainsKey(name))
+                {
+                    return Prefab(name).GetComponent(type);
                 }
                 for (Transform t = owner.transform.parent; t != null; t = t.parent)
                 {
