@@ -5,6 +5,7 @@
 //                                 showing it). An ARG that names a field of that component passes the
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
 //                                 passes that prefab, as a button wired to it in the inspector does.
+//   pause / resume                the user leaves the app / comes back to it.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
@@ -55,6 +56,14 @@ namespace Player
                     }
                     float[] xyz = words[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Input.SetAcceleration(new Vector3(xyz[0], xyz[1], xyz[2]));
+                    return string.Empty;
+                case "pause":
+                    PlayerLoop.SendApplicationFocus(false);
+                    PlayerLoop.SendApplicationPause(true);
+                    return string.Empty;
+                case "resume":
+                    PlayerLoop.SendApplicationPause(false);
+                    PlayerLoop.SendApplicationFocus(true);
                     return string.Empty;
                 case "quit":
                     PlayerLoop.QuitRequested = true;
@@ -127,8 +136,8 @@ namespace Player
             }
             catch (TargetInvocationException e)
             {
-                // As in Unity, an exception in a button's listener is logged and the app goes on.
-                Debug.LogException(e.InnerException);
+                // As Unity does for a listener that throws: the error is logged and the app goes on.
+                Debug.LogException(e.InnerException ?? e);
                 return string.Empty;
             }
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;

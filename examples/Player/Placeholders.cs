@@ -49,11 +49,14 @@ namespace Player
             { "ProductSelectionButtonPrefab", typeof(ProductSelectionButton) },
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
+            { "AboutViewPrefab", typeof(AboutView) },
         };
 
-        // Component fields (by name) of a base type that hold a subclass in the prefab.
-        private static readonly Dictionary<string, Type> FieldComponents = new Dictionary<string, Type>
+        // Fields of an abstract or base type (by name) -> the component the scene puts there (the text
+        // prompt reads its InputField's placeholder as a Text; the project view's painting editor).
+        private static readonly Dictionary<string, Type> ConcreteComponents = new Dictionary<string, Type>
         {
+            { "m_Placeholder", typeof(Text) },
             { "PaintingEditorView", typeof(PaintingEditorView) },
         };
 
@@ -249,13 +252,13 @@ namespace Player
             {
                 return new Material(Shader.Find("Standard"));
             }
-            Type concrete;
-            if (FieldComponents.TryGetValue(name, out concrete) && type.IsAssignableFrom(concrete))
-            {
-                type = concrete;
-            }
             if (typeof(Component).IsAssignableFrom(type))
             {
+                Type concrete;
+                if (ConcreteComponents.TryGetValue(name, out concrete))
+                {
+                    type = concrete;
+                }
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;
@@ -356,11 +359,10 @@ namespace Player
             }
         }
 
-        // The text prompt's field has a placeholder text, and its field and buttons call the dialog.
+        // The text prompt's field and accept button call the dialog.
         private static void SetUpTextPrompt(GameObject prefab)
         {
             TextPromptDialog prompt = prefab.GetComponent<TextPromptDialog>();
-            prompt.TextInput.placeholder = Child(prompt.TextInput, "Placeholder").gameObject.AddComponent<UnityEngine.UI.Text>();
             PersistentListener.Add(prompt.TextInput, prompt, "TextChanged");
             PersistentListener.Add(prompt.AcceptButton, prompt, "AcceptButtonPressed");
         }

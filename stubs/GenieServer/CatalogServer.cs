@@ -74,7 +74,18 @@ namespace GenieServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Handle(context);
+                    }
+                    catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException || e is InvalidOperationException)
+                    {
+                        // The server stopped (its responses are aborted), or the client left, while the
+                        // answer was being made.
+                    }
+                });
             }
         }
 
