@@ -84,7 +84,7 @@ public class RoomObject : UserMovableObject
     /// </summary>
     internal override List<string> GetSurfaceConstraints()
     {
-        return currentRoomObjectSelection?.Product?.SurfaceConstraint?.SurfaceAffiliations;
+        return currentRoomObjectSelection.Product.SurfaceConstraint.SurfaceAffiliations;
     }
 
 	public string Id;

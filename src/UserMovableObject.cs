@@ -381,7 +381,8 @@ public class UserMovableObject : MonoBehaviour
     private List<SurfaceManager.SurfaceType> AllowedSurfaces()
     {
         List<SurfaceManager.SurfaceType> allowed = new List<SurfaceManager.SurfaceType>();
-        List<string> constraints = GetSurfaceConstraints();
+        // Counters stand on the floor: their definitions carry no surface constraint.
+        List<string> constraints = this is Counter ? null : GetSurfaceConstraints();
         foreach (string constraint in constraints ?? new List<string>())
         {
             string name = constraint.Replace(" ", string.Empty).Replace("_", string.Empty).ToUpperInvariant();
