@@ -32,12 +32,14 @@ namespace Player
             service.ApiUrlBase = apiUrl;
             Add<LocalData>(scene);
             Add<InternetChecker>(scene);
-            Placeholders.Fill(Add<GenieDataLibrary>(scene));
+            GenieDataLibrary library = Add<GenieDataLibrary>(scene);
+            Placeholders.Fill(library);
+            library.TreatmentDefinitions.RoomObjectDefaults.Add(DefaultCounter());
             // The editor's room image and painting tools are drawn on its own screen canvas.
             ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
             editor.gameObject.AddComponent<ProjectCache>();
-            editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>();
+            Placeholders.Fill(editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>());
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
 
@@ -51,6 +53,28 @@ namespace Player
                 go.SetActive(true);
             }
             return app;
+        }
+
+        // The client-side counter the inspector gives the library: one of each counter type the toolbar
+        // offers, with blank art.
+        private static ClientSideRoomObjectDefinition DefaultCounter()
+        {
+            List<ClientGeometryDefinitionConfig> variations = new List<ClientGeometryDefinitionConfig>();
+            foreach (string source in new[] { CounterConstants.SERVER_STRING_RECT, CounterConstants.SERVER_STRING_LSHAPE, CounterConstants.SERVER_STRING_ROUNDEDGE, CounterConstants.SERVER_STRING_WATERFALL })
+            {
+                variations.Add(new ClientGeometryDefinitionConfig { id = "default-counter-" + source, geometrySource = source });
+            }
+            return new ClientSideRoomObjectDefinition
+            {
+                id = "counter",
+                friendlyName = "Counter",
+                color = "white",
+                categoryString = "counter",
+                texture = new Texture2D(4, 4),
+                heroAndThumbTexture = new Texture2D(4, 4),
+                textureSizeInCm = new OpenCVForUnity.Size(100, 100),
+                geometryVariations = variations,
+            };
         }
 
         private static T Add<T>(List<GameObject> scene) where T : Component

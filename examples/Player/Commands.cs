@@ -158,6 +158,10 @@ namespace Player
             {
                 return null;
             }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return Find(text);
+            }
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text);

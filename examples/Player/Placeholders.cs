@@ -50,6 +50,11 @@ namespace Player
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
+            { "RectangularCounterPrefab", typeof(Counter) },
+            { "RoundEdgeCounterPrefab", typeof(CompositeCounter) },
+            { "WaterfallCounterPrefab", typeof(CompositeCounter) },
+            { "LShapeCounterPrefab", typeof(CompositeCounter) },
+            { "DefaultRoomObjectPrefab", typeof(RoomObject) },
         };
 
         // Fields of an abstract or base type (by name) -> the component the scene puts there (the text
@@ -65,6 +70,11 @@ namespace Player
         {
             { "DefaultRoomPrefab", RoomBox.BuildRoom },
             { "DefaultRoomRendererPrefab", RoomBox.BuildRenderer },
+            { "RectangularCounterPrefab", () => RoomObjects.BuildCounter<Counter, Counter>("RectangularCounter") },
+            { "RoundEdgeCounterPrefab", () => RoomObjects.BuildCounter<CompositeCounter, SubCounter>("RoundEdgeCounter", 2) },
+            { "WaterfallCounterPrefab", () => RoomObjects.BuildCounter<CompositeCounter, WaterFallCounter>("WaterfallCounter") },
+            { "LShapeCounterPrefab", () => RoomObjects.BuildCounter<CompositeCounter, SubCounterExtendable>("LShapeCounter") },
+            { "DefaultRoomObjectPrefab", RoomObjects.BuildFurniture },
         };
 
         // What the inspector set on a prefab beyond blanks.
@@ -248,6 +258,10 @@ namespace Player
             {
                 return Sprite.Create(BlankTexture(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
             }
+            if (type == typeof(ProceduralMaterial))
+            {
+                return new ProceduralMaterial(Shader.Find("Standard"));
+            }
             if (type == typeof(Material))
             {
                 return new Material(Shader.Find("Standard"));
@@ -267,7 +281,8 @@ namespace Player
                 {
                     return Prefab(name).GetComponent(type);
                 }
-                for (Transform t = owner.transform.parent; t != null; t = t.parent)
+                // A transform field is a child of its own (a button's rectangle), never the back-reference.
+                for (Transform t = owner.transform.parent; t != null && !typeof(Transform).IsAssignableFrom(type); t = t.parent)
                 {
                     Component ancestor = t.GetComponent(type);
                     if (ancestor != null)
