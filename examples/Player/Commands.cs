@@ -9,6 +9,7 @@
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
+//   touch down|move X,Y [X,Y ...] fingers go down at, or move to, screen points; touch up lifts them.
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -18,7 +19,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using TouchScript;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -56,6 +59,25 @@ namespace Player
                     }
                     float[] xyz = words[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Input.SetAcceleration(new Vector3(xyz[0], xyz[1], xyz[2]));
+                    return string.Empty;
+                case "touch":
+                    if (words.Count < 2)
+                    {
+                        return "usage: touch down|move X,Y [X,Y ...] | touch up";
+                    }
+                    Vector2[] points = words.Skip(2).Select(p => { float[] xy = Floats(p); return new Vector2(xy[0], xy[1]); }).ToArray();
+                    if (words[1] == "down")
+                    {
+                        ((TouchManagerInstance)TouchManager.Instance).BeginTouches(points);
+                    }
+                    else if (words[1] == "move")
+                    {
+                        ((TouchManagerInstance)TouchManager.Instance).MoveTouches(points);
+                    }
+                    else
+                    {
+                        ((TouchManagerInstance)TouchManager.Instance).EndTouches();
+                    }
                     return string.Empty;
                 case "pause":
                     PlayerLoop.SendApplicationFocus(false);
@@ -143,6 +165,11 @@ namespace Player
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 
+        private static float[] Floats(string text)
+        {
+            return text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+        }
+
         private static object Convert(string text, Type type, Component component)
         {
             FieldInfo field = component.GetType().GetField(text, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
@@ -166,10 +193,16 @@ namespace Player
             {
                 return Enum.Parse(type, text);
             }
-            if (type == typeof(Vector2))
+            if (type == typeof(Vector2) || type == typeof(Vector3))
             {
-                string[] xy = text.Split(',');
-                return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+                float[] xyz = Floats(text);
+                return type == typeof(Vector2) ? (object)new Vector2(xyz[0], xyz[1]) : new Vector3(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0f);
+            }
+            if (type == typeof(PointerEventData))
+            {
+                // A press on a button at a screen point.
+                float[] xy = Floats(text);
+                return new PointerEventData(EventSystem.current) { position = new Vector2(xy[0], xy[1]), pressPosition = new Vector2(xy[0], xy[1]) };
             }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }

@@ -119,6 +119,9 @@ namespace Player
             sensor.gameObject.AddComponent<Collider>().size = new Vector3(SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT, 0f, SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT);
             surface.Sensor = sensor;
             Placeholders.Fill(surface);
+            // The move widget's buttons are drawn: their materials change as the surface is (de)selected.
+            surface.MoveWidget.InnerButton.AddComponent<MeshRenderer>();
+            surface.MoveWidget.OuterButton.AddComponent<MeshRenderer>();
             return surface;
         }
 
