@@ -1,0 +1,100 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using IO.Swagger.Model;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RoomObjectsTests
+{
+    private static RoomObjectManager Objects
+    {
+        get { return Singleton<ProjectEditor>.Instance.CurrentRoomObjectManager; }
+    }
+
+    private static Counter Selected
+    {
+        get { return Objects.CurrentlySelectedRoomObject as Counter; }
+    }
+
+    // The server's catalogue with a counter of the four types the toolbar offers among the app's favourites.
+    private static string CounterCatalogue()
+    {
+        JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json")));
+        JObject counter = (JObject)catalogue["roomObjects"][0].DeepClone();
+        counter["id"] = "ro-counter";
+        counter["friendlyName"] = "Quartz Counter";
+        counter["category"] = "counter";
+        counter.Remove("surfaceConstraint");
+        counter["variations"] = new JArray(new[] { "rectangle", "l-shape", "rounded", "waterfall" }.Select(source =>
+            new JObject { ["id"] = "ro-counter-" + source, ["geometrySource"] = source, ["boundsInCm"] = new JObject { ["x"] = 183, ["y"] = 4, ["z"] = 64 } }));
+        ((JArray)catalogue["roomObjects"]).Insert(0, counter);
+        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-rug");
+        string path = Path.Combine(Path.GetTempPath(), "genie-counter-catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(path, catalogue.ToString());
+        return path;
+    }
+
+    // The sample project open, in counter mode from the tray's mode choice.
+    private static AppScene InCounterMode()
+    {
+        AppScene scene = new AppScene(true, CounterCatalogue());
+        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("HomeView")));
+        scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+        scene.Do("call ProjectSelectButton Select");
+        Assert.True(scene.RunUntil(() => Singleton<ProjectEditor>.Instance.SharedRoomInstance != null && !scene.Do("screen").Contains("BusyDialog")));
+        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:SelectedChoice");
+        scene.Do("frames 30");
+        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:Counters");
+        Assert.True(scene.RunUntil(() => Selected != null));
+        return scene;
+    }
+
+    private static string ScreenPoint(Vector3 world)
+    {
+        Vector3 point = Objects.RoomObjectsCamera.WorldToScreenPoint(world);
+        return point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
+    }
+
+    [Fact]
+    public void CounterIsAddedReshapedMovedLiftedAndSavedAndUndoRevertsTheLastChange()
+    {
+        using (AppScene scene = InCounterMode())
+        {
+            Assert.Equal(CounterConstants.CounterType.RECTANGULAR, Selected.Type);
+            scene.Do("call CounterToolbar ButtonCounterChoice");
+            Assert.Equal(CounterConstants.CounterType.LSHAPE, Selected.Type);
+            Assert.NotNull(Selected.GetComponentInChildren<SubCounterExtendable>());
+            scene.Do("call CounterToolbar ButtonToggleBaseCounter true");
+            Assert.True(Selected.BaseOn);
+
+            Vector3 before = Selected.transform.position;
+            string grab = ScreenPoint(Selected.transform.position);
+            scene.Do("call ScreenTransformGesture:PinchPanel BeginTransform " + grab + " 1");
+            scene.Do("call ScreenTransformGesture:PinchPanel Transform -40,-40,0 1");
+            scene.Do("call ScreenTransformGesture:PinchPanel EndTransform");
+            Assert.NotEqual(before, Selected.transform.position);
+            Assert.Equal(before.y, Selected.transform.position.y, 3);
+
+            float height = Selected.transform.position.y;
+            scene.Do("touch down 900,300");
+            scene.Do("call GestureButton:LiftGestureButton OnPointerDown 900,300");
+            scene.Do("touch move 900,360");
+            scene.Do("touch up");
+            Assert.True(Selected.transform.position.y > height);
+
+            scene.Do("call UndoManager Undo");
+            scene.Do("frames 2");
+            Assert.Equal(height, Selected.transform.position.y, 3);
+
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
+            RoomObjectItem saved = Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView().RoomObjects.Single();
+            Assert.Equal("l-shape", saved.RoomObjectSelection.GeometryDefinition.GeometrySource);
+            Assert.True(saved.OptionalItemsVisible);
+            Assert.Single(saved.Children);
+        }
+    }
+}
