@@ -10,6 +10,7 @@
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
 //   touch down|move X,Y [X,Y ...] fingers go down at, or move to, screen points; touch up lifts them.
+//   drag SOURCE X,Y X,Y TARGET    a finger drags SOURCE (a tray button) onto TARGET (the room's drop zone).
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -79,6 +80,12 @@ namespace Player
                         ((TouchManagerInstance)TouchManager.Instance).EndTouches();
                     }
                     return string.Empty;
+                case "drag":
+                    if (words.Count < 5)
+                    {
+                        return "usage: drag SOURCE X,Y X,Y TARGET";
+                    }
+                    return Drag(words[1], Floats(words[2]), Floats(words[3]), words[4]);
                 case "pause":
                     PlayerLoop.SendApplicationFocus(false);
                     PlayerLoop.SendApplicationPause(true);
@@ -163,6 +170,49 @@ namespace Player
                 return string.Empty;
             }
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
+        }
+
+        /// <summary>
+        /// A finger drags SOURCE (a tray button) from one screen point onto TARGET (a drop zone) and lets go at
+        /// the other, in a few steps, as the event system sends it: a potential drag and its beginning to the
+        /// source, the pointer entering the target, the drags, then the drop on the target and the drag's end.
+        /// </summary>
+        private static string Drag(string sourceName, float[] from, float[] to, string targetName)
+        {
+            Component source = Find(sourceName);
+            Component target = Find(targetName);
+            if (source == null || target == null)
+            {
+                return "no active " + (source == null ? sourceName : targetName);
+            }
+            const int steps = 4;
+            Vector2 start = new Vector2(from[0], from[1]);
+            Vector2 end = new Vector2(to[0], to[1]);
+            PointerEventData pointer = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, delta = (end - start) / steps, pointerDrag = source.gameObject };
+            TouchManagerInstance touches = (TouchManagerInstance)TouchManager.Instance;
+            touches.BeginTouches(start);
+            Send<IInitializePotentialDragHandler>(source, h => h.OnInitializePotentialDrag(pointer));
+            Send<IBeginDragHandler>(source, h => h.OnBeginDrag(pointer));
+            Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(pointer));
+            for (int i = 1; i <= steps; i++)
+            {
+                pointer.position = start + (end - start) * (i / (float)steps);
+                touches.MoveTouches(pointer.position);
+                Send<IDragHandler>(source, h => h.OnDrag(pointer));
+                Frames(1);
+            }
+            Send<IDropHandler>(target, h => h.OnDrop(pointer));
+            Send<IEndDragHandler>(source, h => h.OnEndDrag(pointer));
+            touches.EndTouches();
+            return string.Empty;
+        }
+
+        private static void Send<T>(Component on, Action<T> handle) where T : class
+        {
+            foreach (T handler in on.gameObject.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == on.gameObject).OfType<T>())
+            {
+                handle(handler);
+            }
         }
 
         private static float[] Floats(string text)

@@ -86,6 +86,8 @@ namespace Player
             { "DefaultProjectViewPrefab", SetUpProjectView },
             { "TextPromptDialogPrefab", SetUpTextPrompt },
             { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
+            { "ProductSelectionButtonPrefab", prefab => Fill(prefab.AddComponent<Draggable>()) },
+            { "DefaultRoomObjectManagerPrefab", prefab => prefab.GetComponent<RoomObjectManager>().AreaRugPlanePrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) },
         };
 
         // The sample project shipped in StreamingAssets.
@@ -350,7 +352,8 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls and its editors, hidden until their mode;
+        // The project view holds the substance test controls, the room's drop zone for products dragged from
+        // the tray, and its editors, hidden until their mode;
         // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
         // mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
@@ -361,6 +364,7 @@ namespace Player
             {
                 editor.gameObject.SetActive(false);
             }
+            Child(view, "DropZone").gameObject.AddComponent<DropZone>();
             ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);

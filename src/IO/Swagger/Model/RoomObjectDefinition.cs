@@ -80,5 +80,17 @@ namespace IO.Swagger.Model {
     {
       return GetVariations().Select(variation => variation.AsCounterType()).Where(type => type != CounterConstants.CounterType.UNKNOWN).Distinct().ToList();
     }
+
+    public override ProductSelection DefaultProductSelection()
+    {
+      RoomObjectSelection selection = new RoomObjectSelection()
+      {
+        Product = this,
+        SubstanceConfigId = HasSubstanceConfigs() ? SubstanceConfigIds[0] : null,
+        GeometryDefinition = GetVariations().FirstOrDefault()
+      };
+      selection.Id = selection.GenerateId();
+      return selection;
+    }
   }
 }
