@@ -18,7 +18,7 @@ public class RoomObjectsTests
         get { return Objects.CurrentlySelectedRoomObject as Counter; }
     }
 
-    // The server's catalogue with a counter of the four types the toolbar offers among the app's favourites.
+    // The server's catalogue with a counter of the four types the toolbar offers, and wall art, among the app's favourites.
     private static string CounterCatalogue()
     {
         JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json")));
@@ -30,16 +30,19 @@ public class RoomObjectsTests
         counter["variations"] = new JArray(new[] { "rectangle", "l-shape", "rounded", "waterfall" }.Select(source =>
             new JObject { ["id"] = "ro-counter-" + source, ["geometrySource"] = source, ["boundsInCm"] = new JObject { ["x"] = 183, ["y"] = 4, ["z"] = 64 } }));
         ((JArray)catalogue["roomObjects"]).Insert(0, counter);
-        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-rug");
-        string path = Path.Combine(Path.GetTempPath(), "genie-counter-catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
+        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-rug", "ro-art");
+        // Beside the server's own, whose files it serves.
+        string path = Path.Combine(System.AppContext.BaseDirectory, "catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(path, catalogue.ToString());
         return path;
     }
 
-    // The sample project open, in counter mode from the tray's mode choice.
-    private static AppScene InCounterMode()
+    // The sample project open, in the mode the tray's mode choice picks.
+    private static AppScene InMode(string choice)
     {
-        AppScene scene = new AppScene(true, CounterCatalogue());
+        string catalogue = CounterCatalogue();
+        AppScene scene = new AppScene(true, catalogue);
+        File.Delete(catalogue);
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("HomeView")));
         scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
@@ -47,8 +50,8 @@ public class RoomObjectsTests
         Assert.True(scene.RunUntil(() => Singleton<ProjectEditor>.Instance.SharedRoomInstance != null && !scene.Do("screen").Contains("BusyDialog")));
         scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:SelectedChoice");
         scene.Do("frames 30");
-        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:Counters");
-        Assert.True(scene.RunUntil(() => Selected != null));
+        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:" + choice);
+        scene.Do("frames 5");
         return scene;
     }
 
@@ -61,8 +64,9 @@ public class RoomObjectsTests
     [Fact]
     public void CounterIsAddedReshapedMovedLiftedAndSavedAndUndoRevertsTheLastChange()
     {
-        using (AppScene scene = InCounterMode())
+        using (AppScene scene = InMode("Counters"))
         {
+            Assert.True(scene.RunUntil(() => Selected != null));
             Assert.Equal(CounterConstants.CounterType.RECTANGULAR, Selected.Type);
             scene.Do("call CounterToolbar ButtonCounterChoice");
             Assert.Equal(CounterConstants.CounterType.LSHAPE, Selected.Type);
@@ -95,6 +99,29 @@ public class RoomObjectsTests
             Assert.Equal("l-shape", saved.RoomObjectSelection.GeometryDefinition.GeometrySource);
             Assert.True(saved.OptionalItemsVisible);
             Assert.Single(saved.Children);
+        }
+    }
+
+    [Fact]
+    public void ProductsDraggedFromTheTrayArePlacedOnTheirSurfaceAndWallArtMovesAlongTheWall()
+    {
+        using (AppScene scene = InMode("Furniture"))
+        {
+            scene.Do("drag \"ProductSelectionButton:Kilim Rug\" 540,1800 300,500 DropZone");
+            RoomObject rug = Objects.CurrentlySelectedRoomObject;
+            Assert.Equal(Singleton<ProjectEditor>.Instance.SharedRoomInstance.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, rug.transform.position.y, 3);
+            Assert.Equal("AreaRugController", rug.GetComponentInChildren<BaseGeometryController>().GetType().Name);
+
+            scene.Do("drag \"ProductSelectionButton:Forest Print\" 540,1800 300,1300 DropZone");
+            RoomObject art = Objects.CurrentlySelectedRoomObject;
+            Transform backWall = Singleton<ProjectEditor>.Instance.SharedRoomInstance.Surfaces[SurfaceManager.SurfaceType.BACKWALL].transform;
+            Assert.True(art.transform.position.x < 0f);
+            Assert.Equal(backWall.up.z, art.transform.forward.z, 3);
+
+            scene.Do("call FurnitureEditorViewComponent DeleteRoomObjectButton");
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
+            Assert.Equal("ro-rug", Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView().RoomObjects.Single().RoomObjectSelection.Product.Id);
         }
     }
 }
