@@ -256,6 +256,10 @@ namespace Player
             {
                 return BlankTexture();
             }
+            if (type == typeof(Cubemap))
+            {
+                return new Cubemap();
+            }
             if (type == typeof(Sprite))
             {
                 return Sprite.Create(BlankTexture(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
@@ -353,7 +357,7 @@ namespace Player
         }
 
         // The project view holds the substance test controls, the room's drop zone for products dragged from
-        // the tray, and its editors, hidden until their mode;
+        // the tray, and its editors, hidden until their mode (the counter editor with its reflection controls);
         // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
         // mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
@@ -365,6 +369,7 @@ namespace Player
                 editor.gameObject.SetActive(false);
             }
             Child(view, "DropZone").gameObject.AddComponent<DropZone>();
+            Fill(Child(view.CounterEditorView, "CounterReflectionControls").gameObject.AddComponent<CounterReflectionControls>());
             ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
