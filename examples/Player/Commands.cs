@@ -128,9 +128,12 @@ namespace Player
             {
                 return candidates.FirstOrDefault();
             }
+            // A hidden view is named by its object, as a button that shows it is wired to it.
             return candidates.FirstOrDefault(c => c.gameObject.name == parts[1])
                 ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]))
-                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
+                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]))
+                ?? LiveObjects().SelectMany(go => go.GetComponentsInChildren<Component>(true))
+                    .FirstOrDefault(c => c.GetType().Name == parts[0] && c.gameObject.name == parts[1]);
         }
 
         // Whether a text of the object or of its children reads text: a button known by its label.

@@ -87,7 +87,7 @@ namespace Player
             { "TextPromptDialogPrefab", SetUpTextPrompt },
             { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
             { "ProductSelectionButtonPrefab", prefab => Fill(prefab.AddComponent<Draggable>()) },
-            { "DefaultRoomObjectManagerPrefab", prefab => prefab.GetComponent<RoomObjectManager>().AreaRugPlanePrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) },
+            { "DefaultRoomObjectManagerPrefab", SetUpRoomObjectManager },
         };
 
         // The sample project shipped in StreamingAssets.
@@ -357,7 +357,8 @@ namespace Player
         }
 
         // The project view holds the substance test controls, the room's drop zone for products dragged from
-        // the tray, and its editors, hidden until their mode (the counter editor with its reflection controls);
+        // the tray, and its editors, hidden until their mode (the counter editor with its reflection controls)
+        // or their button (the photo look);
         // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
         // mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
@@ -370,6 +371,7 @@ namespace Player
             }
             Child(view, "DropZone").gameObject.AddComponent<DropZone>();
             Fill(Child(view.CounterEditorView, "CounterReflectionControls").gameObject.AddComponent<CounterReflectionControls>());
+            SetUpFilterEditor(view);
             ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
@@ -381,6 +383,31 @@ namespace Player
                 Fill(button);
                 trayModes.ChoiceButtons.Add(button);
             }
+        }
+
+        // The room objects' manager: the rug plane is drawn, and its camera carries the colour grading that
+        // the photo look previews with.
+        private static void SetUpRoomObjectManager(GameObject prefab)
+        {
+            RoomObjectManager manager = prefab.GetComponent<RoomObjectManager>();
+            manager.AreaRugPlanePrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            manager.RoomObjectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>();
+        }
+
+        // The photo look's editor, opened by a toolbar button: its slider's steps and their ranges, and the counter light's
+        // colours from warm to cool.
+        private static void SetUpFilterEditor(ProjectView view)
+        {
+            FilterEditorViewComponent filters = Child(view, "FilterEditorView").gameObject.AddComponent<FilterEditorViewComponent>();
+            Fill(filters.gameObject.AddComponent<HelpPanelTargets>());
+            filters.BrightnessRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
+            filters.WarmthRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
+            filters.ShadowsRange = new MinMaxRange { rangeStart = 0f, rangeEnd = 1f };
+            filters.BrightnessRangeCounters = new MinMaxRange { rangeStart = 0.5f, rangeEnd = 1.5f };
+            filters.warmthColorRangeCounters = new[] { new Color(1f, 0.8f, 0.6f), Color.white, new Color(0.8f, 0.9f, 1f) };
+            Fill(filters);
+            filters.controlSlider.maxValue = 10f;
+            filters.gameObject.SetActive(false);
         }
 
         // The text prompt's field and accept button call the dialog.

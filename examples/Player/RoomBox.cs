@@ -86,6 +86,8 @@ namespace Player
                 root.AddComponent<PaintingInputImage>();
             }
             painter.RenderCamera = Child(root, "RenderCamera").AddComponent<Camera>();
+            // The photo look's brightness and warmth grade what the render camera sees.
+            painter.RenderCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>();
             painter.RenderCamera.targetTexture = new RenderTexture(BootScene.ScreenWidth, BootScene.ScreenHeight, 24);
             painter.RoomPlaceholderParent = Child(root, "RoomPlaceholder").transform;
             painter.BumpmappedSurfaceLights = new Light[SurfaceCount];
