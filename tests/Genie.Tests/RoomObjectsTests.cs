@@ -124,4 +124,50 @@ public class RoomObjectsTests
             Assert.Equal("ro-rug", Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView().RoomObjects.Single().RoomObjectSelection.Product.Id);
         }
     }
+
+    [Fact]
+    public void ReflectionControlsSetTheSkyboxAndTheTappedCountersSmoothness()
+    {
+        using (AppScene scene = InMode("Counters"))
+        {
+            Assert.True(scene.RunUntil(() => Selected != null));
+            Counter counter = Selected;
+            string onCounter = ScreenPoint(counter.transform.position);
+            scene.Do("call TapGesture:TapPanel Tap 540,1900");
+            Assert.Null(Selected);
+            scene.Do("call TapGesture:TapPanel Tap " + onCounter);
+            Assert.Same(counter, Selected);
+
+            scene.Do("call CounterReflectionControls SelectHDRISkyboxButton");
+            scene.Do("call CounterReflectionControls UpdateSkyboxReflectionFromSlider 0.5");
+            scene.Do("call CounterReflectionControls UpdateCounterSmoothnessFromSlider 0.8");
+            Assert.Same(((CounterReflectionControls)Player.Commands.Find("CounterReflectionControls")).HDRISkybox, RenderSettings.customReflection);
+            Assert.Equal(0.5f, RenderSettings.reflectionIntensity);
+            Assert.Equal(0.8f, counter.GetComponent<Renderer>().material.GetFloat("_Glossiness"));
+        }
+    }
+
+    [Fact]
+    public void PhotoLookIsSavedIntoTheRoomViewOnDoneAndResetOnlyResetsTheCurrentMode()
+    {
+        using (AppScene scene = InMode("Tiles"))
+        {
+            RoomView view = Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView();
+            scene.Do("call FilterEditorViewComponent:FilterEditorView ShowComponent false");
+            scene.Do("call FilterEditorViewComponent ButtonBrightness");
+            scene.Do("call SliderOnPointerUp set_value 8");
+            scene.Do("call SliderOnPointerUp OnPointerUp 0,0");
+            scene.Do("call FilterEditorViewComponent ButtonWarmth");
+            scene.Do("call SliderOnPointerUp set_value 2");
+            scene.Do("call SliderOnPointerUp OnPointerUp 0,0");
+            scene.Do("call FilterEditorViewComponent ButtonReset");
+            Assert.Equal(0f, view.GetBrightness());
+
+            scene.Do("call FilterEditorViewComponent ButtonFilterEditDone");
+            Assert.Equal(0.6f, view.GetBrightness(), 3);
+            Assert.Equal(Singleton<ProjectEditor>.Instance.DefaultFilterSettings.DefaultWarmth, view.GetWarmth());
+            Assert.Equal(0.6f, Singleton<ProjectEditor>.Instance.RoomPainter.RenderCamera.GetComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().colorGrading.basics.value, 3);
+            Assert.Equal(1.3f, view.GetBrightnessCounters(), 3);
+        }
+    }
 }
