@@ -15,16 +15,14 @@ public class SubCounterExtendable : SubCounter
     }
 
     /// <summary>
-    /// Only the arm's length follows the gesture; its depth stays its parent's.
+    /// Only the arm's length follows the gesture; its depth stays its parent's. Its scale is relative to its parent's, so its
+    /// least length in the room (the counter's least depth) is taken in its parent's units.
     /// </summary>
     public override void HandleCounterScaleBy(Vector3 scaleByAmount)
     {
-        float width = transform.localScale.x;
-        base.HandleCounterScaleBy(scaleByAmount);
-
-        Vector3 localScale = transform.localScale;
-        localScale.x = width;
-        transform.localScale = localScale;
-        SetLocalLength(localScale.z);
+        float factor = CmScaleVectorToMultiplicationVector(scaleByAmount).z;
+        float least = Singleton<ProjectEditor>.Instance.DefaultCounterSettings.MinCounterDepth / transform.parent.lossyScale.z;
+        SetLocalLength(Mathf.Max(savedCounterLocalScale.z * factor, least));
+        ResizeCounterTexture();
     }
 }

@@ -170,4 +170,29 @@ public class RoomObjectsTests
             Assert.Equal(1.3f, view.GetBrightnessCounters(), 3);
         }
     }
+
+    // A drag of the secondary scale button lengthens an L-shaped counter's arm by the drag's centimetres in the room
+    // (200 cm for half the screen's height past the dead zone), and never below the least counter depth.
+    [Fact]
+    public void LShapeArmIsScaledInRoomCentimetresAndKeepsItsLeastLength()
+    {
+        using (AppScene scene = InMode("Counters"))
+        {
+            Assert.True(scene.RunUntil(() => Selected != null));
+            scene.Do("call CounterToolbar ButtonCounterChoice");
+            Transform arm = Selected.GetComponentInChildren<SubCounterExtendable>().transform;
+            float before = arm.lossyScale.z;
+            scene.Do("touch down 900,300");
+            scene.Do("call GestureButton:SecondaryScaleGestureButton OnPointerDown 900,300");
+            scene.Do("touch move 900,1270");
+            scene.Do("touch up");
+            Assert.Equal(before + 200f, arm.lossyScale.z, 1);
+
+            scene.Do("touch down 900,1800");
+            scene.Do("call GestureButton:SecondaryScaleGestureButton OnPointerDown 900,1800");
+            scene.Do("touch move 900,0");
+            scene.Do("touch up");
+            Assert.Equal(Singleton<ProjectEditor>.Instance.DefaultCounterSettings.MinCounterDepth, arm.lossyScale.z, 1);
+        }
+    }
 }
