@@ -18,7 +18,7 @@ public class RoomObjectsTests
         get { return Objects.CurrentlySelectedRoomObject as Counter; }
     }
 
-    // The server's catalogue with a counter of the four types the toolbar offers, and wall art, among the app's favourites.
+    // The server's catalogue with two counters of the four types the toolbar offers, and wall art, among the app's favourites.
     private static string CounterCatalogue()
     {
         JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json")));
@@ -29,8 +29,12 @@ public class RoomObjectsTests
         counter.Remove("surfaceConstraint");
         counter["variations"] = new JArray(new[] { "rectangle", "l-shape", "rounded", "waterfall" }.Select(source =>
             new JObject { ["id"] = "ro-counter-" + source, ["geometrySource"] = source, ["boundsInCm"] = new JObject { ["x"] = 183, ["y"] = 4, ["z"] = 64 } }));
+        JObject granite = (JObject)counter.DeepClone();
+        granite["id"] = "ro-granite";
+        granite["friendlyName"] = "Granite Counter";
         ((JArray)catalogue["roomObjects"]).Insert(0, counter);
-        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-rug", "ro-art");
+        ((JArray)catalogue["roomObjects"]).Insert(1, granite);
+        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-granite", "ro-rug", "ro-art");
         // Beside the server's own, whose files it serves.
         string path = Path.Combine(System.AppContext.BaseDirectory, "catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(path, catalogue.ToString());
@@ -62,11 +66,16 @@ public class RoomObjectsTests
     }
 
     [Fact]
-    public void CounterIsAddedReshapedMovedLiftedAndSavedAndUndoRevertsTheLastChange()
+    public void CounterIsAddedReplacedReshapedMovedLiftedAndSavedAndUndoRevertsTheLastChange()
     {
         using (AppScene scene = InMode("Counters"))
         {
             Assert.True(scene.RunUntil(() => Selected != null));
+            Vector3 place = Selected.transform.position;
+            scene.Do("call ProductSelectionButton:\"Granite Counter\" MaterialSelected true");
+            Assert.Equal("ro-granite", Selected.CurrentRoomObjectSelection.Product.Id);
+            Assert.Equal(place, Selected.transform.position);
+            Assert.Single(Singleton<ProjectEditor>.Instance.SharedRoomInstance.CountersParent.GetComponentsInChildren<Counter>(), c => c.TopCounter == c);
             Assert.Equal(CounterConstants.CounterType.RECTANGULAR, Selected.Type);
             scene.Do("call CounterToolbar ButtonCounterChoice");
             Assert.Equal(CounterConstants.CounterType.LSHAPE, Selected.Type);
@@ -96,6 +105,7 @@ public class RoomObjectsTests
             scene.Do("call ProjectView SaveProjectAndFinishEditing");
             Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
             RoomObjectItem saved = Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView().RoomObjects.Single();
+            Assert.Equal("ro-granite", saved.RoomObjectSelection.Product.Id);
             Assert.Equal("l-shape", saved.RoomObjectSelection.GeometryDefinition.GeometrySource);
             Assert.True(saved.OptionalItemsVisible);
             Assert.Single(saved.Children);
