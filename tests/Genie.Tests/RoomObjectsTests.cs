@@ -18,7 +18,7 @@ public class RoomObjectsTests
         get { return Objects.CurrentlySelectedRoomObject as Counter; }
     }
 
-    // The server's catalogue with two counters of the four types the toolbar offers, and wall art, among the app's favourites.
+    // The server's catalogue with two counters of the four types the toolbar offers, a sofa and wall art among the app's favourites.
     private static string CounterCatalogue()
     {
         JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json")));
@@ -34,7 +34,7 @@ public class RoomObjectsTests
         granite["friendlyName"] = "Granite Counter";
         ((JArray)catalogue["roomObjects"]).Insert(0, counter);
         ((JArray)catalogue["roomObjects"]).Insert(1, granite);
-        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-granite", "ro-rug", "ro-art");
+        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-granite", "ro-rug", "ro-sofa", "ro-art");
         // Beside the server's own, whose files it serves.
         string path = Path.Combine(System.AppContext.BaseDirectory, "catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
         File.WriteAllText(path, catalogue.ToString());
@@ -113,7 +113,7 @@ public class RoomObjectsTests
     }
 
     [Fact]
-    public void ProductsDraggedFromTheTrayArePlacedOnTheirSurfaceAndWallArtMovesAlongTheWall()
+    public void ProductsDraggedFromTheTrayArePlacedOnTheirSurfaceWithTheirModelAndWallArtMovesAlongTheWall()
     {
         using (AppScene scene = InMode("Furniture"))
         {
@@ -121,6 +121,12 @@ public class RoomObjectsTests
             RoomObject rug = Objects.CurrentlySelectedRoomObject;
             Assert.Equal(Singleton<ProjectEditor>.Instance.SharedRoomInstance.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, rug.transform.position.y, 3);
             Assert.Equal("AreaRugController", rug.GetComponentInChildren<BaseGeometryController>().GetType().Name);
+
+            scene.Do("drag \"ProductSelectionButton:Loft Sofa\" 540,1800 700,300 DropZone");
+            RoomObject sofa = Objects.CurrentlySelectedRoomObject;
+            Assert.True(scene.RunUntil(() => sofa.LoadState == RoomObject.ContentState.Loaded, 60));
+            Assert.False(sofa.RoomObjectDummy.GetComponent<MeshRenderer>().enabled);
+            scene.Do("call FurnitureEditorViewComponent DeleteRoomObjectButton");
 
             scene.Do("drag \"ProductSelectionButton:Forest Print\" 540,1800 300,1300 DropZone");
             RoomObject art = Objects.CurrentlySelectedRoomObject;
@@ -158,7 +164,7 @@ public class RoomObjectsTests
     }
 
     [Fact]
-    public void PhotoLookIsSavedIntoTheRoomViewOnDoneAndResetOnlyResetsTheCurrentMode()
+    public void PhotoLookIsSavedIntoTheRoomViewOnDoneResetOnlyResetsTheCurrentModeAndTheToolbarTogglesShadows()
     {
         using (AppScene scene = InMode("Tiles"))
         {
@@ -178,6 +184,12 @@ public class RoomObjectsTests
             Assert.Equal(Singleton<ProjectEditor>.Instance.DefaultFilterSettings.DefaultWarmth, view.GetWarmth());
             Assert.Equal(0.6f, Singleton<ProjectEditor>.Instance.RoomPainter.RenderCamera.GetComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().colorGrading.basics.value, 3);
             Assert.Equal(1.3f, view.GetBrightnessCounters(), 3);
+
+            scene.Do("call PaintingToolbar ShadowsEnabled true");
+            PaintingInputImage photo = Singleton<ProjectEditor>.Instance.RoomPainter.InputImage;
+            Assert.Equal(0.1f, view.GetShadows());
+            Assert.Equal(0.1f, photo.ShadowMixingContribution);
+            Assert.Equal(BlurStrategy.DownsampleBlurUpsample, photo.RenderStrategy);
         }
     }
 
