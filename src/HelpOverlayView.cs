@@ -17,6 +17,24 @@ public class HelpOverlayView : MonoBehaviour
 
     void OnEnable()
     {
+        HelpRequestCoordinator.RegisterHelpCallbacks(HelpPanelOn, HelpPanelOff, HelpPanelBecomeActive, HelpPanelResignActive);
+        ProjectsView.HelpRequestManager.RegisterHelpClient(HomeHelpPanel);
+        NewProjectView.HelpRequestManager.RegisterHelpClient(NewProjectHelpPanel);
+        MyWorkshopView.HelpRequestManager.RegisterHelpClient(MyWorkshopViewHelpPanel);
+        PagedMaterialBrowserView.HelpRequestManager.RegisterHelpClient(MaterialBrowserHelpPanel);
+        PagedDesignBrowserView.HelpRequestManager.RegisterHelpClient(MaterialBrowserHelpPanel);
+        MyMaterialsBrowserView.HelpRequestManager.RegisterHelpClient(MyMaterialBrowserHelpPanel);
+        FilterEditorViewComponent.HelpRequestManager.RegisterHelpClient(FilterHelpPanel);
+
+        ProjectView.OnSequenceCounterHelpAffirmation += OnSequenceHelpAffirmation;
+        ProjectView.OnSequenceTileHelpAffirmation += OnSequenceHelpAffirmation;
+        ProductSelectionButton.OnSequenceTileHelpAffirmation += OnSequenceHelpAffirmation;
+        PaintingToolbar.OnSequenceTileHelpAffirmation += OnSequenceHelpAffirmation;
+        RoomViewPainter.OnSequenceTileHelpAffirmation += OnSequenceHelpAffirmation;
+        FurnitureSelectionButton.OnSequenceTileHelpAffirmation += OnSequenceHelpAffirmation;
+        GridEditUIControls.OnSequenceRoomEditorHelpAffirmation += OnSequenceHelpAffirmation;
+        ImageQuadEditor.OnSequenceRoomEditorHelpAffirmation += OnSequenceHelpAffirmation;
+        GridEditUIControls.OnSequenceRoomEditorHelpJump += OnSequenceHelpJump;
     }
 
     void OnSequenceHelpAffirmation(int step)
@@ -63,6 +81,16 @@ public class HelpOverlayView : MonoBehaviour
     void OnDisable()
     {
         HelpRequestCoordinator.DeregisterHelpCallbacks(HelpPanelOn, HelpPanelOff, HelpPanelBecomeActive, HelpPanelResignActive);
+
+        ProjectView.OnSequenceCounterHelpAffirmation -= OnSequenceHelpAffirmation;
+        ProjectView.OnSequenceTileHelpAffirmation -= OnSequenceHelpAffirmation;
+        ProductSelectionButton.OnSequenceTileHelpAffirmation -= OnSequenceHelpAffirmation;
+        PaintingToolbar.OnSequenceTileHelpAffirmation -= OnSequenceHelpAffirmation;
+        RoomViewPainter.OnSequenceTileHelpAffirmation -= OnSequenceHelpAffirmation;
+        FurnitureSelectionButton.OnSequenceTileHelpAffirmation -= OnSequenceHelpAffirmation;
+        GridEditUIControls.OnSequenceRoomEditorHelpAffirmation -= OnSequenceHelpAffirmation;
+        ImageQuadEditor.OnSequenceRoomEditorHelpAffirmation -= OnSequenceHelpAffirmation;
+        GridEditUIControls.OnSequenceRoomEditorHelpJump -= OnSequenceHelpJump;
     }
 
     private void DestroyCurrentHelpPanel()

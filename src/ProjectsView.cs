@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 public class ProjectsView : StayInPlaceViewController
 {	
+	public static HelpRequestCoordinator HelpRequestManager = new HelpRequestCoordinator();
 	public GameObject ProjectButtons;
 	public HorizontalScrollSnap HorizontalScrollSnap;
 	public GameObject ProjectSelectButtonPrefab;
@@ -26,6 +27,7 @@ public class ProjectsView : StayInPlaceViewController
 	public void HelpButtonToggle(bool value)
 	{
 		var helpRectTransforms = GetComponent<HelpPanelTargets>().HelpPanelRectTransformTargets;
+		HelpRequestManager.ExecuteHelpRequest(value, helpRectTransforms, 0);
 		AnalyticsEngine.ControlTouchedEvent ("Projects Browser Help Button");
 	}
 
@@ -87,6 +89,7 @@ public class ProjectsView : StayInPlaceViewController
 	public override void WillResignActiveView (ApplicationStateTransition.ApplicationStateTransitionDirection transitionDirection)
 	{
 		base.WillResignActiveView(transitionDirection);
+		HelpRequestManager.ExecuteResignActiveHelpRequest();
 	}
 
 	public override void DidBecomeActiveView (ApplicationStateTransition.ApplicationStateTransitionDirection transitionDirection)
@@ -140,6 +143,7 @@ public class ProjectsView : StayInPlaceViewController
 		if (NoProjectsPanel != null) NoProjectsPanel.SetActive(false);
 
 		LoadProjects ();                              
+		HelpRequestManager.ExecuteBecomeActiveHelpRequest(GetComponent<HelpPanelTargets>().HelpPanelRectTransformTargets, 0);
 
 		viewPanel.gameObject.SetActive(true);
 

@@ -26,6 +26,11 @@ namespace Player
             GameObject rootCanvas = Canvas("RootCanvas", scene);
             GameObject alertCanvas = Canvas("AlertCanvas", scene);
             Add<EventSystem>(scene);
+            // Help's canvas above the views: the overlay panel it shows while help is on.
+            Help help = Canvas("HelpCanvas", scene).AddComponent<Help>();
+            help.MainUICanvas = rootCanvas.transform;
+            Placeholders.Fill(help);
+            help.NewHelpOverlayPanel.SetActive(false);
 
             ServiceConfiguration service = Add<ServiceConfiguration>(scene);
             service.ApiUrlBase = apiUrl;

@@ -43,6 +43,17 @@ namespace Player
             { "DesignPageCellViewPrefab", typeof(DesignPageCellView) },
             { "InspirationCardPrefab", typeof(InspirationCard) },
             { "PartnerSettingsViewPrefab", typeof(PartnerSettingsView) },
+            { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
+            { "HomeHelpPanel", typeof(HelpPanels) },
+            { "NewProjectHelpPanel", typeof(HelpPanels) },
+            { "MyWorkshopViewHelpPanel", typeof(HelpPanels) },
+            { "MaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "MyMaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "FilterHelpPanel", typeof(HelpPanels) },
+            { "CounterHelpPanel", typeof(SequenceHelpPanel) },
+            { "TileHelpPanel", typeof(SequenceHelpPanel) },
+            { "RoomEditorComboHelpPanel", typeof(SequenceHelpPanel) },
+            { "FurnitureHelpPanel", typeof(SequenceHelpPanel) },
         };
 
         // Prefabs of the 3D scene and assets; every other prefab is a piece of UI, with a RectTransform.
@@ -112,6 +123,10 @@ namespace Player
             }
             UsageChoices(component as UsageButtonsControl);
             HelpTargets(component as HelpPanelTargets);
+            HelpButton(component);
+            HelpDialogs(component as HelpPanels);
+            HelpSteps(component as SequenceHelpPanel);
+            PromoVideo(component as PagedDesignBrowserView);
             TableCells(component as ResizeableTextTableRow);
             DetailTable(component as MaterialDetailView);
         }
@@ -147,6 +162,62 @@ namespace Player
             if (targets != null && targets.HelpPanelRectTransformTargets.Length == 0)
             {
                 targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
+            }
+        }
+
+        // A view's help button: a HelpToggle (with the image it hides while help shows) that the inspector
+        // wires to the view's HelpButtonToggle; the view holds the targets its help points at.
+        private static void HelpButton(Component view)
+        {
+            if (view.GetType().GetMethod("HelpButtonToggle", new[] { typeof(bool) }) == null)
+            {
+                return;
+            }
+            Transform button = Child(view, "HelpToggle");
+            button.gameObject.AddComponent<Image>();
+            PersistentListener.Add(button.gameObject.AddComponent<HelpToggle>(), (MonoBehaviour)view, "HelpButtonToggle");
+            if (view.GetComponent<HelpPanelTargets>() == null)
+            {
+                Fill(view.gameObject.AddComponent<HelpPanelTargets>());
+            }
+        }
+
+        // A help panel's dialogs: one for each of the view's two targets.
+        private static void HelpDialogs(HelpPanels panel)
+        {
+            if (panel != null && panel.ResizableHelpDialogs.Length == 0)
+            {
+                panel.ResizableHelpDialogs = new[] { HelpDialog(panel, "HelpDialog"), HelpDialog(panel, "LikeHelpDialog") };
+            }
+        }
+
+        // A lesson's steps (three): a message and its affirmation each, pointing at the step's target.
+        private static void HelpSteps(SequenceHelpPanel panel)
+        {
+            if (panel != null && panel.HelpSteps.Length == 0)
+            {
+                panel.HelpSteps = Enumerable.Range(1, 3).Select(i => new SequenceHelpPanel.HelpStep
+                {
+                    Message = HelpDialog(panel, "Step" + i).gameObject,
+                    Affirmation = HelpDialog(panel, "Step" + i + "Done").gameObject,
+                }).ToArray();
+            }
+        }
+
+        // A help dialog with its six arrows (top left, centre, right; bottom left, centre, right).
+        private static ResizableHelpDialog HelpDialog(Component panel, string name)
+        {
+            ResizableHelpDialog dialog = Child(panel, name).gameObject.AddComponent<ResizableHelpDialog>();
+            dialog.HelpArrows = Enumerable.Range(0, 6).Select(i => (RectTransform)Child(dialog, "Arrow" + i)).ToArray();
+            return dialog;
+        }
+
+        // The design browser's video button shows the promo video's name.
+        private static void PromoVideo(PagedDesignBrowserView view)
+        {
+            if (view != null && view.VideoButton.GetComponent<PromoVideoButton>() == null)
+            {
+                Fill(view.VideoButton.AddComponent<PromoVideoButton>());
             }
         }
 
