@@ -86,6 +86,16 @@ namespace Player
                 ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
         }
 
+        // A hidden component that TARGET names by type or Type:ObjectName: a listener may call a panel that
+        // is not showing yet (a help panel's DisplayHelp).
+        private static Component FindHidden(string target)
+        {
+            string[] parts = target.Split(new[] { ':' }, 2);
+            return PlayerLoop.SceneObjects.Where(go => go.activeInHierarchy)
+                .SelectMany(go => go.GetComponentsInChildren<Component>(true))
+                .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]));
+        }
+
         // Whether a text of the object or of its children reads text: a button known by its label.
         private static bool Shows(GameObject go, string text)
         {
@@ -94,7 +104,7 @@ namespace Player
 
         private static string Call(string target, string methodName, List<string> args)
         {
-            Component component = Find(target);
+            Component component = Find(target) ?? FindHidden(target);
             if (component == null)
             {
                 return "no active " + target;

@@ -127,6 +127,7 @@ namespace Player
             HelpDialogs(component as HelpPanels);
             HelpSteps(component as SequenceHelpPanel);
             PromoVideo(component as PagedDesignBrowserView);
+            CameraRollHelp(component as NewProjectView);
             TableCells(component as ResizeableTextTableRow);
             DetailTable(component as MaterialDetailView);
         }
@@ -219,6 +220,19 @@ namespace Player
             {
                 Fill(view.VideoButton.AddComponent<PromoVideoButton>());
             }
+        }
+
+        // The camera roll's step-by-step help on the home view, hidden until asked for: a welcome page and
+        // two steps.
+        private static void CameraRollHelp(NewProjectView view)
+        {
+            if (view == null)
+            {
+                return;
+            }
+            CameraRollAssistance help = Child(view, "CameraRollAssistance").gameObject.AddComponent<CameraRollAssistance>();
+            help.Panels = Enumerable.Range(0, 3).Select(i => Child(help, "Panel" + i).gameObject).ToArray();
+            help.gameObject.SetActive(false);
         }
 
         // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per

@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+
+public class HelpTests
+{
+    [Fact]
+    public void HelpButtonShowsEachViewsPanelAtItsTargetsUntilTheOverlayIsTapped()
+    {
+        using (AppScene scene = new AppScene())
+        {
+            Assert.True(scene.RunUntil(() => GenieDataLibrary.Instance.IsAvailable()));
+            scene.Do("call HelpToggle OnPointerClick null");
+            Assert.True(Help.Instance.NewHelpOverlayPanel.activeSelf);
+            NewProjectView home = Object.FindObjectOfType<NewProjectView>();
+            AssertPanel("NewProjectHelpPanel", home.HelpPanelTargetsNewProject);
+
+            // Help stays on: the view shown brings its panel, the view left takes its own away.
+            scene.Do("call NewProjectView TransitionToNewView MyProjectsViewPrefab");
+            scene.Do("frames 5");
+            AssertPanel("HomeHelpPanel", Object.FindObjectOfType<ProjectsView>().GetComponent<HelpPanelTargets>());
+            scene.Do("call ProjectsView TransitionBack");
+            scene.Do("frames 5");
+            AssertPanel("NewProjectHelpPanel", home.HelpPanelTargetsNewProject);
+
+            scene.Do("call NewProjectView TransitionToNewView DefaultMaterialBrowserPrefab");
+            // Once the first page shows, the second target is its first tile's like button.
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("Blue Mosaic")));
+            scene.Do("frames 1");
+            HelpPanels panel = AssertPanel("MaterialBrowserHelpPanel", Object.FindObjectOfType<PagedMaterialBrowserView>().HelpPanelTargetsMaterials);
+            Assert.Same(Object.FindObjectOfType<MaterialBrowserButton>().favoriteButton.transform.GetChild(0), panel.ResizableHelpDialogs[1].HelpTargetRectTransform);
+
+            scene.Do("call Help OverlayPanelTapped");
+            scene.Do("frames 1");
+            Assert.False(Help.Instance.NewHelpOverlayPanel.activeSelf);
+            Assert.Empty(ProjectEditor.Instance.HelpOverlayView.GetComponentsInChildren<HelpPanels>());
+            Assert.False(ProjectEditor.Instance.Settings.DefaultHelpSettings.IsHelpOn);
+            Assert.False(Object.FindObjectOfType<PagedMaterialBrowserView>().GetComponentInChildren<HelpToggle>().isOn);
+        }
+    }
+
+    [Fact]
+    public void LessonStepsAdvanceOnTheAffirmationsOfTheirStepWhileHelpIsOn()
+    {
+        using (AppScene scene = new AppScene())
+        {
+            scene.Do("frames 1");
+            // The tile lesson, opened as a project view's help button opens its panel.
+            HelpRequestCoordinator tileHelp = new HelpRequestCoordinator();
+            tileHelp.RegisterHelpClient(ProjectEditor.Instance.HelpOverlayView.TileHelpPanel);
+            tileHelp.ExecuteHelpRequest(true, new RectTransform[0]);
+            SequenceHelpPanel lesson = Object.FindObjectOfType<SequenceHelpPanel>();
+            Assert.True(lesson.HelpSteps[0].Message.activeSelf);
+
+            PaintingToolbar.OnSequenceTileHelpAffirmation(1);
+            Assert.True(lesson.HelpSteps[0].Message.activeSelf);
+            ProductSelectionButton.OnSequenceTileHelpAffirmation(0);
+            Assert.False(lesson.HelpSteps[0].Message.activeSelf);
+            Assert.True(lesson.HelpSteps[0].Affirmation.activeSelf);
+            scene.Do("call SequenceHelpPanel AffirmationCompleted 0");
+            Assert.True(lesson.HelpSteps[1].Message.activeSelf);
+            GridEditUIControls.OnSequenceRoomEditorHelpJump(2);
+            Assert.True(lesson.HelpSteps[2].Message.activeSelf);
+
+            ProjectEditor.Instance.Settings.DefaultHelpSettings.IsHelpOn = false;
+            RoomViewPainter.OnSequenceTileHelpAffirmation(2);
+            Assert.False(lesson.HelpSteps[2].Affirmation.activeSelf);
+            tileHelp.ExecuteHelpRequest(false, null);
+            scene.Do("frames 1");
+            Assert.Null(Object.FindObjectOfType<SequenceHelpPanel>());
+        }
+    }
+
+    // The one help panel showing is the view's, and its dialogs point at the view's targets.
+    private static HelpPanels AssertPanel(string name, HelpPanelTargets targets)
+    {
+        HelpPanels panel = Assert.Single(ProjectEditor.Instance.HelpOverlayView.GetComponentsInChildren<HelpPanels>());
+        Assert.Equal(name + "(Clone)", panel.name);
+        Assert.Same(targets.HelpPanelRectTransformTargets[0], panel.ResizableHelpDialogs[0].HelpTargetRectTransform);
+        return panel;
+    }
+}
