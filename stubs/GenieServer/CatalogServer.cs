@@ -74,7 +74,17 @@ namespace GenieServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    try
+                    {
+                        Handle(context);
+                    }
+                    catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException)
+                    {
+                        // The server closed while answering: the request is dropped, as by a server shut down.
+                    }
+                });
             }
         }
 
