@@ -5,6 +5,7 @@
 //                                 showing it). An ARG that names a field of that component passes the
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
 //                                 passes that prefab, as a button wired to it in the inspector does.
+//   pause / resume                the user leaves the app / comes back to it.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   quit                          leaves.
@@ -46,6 +47,14 @@ namespace Player
                 case "frames":
                     int count = words.Count > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1;
                     Frames(count);
+                    return string.Empty;
+                case "pause":
+                    PlayerLoop.SendApplicationFocus(false);
+                    PlayerLoop.SendApplicationPause(true);
+                    return string.Empty;
+                case "resume":
+                    PlayerLoop.SendApplicationPause(false);
+                    PlayerLoop.SendApplicationFocus(true);
                     return string.Empty;
                 case "quit":
                     PlayerLoop.QuitRequested = true;
@@ -121,7 +130,17 @@ namespace Player
             {
                 values[i] = i < args.Count ? Convert(args[i], parameters[i].ParameterType, component) : parameters[i].DefaultValue;
             }
-            object result = method.Invoke(component, values);
+            object result;
+            try
+            {
+                result = method.Invoke(component, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As Unity does for a listener that throws: the error is logged and the app goes on.
+                Debug.LogException(e.InnerException ?? e);
+                return string.Empty;
+            }
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 

@@ -43,6 +43,7 @@ namespace Player
             { "DesignPageCellViewPrefab", typeof(DesignPageCellView) },
             { "InspirationCardPrefab", typeof(InspirationCard) },
             { "PartnerSettingsViewPrefab", typeof(PartnerSettingsView) },
+            { "AboutViewPrefab", typeof(AboutView) },
             { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
             { "HomeHelpPanel", typeof(HelpPanels) },
             { "NewProjectHelpPanel", typeof(HelpPanels) },
@@ -54,6 +55,13 @@ namespace Player
             { "TileHelpPanel", typeof(SequenceHelpPanel) },
             { "RoomEditorComboHelpPanel", typeof(SequenceHelpPanel) },
             { "FurnitureHelpPanel", typeof(SequenceHelpPanel) },
+        };
+
+        // Fields of an abstract type (by name) -> the component the scene puts there (the text prompt
+        // reads its InputField's placeholder as a Text).
+        private static readonly Dictionary<string, Type> ConcreteComponents = new Dictionary<string, Type>
+        {
+            { "m_Placeholder", typeof(Text) },
         };
 
         // Prefabs of the 3D scene and assets; every other prefab is a piece of UI, with a RectTransform.
@@ -283,6 +291,11 @@ namespace Player
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
+                Type concrete;
+                if (ConcreteComponents.TryGetValue(name, out concrete))
+                {
+                    type = concrete;
+                }
                 if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))
                 {
                     return null;

@@ -21,8 +21,7 @@ public class OnboardingTests
             Assert.False(Showing(scene, "AppIntro"));
             Assert.Equal(1, LocalData.Instance.GetInt("FeatureIntroTimesShown-", 0));
 
-            // Coming back to the app records the session; reopened the same day, the intro stays away.
-            PlayerLoop.SendApplicationPause(false);
+            // The start recorded the session: reopened the same day, the intro stays away.
             Reopen(scene);
             scene.Do("frames 30");
             Assert.False(Showing(scene, "AppIntro"));
