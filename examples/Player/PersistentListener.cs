@@ -13,7 +13,7 @@ namespace Player
         public string Method;
 
         /// <summary>
-        /// Wires source's event (a button's click, an input field's text change) to target's method.
+        /// Wires source's event (a button's click, a toggle's change, an input field's text change) to target's method.
         /// </summary>
         public static void Add(Selectable source, MonoBehaviour target, string method)
         {
@@ -27,9 +27,14 @@ namespace Player
         {
             Button button = Source as Button;
             InputField input = Source as InputField;
+            Toggle toggle = Source as Toggle;
             if (button != null)
             {
                 button.onClick.AddListener(() => Invoke());
+            }
+            else if (toggle != null)
+            {
+                toggle.onValueChanged.AddListener(value => Invoke(value));
             }
             else if (input != null)
             {

@@ -50,6 +50,17 @@ namespace Player
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
+            { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
+            { "HomeHelpPanel", typeof(HelpPanels) },
+            { "NewProjectHelpPanel", typeof(HelpPanels) },
+            { "MyWorkshopViewHelpPanel", typeof(HelpPanels) },
+            { "MaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "MyMaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "FilterHelpPanel", typeof(HelpPanels) },
+            { "CounterHelpPanel", typeof(SequenceHelpPanel) },
+            { "TileHelpPanel", typeof(SequenceHelpPanel) },
+            { "RoomEditorComboHelpPanel", typeof(SequenceHelpPanel) },
+            { "FurnitureHelpPanel", typeof(SequenceHelpPanel) },
         };
 
         // Fields of an abstract or base type (by name) -> the component the scene puts there (the text
@@ -168,6 +179,11 @@ namespace Player
             }
             UsageChoices(component as UsageButtonsControl);
             HelpTargets(component as HelpPanelTargets);
+            HelpButton(component);
+            HelpDialogs(component as HelpPanels);
+            HelpSteps(component as SequenceHelpPanel);
+            PromoVideo(component as PagedDesignBrowserView);
+            CameraRollHelp(component as NewProjectView);
             TableCells(component as ResizeableTextTableRow);
             DetailTable(component as MaterialDetailView);
         }
@@ -204,6 +220,75 @@ namespace Player
             {
                 targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
             }
+        }
+
+        // A view's help button: a HelpToggle (with the image it hides while help shows) that the inspector
+        // wires to the view's HelpButtonToggle; the view holds the targets its help points at.
+        private static void HelpButton(Component view)
+        {
+            if (view.GetType().GetMethod("HelpButtonToggle", new[] { typeof(bool) }) == null)
+            {
+                return;
+            }
+            Transform button = Child(view, "HelpToggle");
+            button.gameObject.AddComponent<Image>();
+            PersistentListener.Add(button.gameObject.AddComponent<HelpToggle>(), (MonoBehaviour)view, "HelpButtonToggle");
+            if (view.GetComponent<HelpPanelTargets>() == null)
+            {
+                Fill(view.gameObject.AddComponent<HelpPanelTargets>());
+            }
+        }
+
+        // A help panel's dialogs: one for each of the view's two targets.
+        private static void HelpDialogs(HelpPanels panel)
+        {
+            if (panel != null && panel.ResizableHelpDialogs.Length == 0)
+            {
+                panel.ResizableHelpDialogs = new[] { HelpDialog(panel, "HelpDialog"), HelpDialog(panel, "LikeHelpDialog") };
+            }
+        }
+
+        // A lesson's steps (three): a message and its affirmation each, pointing at the step's target.
+        private static void HelpSteps(SequenceHelpPanel panel)
+        {
+            if (panel != null && panel.HelpSteps.Length == 0)
+            {
+                panel.HelpSteps = Enumerable.Range(1, 3).Select(i => new SequenceHelpPanel.HelpStep
+                {
+                    Message = HelpDialog(panel, "Step" + i).gameObject,
+                    Affirmation = HelpDialog(panel, "Step" + i + "Done").gameObject,
+                }).ToArray();
+            }
+        }
+
+        // A help dialog with its six arrows (top left, centre, right; bottom left, centre, right).
+        private static ResizableHelpDialog HelpDialog(Component panel, string name)
+        {
+            ResizableHelpDialog dialog = Child(panel, name).gameObject.AddComponent<ResizableHelpDialog>();
+            dialog.HelpArrows = Enumerable.Range(0, 6).Select(i => (RectTransform)Child(dialog, "Arrow" + i)).ToArray();
+            return dialog;
+        }
+
+        // The design browser's video button shows the promo video's name.
+        private static void PromoVideo(PagedDesignBrowserView view)
+        {
+            if (view != null && view.VideoButton.GetComponent<PromoVideoButton>() == null)
+            {
+                Fill(view.VideoButton.AddComponent<PromoVideoButton>());
+            }
+        }
+
+        // The camera roll's step-by-step help on the home view, hidden until asked for: a welcome page and
+        // two steps.
+        private static void CameraRollHelp(NewProjectView view)
+        {
+            if (view == null)
+            {
+                return;
+            }
+            CameraRollAssistance help = Child(view, "CameraRollAssistance").gameObject.AddComponent<CameraRollAssistance>();
+            help.Panels = Enumerable.Range(0, 3).Select(i => Child(help, "Panel" + i).gameObject).ToArray();
+            help.gameObject.SetActive(false);
         }
 
         // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per
