@@ -391,6 +391,7 @@ public class PolyEditorUI : TouchableImageOverlay
 
     public void OnPolyApplySelected ()
     {
+        TopLeftBasedClockwisePoly ();
         if (OnPolyDone != null) {
             OnPolyDone ();
         }

@@ -6,6 +6,8 @@
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
 //                                 passes that prefab, as a button wired to it in the inspector does.
 //   pause / resume                the user leaves the app / comes back to it.
+//   drag TARGET X,Y X,Y           one finger drags on TARGET's ScreenTransformGesture from one screen point
+//                                 to the other, over a few frames.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
@@ -43,6 +45,12 @@ namespace Player
                         return "usage: call TARGET METHOD [ARG ...]";
                     }
                     return Call(words[1], words[2], words.Skip(3).ToList());
+                case "drag":
+                    if (words.Count < 4)
+                    {
+                        return "usage: drag TARGET X,Y X,Y";
+                    }
+                    return Drag(words[1], (Vector2)Convert(words[2], typeof(Vector2), null), (Vector2)Convert(words[3], typeof(Vector2), null));
                 case "screen":
                     return Screen();
                 case "frames":
@@ -153,9 +161,29 @@ namespace Player
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 
+        // A finger goes down at from, moves to to in a few steps a frame apart, and is lifted.
+        private static string Drag(string target, Vector2 from, Vector2 to)
+        {
+            const int steps = 8;
+            Component component = Find(target);
+            TouchScript.Gestures.ScreenTransformGesture gesture = component == null ? null : component.GetComponent<TouchScript.Gestures.ScreenTransformGesture>();
+            if (gesture == null)
+            {
+                return "no active " + target + " with a ScreenTransformGesture";
+            }
+            gesture.BeginTransform(from, 1);
+            for (int i = 0; i < steps; i++)
+            {
+                gesture.Transform((to - from) / steps, 1f);
+                Frames(1);
+            }
+            gesture.EndTransform();
+            return string.Empty;
+        }
+
         private static object Convert(string text, Type type, Component component)
         {
-            FieldInfo field = component.GetType().GetField(text, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo field = component == null ? null : component.GetType().GetField(text, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field != null && type.IsAssignableFrom(field.FieldType))
             {
                 return field.GetValue(component);

@@ -50,6 +50,7 @@ namespace Player
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
+            { "ControlPointPrefab", typeof(PolyEditorUIControlPoint) },
             { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
             { "HomeHelpPanel", typeof(HelpPanels) },
             { "NewProjectHelpPanel", typeof(HelpPanels) },
@@ -431,8 +432,7 @@ namespace Player
             {
                 editor.gameObject.SetActive(false);
             }
-            ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
-            quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
+            RoomEditor.SetUp(view.RoomEditorView);
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
             foreach (UsageChoiceData choice in TrayChoices)
             {

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using Point = OpenCVForUnity.Point;
+
+public class RoomBoxTests
+{
+    // The back wall of the photo, in pixels from the top left of a 540 x 960 photo: a corridor whose floor,
+    // ceiling and side walls run from the back wall's corners to the photo's corners.
+    private const int Width = 540, Height = 960, Left = 150, Right = 390, Top = 300, Bottom = 620;
+
+    private static RoomManager Room
+    {
+        get { return Singleton<ProjectEditor>.Instance.SharedRoomInstance; }
+    }
+
+    private static Color RoomColor(int x, int y)
+    {
+        if (x >= Left && x <= Right && y >= Top && y <= Bottom)
+        {
+            return new Color(0.78f, 0.75f, 0.67f);
+        }
+        float t = y > Bottom ? (y - Bottom) / (float)(Height - Bottom) : y < Top ? (Top - y) / (float)Top : -1f;
+        if (t >= 0f && x >= Left * (1f - t) && x <= Right + (Width - Right) * t)
+        {
+            return y > Bottom ? new Color(0.47f, 0.35f, 0.24f) : new Color(0.92f, 0.92f, 0.92f);
+        }
+        return new Color(0.63f, 0.59f, 0.51f);
+    }
+
+    // A new project from the album photo of the room: the room editor shows the quad editor.
+    private static AppScene NewRoomProject()
+    {
+        AppScene scene = new AppScene();
+        Texture2D photo = new Texture2D(Width, Height, TextureFormat.RGB24, false);
+        photo.SetPixels(Enumerable.Range(0, Width * Height).Select(i => RoomColor(i % Width, Height - 1 - i / Width)).ToArray());
+        string path = Path.Combine(scene.DataPath, "room.png");
+        File.WriteAllBytes(path, photo.EncodeToPNG());
+        Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", path);
+        try
+        {
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is NewProjectView));
+            scene.Do("call NewProjectView GetPhotoFromCameraRollForNewProject");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("QuadEditorContainer")));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GENIE_ALBUM_IMAGE", null);
+        }
+        return scene;
+    }
+
+    // The photo's point (pixels from its top left) on the 1080 x 1920 screen (origin bottom-left).
+    private static string OnScreen(float x, float y)
+    {
+        return (x * 2f) + "," + (1920f - y * 2f);
+    }
+
+    // Where the room's seam shows in the photo (pixels from its top left).
+    private static LineSegment Projected(EdgeType.EdgeCode code)
+    {
+        LineSegment segment = new LineSegment();
+        Assert.True(Room.CreateSeamsSet()[code].EdgeToImageSpaceSegment(ref segment, new Vector2(Width, Height)));
+        return segment;
+    }
+
+    // The user drags the quad's corners onto the back wall's corners and applies it.
+    private static void FitToBackWall(AppScene scene)
+    {
+        scene.Do("drag PolyEditorUI 324,1248 " + OnScreen(Left, Top));
+        scene.Do("drag PolyEditorUI 756,1248 " + OnScreen(Right, Top));
+        scene.Do("drag PolyEditorUI 756,672 " + OnScreen(Right, Bottom));
+        scene.Do("drag PolyEditorUI 324,672 " + OnScreen(Left, Bottom));
+        Assert.Contains("FeedbackText \"BACKWALL\"", scene.Do("screen"));
+        scene.Do("call PolyEditorUI OnPolyApplySelected");
+        Assert.Contains("PhotoMatcherOwnedRoom", scene.Do("screen"));
+        Assert.True(scene.RunUntil(() => !scene.Do("screen").Contains("PhotoMatcherOwnedRoom")));
+    }
+
+    [Fact]
+    public void QuadOnTheBackWallFitsTheRoomToThePhotoAndANonConvexQuadIsRefused()
+    {
+        using (AppScene scene = NewRoomProject())
+        {
+            PolyEditorUI quad = Object.FindObjectOfType<PolyEditorUI>();
+            List<Point> start = quad.PolyLine.PolyPoints.Select(p => new Point(p.x, p.y)).ToList();
+            scene.Do("drag PolyEditorUI 324,1248 900,400");
+            Assert.Equal(start.Select(p => p.ToString()), quad.PolyLine.PolyPoints.Select(p => p.ToString()));
+            Assert.True(Projected(EdgeType.EdgeCode.BackFloor).Pt1.y > Height);
+
+            FitToBackWall(scene);
+            LineSegment floor = Projected(EdgeType.EdgeCode.BackFloor);
+            Assert.InRange(floor.Pt1.y, Bottom - 5, Bottom + 5);
+            Assert.InRange(floor.Pt2.y, Bottom - 5, Bottom + 5);
+            Assert.InRange(Projected(EdgeType.EdgeCode.RightBack).Pt1.x, Right - 5, Right + 5);
+            float yaw = Room.GetRoomCamera().transform.rotation.eulerAngles.y;
+            Assert.True(yaw < 1f || yaw > 359f);
+        }
+    }
+}
