@@ -317,7 +317,7 @@ public class AnalysisTestView : ViewController
          roomMatcher = null ;
      }
      DestroyRoom() ;
-     roomMatcher = new RoomPhotoMatcher(currentMat, Room, new RoomPhotoMatcher.RoomMatchResultHandler(OnRoomMatchUpdate)) ;
+     roomMatcher = new RoomPhotoMatcher(currentMat, Room, new RoomPhotoMatcher.RoomMatchResultHandler(OnRoomMatchUpdate), AddToHistory) ;
      return roomMatcher ;
  }
 

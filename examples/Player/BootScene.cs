@@ -45,6 +45,7 @@ namespace Player
             editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>();
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
+            RoomEditor.SetUpAnalysis(editor.Settings.DefaultAnalysisSettings);
 
             ApplicationModel app = Add<ApplicationModel>(scene);
             app.RootCanvas = rootCanvas;

@@ -51,6 +51,7 @@ namespace Player
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
             { "ControlPointPrefab", typeof(PolyEditorUIControlPoint) },
+            { "AnalysisTestViewPrefab", typeof(AnalysisTestView) },
             { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
             { "HomeHelpPanel", typeof(HelpPanels) },
             { "NewProjectHelpPanel", typeof(HelpPanels) },

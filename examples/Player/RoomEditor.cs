@@ -12,6 +12,25 @@ namespace Player
             new Vector2(0.3f, 0.65f), new Vector2(0.7f, 0.65f), new Vector2(0.7f, 0.35f), new Vector2(0.3f, 0.35f),
         };
 
+        // The photo analysis as the inspector sets it up: a quarter-size, blurred, equalized grey image,
+        // scaled back for the edge and line search.
+        public static void SetUpAnalysis(RoomPhotoAnalysisConfig config)
+        {
+            RoomPhotoAnalysisConfig.AnalysisOperationType[] ops =
+            {
+                RoomPhotoAnalysisConfig.AnalysisOperationType.Downscale,
+                RoomPhotoAnalysisConfig.AnalysisOperationType.EarlyBlur,
+                RoomPhotoAnalysisConfig.AnalysisOperationType.Grayscale,
+                RoomPhotoAnalysisConfig.AnalysisOperationType.HistorgramEqualize,
+                RoomPhotoAnalysisConfig.AnalysisOperationType.Upscale,
+            };
+            config.EarlyBlurKernal = 3;
+            for (int i = 0; i < ops.Length; i++)
+            {
+                config.OpsList.Add(new RoomPhotoAnalysisConfig.AnalysisStep { Order = i, Op = ops[i] });
+            }
+        }
+
         public static void SetUp(RoomEditorViewComponent editor)
         {
             ImageQuadEditor quadEditor = editor.QuadEditor;

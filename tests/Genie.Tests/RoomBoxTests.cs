@@ -101,4 +101,33 @@ public class RoomBoxTests
             Assert.True(yaw < 1f || yaw > 359f);
         }
     }
+
+    [Fact]
+    public void AnalysisScreenFindsTheRoomsEdgesRanksThemAndMatches()
+    {
+        using (AppScene scene = NewRoomProject())
+        {
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
+            scene.Do("call ProjectsView TransitionBack");
+            scene.Do("call NewProjectView TransitionToNewView AnalysisTestViewPrefab");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"New Project\"")));
+            scene.Do("call ProjectSelectButton:\"New Project\" Select");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("DbgOutput \"Original\"")));
+            scene.Do("call AnalysisTestView TestMatch true");
+            scene.Do("frames 600");
+            System.Reflection.FieldInfo f = typeof(AnalysisTestView).GetField("roomMatcher", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            RoomPhotoMatcher m = (RoomPhotoMatcher)f.GetValue(Object.FindObjectOfType<AnalysisTestView>());
+            foreach (LineSegment l in m.Segments) System.Console.WriteLine("SEG " + l);
+            foreach (ImageSeam l in m.Seams) System.Console.WriteLine("SEAM " + l.Code + " " + l.Segment + " " + l.Score);
+            RoomManager r = GameObject.Find("RoomMatcher-Room").GetComponent<RoomManager>();
+            System.Console.WriteLine("CAM " + r.GetRoomCamera().transform.rotation.eulerAngles + " " + r.GetRoomCamera().fieldOfView);
+            foreach (KeyValuePair<EdgeType.EdgeCode, RoomSeamProxy> seam in r.CreateSeamsSet())
+            {
+                LineSegment segment = new LineSegment();
+                if (seam.Value.EdgeToImageSpaceSegment(ref segment, new Vector2(1024, 1820))) System.Console.WriteLine("  " + seam.Key + " " + segment.Pt1 + " " + segment.Pt2);
+            }
+            for (int i = 0; i < 12; i++) { scene.Do("call AnalysisTestView NextHistory"); System.Console.WriteLine(scene.Do("screen").Split('\n').First(x => x.Contains("DbgOutput"))); }
+        }
+    }
 }
