@@ -6,8 +6,9 @@
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
 //                                 passes that prefab, as a button wired to it in the inspector does.
 //   pause / resume                the user leaves the app / comes back to it.
-//   drag TARGET X,Y X,Y           one finger drags on TARGET's ScreenTransformGesture from one screen point
-//                                 to the other, over a few frames.
+//   drag TARGET X,Y X,Y           one finger drags from one screen point to the other over a few frames: on
+//                                 TARGET's ScreenTransformGesture, or pressing TARGET (a control taking
+//                                 pointer-down) and moving on the screen.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
@@ -50,7 +51,16 @@ namespace Player
                     {
                         return "usage: drag TARGET X,Y X,Y";
                     }
-                    return Drag(words[1], (Vector2)Convert(words[2], typeof(Vector2), null), (Vector2)Convert(words[3], typeof(Vector2), null));
+                    try
+                    {
+                        return Drag(words[1], (Vector2)Convert(words[2], typeof(Vector2), null), (Vector2)Convert(words[3], typeof(Vector2), null));
+                    }
+                    catch (Exception e)
+                    {
+                        // As Unity does for a touch handler that throws: the error is logged and the app goes on.
+                        Debug.LogException(e);
+                        return string.Empty;
+                    }
                 case "screen":
                     return Screen();
                 case "frames":
@@ -167,9 +177,22 @@ namespace Player
             const int steps = 8;
             Component component = Find(target);
             TouchScript.Gestures.ScreenTransformGesture gesture = component == null ? null : component.GetComponent<TouchScript.Gestures.ScreenTransformGesture>();
+            if (gesture == null && component is UnityEngine.EventSystems.IPointerDownHandler)
+            {
+                TouchScript.TouchManagerInstance touches = (TouchScript.TouchManagerInstance)TouchScript.TouchManager.Instance;
+                touches.BeginTouches(from);
+                ((UnityEngine.EventSystems.IPointerDownHandler)component).OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = from });
+                for (int i = 1; i <= steps; i++)
+                {
+                    touches.MoveTouches(from + (to - from) * i / steps);
+                    Frames(1);
+                }
+                touches.EndTouches();
+                return string.Empty;
+            }
             if (gesture == null)
             {
-                return "no active " + target + " with a ScreenTransformGesture";
+                return "no active " + target + " with a ScreenTransformGesture or taking pointer-down";
             }
             gesture.BeginTransform(from, 1);
             for (int i = 0; i < steps; i++)

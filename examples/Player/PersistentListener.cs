@@ -11,16 +11,19 @@ namespace Player
         public Selectable Source;
         public MonoBehaviour Target;
         public string Method;
+        // The argument the inspector gave the call, if any (else the event's value is passed).
+        public Object Argument;
 
         /// <summary>
         /// Wires source's event (a button's click, a toggle's change, an input field's text change) to target's method.
         /// </summary>
-        public static void Add(Selectable source, MonoBehaviour target, string method)
+        public static void Add(Selectable source, MonoBehaviour target, string method, Object argument = null)
         {
             PersistentListener listener = source.gameObject.AddComponent<PersistentListener>();
             listener.Source = source;
             listener.Target = target;
             listener.Method = method;
+            listener.Argument = argument;
         }
 
         private void Awake()
@@ -44,6 +47,10 @@ namespace Player
 
         private void Invoke(params object[] arguments)
         {
+            if (Argument != null)
+            {
+                arguments = new object[] { Argument };
+            }
             Target.GetType().GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, arguments);
         }
     }

@@ -14,6 +14,7 @@ namespace Player
         private const float HalfSize = PlaneScale * SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT / 2f;
         private const int SurfaceCount = 6;
         private const int EdgeCount = 8;
+        private const float DefaultHeight = 3f;
 
         /// <summary>
         /// The room box: RoomManager and RoomGridView on the root, the room camera, and AllSurfaces
@@ -64,6 +65,9 @@ namespace Player
             grid.roomParent = allSurfaces;
             grid.DefaultRoomCamera = camera;
             RoomManager room = root.AddComponent<RoomManager>();
+            // A room reset to its default size is as tall as a room (the camera at half its height), so the
+            // camera keeps RoomManager's minimum distance from the floor and the ceiling.
+            room.DefaultHeight = DefaultHeight;
             room.AllSurfaces = allSurfaces;
             room.EdgeRenderer = edges;
             room.RulerRenderer = ruler;
@@ -119,6 +123,9 @@ namespace Player
             sensor.gameObject.AddComponent<Collider>().size = new Vector3(SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT, 0f, SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT);
             surface.Sensor = sensor;
             Placeholders.Fill(surface);
+            // The move widget's buttons are small meshes, coloured when the surface is selected.
+            surface.MoveWidget.InnerButton.AddComponent<MeshRenderer>();
+            surface.MoveWidget.OuterButton.AddComponent<MeshRenderer>();
             return surface;
         }
 

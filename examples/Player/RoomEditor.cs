@@ -1,6 +1,8 @@
 // The room editor of the project view as its prefab sets it up: the quad editor fills the screen over
-// the photo, starts from a quad in the middle of it and keeps it convex.
+// the photo in its container, starts from a quad in the middle of it and keeps it convex; the grid
+// editor's mode toggles and the arrows that pull an off-screen wall back in; the photo analysis settings.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -34,6 +36,7 @@ namespace Player
         public static void SetUp(RoomEditorViewComponent editor)
         {
             ImageQuadEditor quadEditor = editor.QuadEditor;
+            quadEditor.transform.SetParent(editor.QuadEditorContainer.transform, false);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             Vector2 screen = new Vector2(BootScene.ScreenWidth, BootScene.ScreenHeight);
             quadEditor.RoomImage.rectTransform.sizeDelta = screen;
@@ -41,6 +44,32 @@ namespace Player
             poly.rectTransform.sizeDelta = screen;
             poly.RectRelativeStartingPoly = StartingQuad;
             poly.RequireConvex = true;
+
+            // The grid editor's mode toggles are one group, each telling the controls which one changed.
+            GridEditUIControls grid = editor.GridEditorControls;
+            ToggleGroup modes = grid.gameObject.AddComponent<ToggleGroup>();
+            grid.MoveMode.isOn = true;
+            foreach (Toggle mode in new[] { grid.YawMode, grid.MoveMode, grid.RollMode, grid.PitchMode })
+            {
+                mode.group = modes;
+                PersistentListener.Add(mode, grid, "OnToggleChanged", mode);
+            }
+
+            // An arrow for each surface that can be off the screen, to pull it back in.
+            foreach (SurfaceManager.SurfaceType type in WallMovers)
+            {
+                GameObject arrow = new GameObject(type + "Mover");
+                arrow.AddComponent<RectTransform>();
+                arrow.transform.SetParent(editor.ScreenBasedMoveControls.transform, false);
+                UIWallMoverComponent mover = arrow.AddComponent<UIWallMoverComponent>();
+                mover.surfaceType = type;
+                Placeholders.Fill(mover);
+            }
         }
+
+        private static readonly SurfaceManager.SurfaceType[] WallMovers =
+        {
+            SurfaceManager.SurfaceType.LEFTWALL, SurfaceManager.SurfaceType.RIGHTWALL, SurfaceManager.SurfaceType.FLOOR, SurfaceManager.SurfaceType.CEILING,
+        };
     }
 }

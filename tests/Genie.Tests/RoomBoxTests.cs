@@ -97,6 +97,19 @@ public class RoomBoxTests
             Assert.InRange(floor.Pt1.y, Bottom - 5, Bottom + 5);
             Assert.InRange(floor.Pt2.y, Bottom - 5, Bottom + 5);
             Assert.InRange(Projected(EdgeType.EdgeCode.RightBack).Pt1.x, Right - 5, Right + 5);
+            RoomManager room = Room;
+            Transform cam = room.GetRoomCamera().transform;
+            System.Console.WriteLine("CAM pos " + cam.position + " fwd " + cam.forward + " right " + cam.right + " up " + cam.up);
+            foreach (KeyValuePair<SurfaceManager.SurfaceType, SurfaceManager> s in room.Surfaces)
+            {
+                System.Console.WriteLine(s.Key + " pos " + s.Value.transform.position + " up " + s.Value.transform.up + " ok " + room.CheckSurfaceVsCamera(s.Value) + " scale " + s.Value.transform.localScale);
+            }
+ foreach (KeyValuePair<EdgeType.EdgeCode, RoomSeamProxy> seam in room.CreateSeamsSet())
+            {
+                LineSegment segment = new LineSegment();
+                if (seam.Value.EdgeToImageSpaceSegment(ref segment, new Vector2(Width, Height))) System.Console.WriteLine("  " + seam.Key + " " + segment.Pt1 + " " + segment.Pt2);
+            }
+            System.Console.WriteLine("fov " + room.GetRoomCamera().fieldOfView + "valid " + room.ValidateMove() + " allsurf " + room.AllSurfaces.transform.localScale + " " + room.AllSurfaces.transform.position);
             float yaw = Room.GetRoomCamera().transform.rotation.eulerAngles.y;
             Assert.True(yaw < 1f || yaw > 359f);
         }
