@@ -433,7 +433,7 @@ namespace Player
             {
                 editor.gameObject.SetActive(false);
             }
-            RoomEditor.SetUp(view.RoomEditorView);
+            RoomEditor.SetUp(view);
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
             foreach (UsageChoiceData choice in TrayChoices)
             {

@@ -19,7 +19,8 @@ namespace Player
         /// <summary>
         /// The room box: RoomManager and RoomGridView on the root, the room camera, and AllSurfaces
         /// holding the surfaces (five SurfaceManagers the room edits, and the front wall behind the
-        /// camera), the furniture and counter parents, the edge lines, the ruler and the sizer object.
+        /// camera), the furniture and counter parents, the edge lines, the ruler and the sizer object; and
+        /// the reflection probe.
         /// </summary>
         public static GameObject BuildRoom()
         {
@@ -61,6 +62,8 @@ namespace Player
             Placeholders.Fill(sizer);
             sizer.gameObject.SetActive(false);
 
+            ReflectionProbeHelper reflections = Reflections(root);
+
             RoomGridView grid = root.AddComponent<RoomGridView>();
             grid.roomParent = allSurfaces;
             grid.DefaultRoomCamera = camera;
@@ -72,7 +75,32 @@ namespace Player
             room.EdgeRenderer = edges;
             room.RulerRenderer = ruler;
             room.SizerObject = sizer;
+            room.ReflectionProbeHelper = reflections;
             return root;
+        }
+
+        // The room's reflection probe: a probe at the camera inside six planes that take the photo's cut-up
+        // surfaces (ReflectionProbeHelper places them over the room's surfaces).
+        private static ReflectionProbeHelper Reflections(GameObject root)
+        {
+            GameObject probe = Child(root, "ReflectionProbe");
+            probe.AddComponent<ReflectionProbe>();
+            probe.AddComponent<ReflectionProbeUpdater>();
+            ReflectionProbeHelper helper = probe.AddComponent<ReflectionProbeHelper>();
+            helper.BackWall = ProbeWall(probe, "BackWall");
+            helper.LeftWall = ProbeWall(probe, "LeftWall");
+            helper.RightWall = ProbeWall(probe, "RightWall");
+            helper.FrontWall = ProbeWall(probe, "FrontWall");
+            helper.Ceiling = ProbeWall(probe, "Ceiling");
+            helper.Floor = ProbeWall(probe, "Floor");
+            return helper;
+        }
+
+        private static GameObject ProbeWall(GameObject probe, string name)
+        {
+            GameObject wall = Child(probe, name);
+            wall.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            return wall;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // The room editor of the project view as its prefab sets it up: the quad editor fills the screen over
 // the photo in its container, starts from a quad in the middle of it and keeps it convex; the grid
-// editor's mode toggles and the arrows that pull an off-screen wall back in; the photo analysis settings.
+// editor's mode toggles and the arrows that pull an off-screen wall back in; the painting toolbar's
+// reflections switch; the photo analysis settings.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,10 +34,12 @@ namespace Player
             }
         }
 
-        public static void SetUp(RoomEditorViewComponent editor)
+        public static void SetUp(ProjectView view)
         {
+            RoomEditorViewComponent editor = view.RoomEditorView;
             ImageQuadEditor quadEditor = editor.QuadEditor;
             quadEditor.transform.SetParent(editor.QuadEditorContainer.transform, false);
+            editor.QuadEditorContainer.SetActive(false);
             quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
             Vector2 screen = new Vector2(BootScene.ScreenWidth, BootScene.ScreenHeight);
             quadEditor.RoomImage.rectTransform.sizeDelta = screen;
@@ -65,6 +68,19 @@ namespace Player
                 mover.surfaceType = type;
                 Placeholders.Fill(mover);
             }
+            ReflectionsToggle(view);
+        }
+
+        // The painting toolbar's switch for the reflections of the room in glossy surfaces.
+        private static void ReflectionsToggle(ProjectView view)
+        {
+            PaintingToolbar toolbar = view.PaintingEditorView.GetComponentInChildren<PaintingToolbar>(true);
+            GameObject toggle = new GameObject("ReflectionsToggle");
+            toggle.AddComponent<RectTransform>();
+            toggle.transform.SetParent(toolbar.transform, false);
+            PaintingReflectionsToggle reflections = toggle.AddComponent<PaintingReflectionsToggle>();
+            Placeholders.Fill(reflections);
+            PersistentListener.Add(reflections, reflections, "ToggleReflectionSetting");
         }
 
         private static readonly SurfaceManager.SurfaceType[] WallMovers =

@@ -143,4 +143,37 @@ public class RoomBoxTests
             for (int i = 0; i < 12; i++) { scene.Do("call AnalysisTestView NextHistory"); System.Console.WriteLine(scene.Do("screen").Split('\n').First(x => x.Contains("DbgOutput"))); }
         }
     }
+
+    [Fact]
+    public void DiagReflections()
+    {
+        using (AppScene scene = NewRoomProject())
+        {
+            FitToBackWall(scene);
+            scene.Do("call RoomEditorViewComponent NextStep");
+            scene.Do("call RoomEditorViewComponent NextStep");
+            scene.Do("frames 200");
+            IO.Swagger.Model.Project project = Singleton<ProjectEditor>.Instance.Projects.CurrentProject;
+            Texture2D photo = null;
+            project.DefaultRoomImage(t => photo = t);
+            IO.Swagger.Model.ImageItem painted = new IO.Swagger.Model.ImageItem { Id = "painted", Image = new IO.Swagger.Model.FileItem { Id = "painted-image", Type = "image/png" } };
+            painted.SaveImageTexture(photo);
+            project.DefaultView().OutputImage = painted;
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
+            scene.Do("call ProjectSelectButton:\"New Project\" Select");
+            scene.Do("frames 200");
+            System.Console.WriteLine(Singleton<ApplicationModel>.Instance.CurrentViewController);
+            ReflectionProbeHelper helper = Room.ReflectionProbeHelper;
+            foreach (string w in new[] { "BackWall", "LeftWall", "RightWall", "Ceiling", "Floor", "FrontWall" })
+            {
+                GameObject go = (GameObject)typeof(ReflectionProbeHelper).GetField(w).GetValue(helper);
+                Texture2D t = go.GetComponent<Renderer>().material.mainTexture as Texture2D;
+                if (t == null) { System.Console.WriteLine(w + " none"); continue; }
+                Color[] px = t.GetPixels();
+                Color avg = new Color(px.Average(c => c.r), px.Average(c => c.g), px.Average(c => c.b));
+                System.Console.WriteLine(w + " " + t.width + "x" + t.height + " " + avg + " scale " + go.GetComponent<Renderer>().material.mainTextureScale);
+            }
+        }
+    }
 }
