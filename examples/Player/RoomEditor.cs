@@ -80,6 +80,8 @@ namespace Player
             toggle.transform.SetParent(toolbar.transform, false);
             PaintingReflectionsToggle reflections = toggle.AddComponent<PaintingReflectionsToggle>();
             Placeholders.Fill(reflections);
+            // a switch of its own, in no group
+            reflections.group = null;
             PersistentListener.Add(reflections, reflections, "ToggleReflectionSetting");
         }
 
