@@ -182,6 +182,9 @@ public class RoomBoxTests
             Assert.Contains("MeasureText \"2.8m\"", scene.Do("screen"));
             scene.Do("call RoomEditorViewComponent SwitchToFeet");
             Assert.Contains("MeasureText \"9' 1\"\"", scene.Do("screen"));
+            // dragging up makes the room taller
+            scene.Do("drag ScreenTransformGesture:PinchPanel 540,960 540,1560");
+            Assert.Contains("MeasureText \"12' 7\"\"", scene.Do("screen"));
             scene.Do("call RoomEditorViewComponent NextStep");
             Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("PaintingEditorView") && !scene.Do("screen").Contains("BusyDialog")));
             RoomView saved = Editor.Projects.GetProject(Editor.Projects.CurrentProjectId).DefaultView();
