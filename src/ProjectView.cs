@@ -49,6 +49,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
 	public GameObject SampleProjectsView;
 	public static SequenceHelpAffirmation OnSequenceCounterHelpAffirmation;
 	public static SequenceHelpAffirmation OnSequenceTileHelpAffirmation;
+	public static HelpRequestCoordinator HelpRequestManager = new HelpRequestCoordinator();
 	protected bool hasWarnedAboutInternetStatus = true;
 
 	private ProjectViewMode currentMode = ProjectViewMode.None;
@@ -89,6 +90,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
 
 				currentMode = value;
 				ProjectToolbar.Setup(currentMode);
+				ExecuteBecomeActiveHelpRequest();
 
 
 				if (currentMode == ProjectViewMode.EditingRoom) {
@@ -218,6 +220,27 @@ public class ProjectView : ViewController, IPointerDownHandler {
 
 	void HandleRoomEditCancel() {
 		RequestReturnToLastDecorateMode();
+	}
+
+	// call from the HelpToggle button: help shows the lesson of the current mode
+	public void HelpButtonToggle(bool value) {
+		HelpRequestManager.SetHelpPanel(LessonHelpPanel());
+		HelpRequestManager.ExecuteHelpRequest(value, GetComponent<HelpPanelTargets>().HelpPanelRectTransformTargets, 0);
+	}
+
+	private void ExecuteBecomeActiveHelpRequest() {
+		HelpRequestManager.SetHelpPanel(LessonHelpPanel());
+		HelpRequestManager.ExecuteBecomeActiveHelpRequest(GetComponent<HelpPanelTargets>().HelpPanelRectTransformTargets, 0);
+	}
+
+	private GameObject LessonHelpPanel() {
+		HelpOverlayView lessons = Singleton<ProjectEditor>.Instance.HelpOverlayView;
+		switch (CurrentMode) {
+			case ProjectViewMode.EditingRoom: return lessons.RoomEditorComboHelpPanel;
+			case ProjectViewMode.EditingCounters: return lessons.CounterHelpPanel;
+			case ProjectViewMode.EditingFurniture: return lessons.FurnitureHelpPanel;
+			default: return lessons.TileHelpPanel;
+		}
 	}
 
 	// call from MaterialBrowserToggle button
@@ -351,6 +374,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
 		base.WillResignActiveView(transitionDirection);
 		SetLatestProjectSource(ProjectSource.Unknown);
 		UnRegisterListeners();
+		HelpRequestManager.ExecuteResignActiveHelpRequest();
 
 		// Reset Zoom
 		Singleton<ProjectEditor>.Instance.Zoomable.ResetZoom();
@@ -374,6 +398,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
 
 		if (transitionDirection == ApplicationStateTransition.ApplicationStateTransitionDirection.BACK) {
 			MaterialSelector.Show();
+			ExecuteBecomeActiveHelpRequest();
 		}
 		else { 
 			Singleton<ApplicationModel>.Instance.ShowBusy("Loading project...");

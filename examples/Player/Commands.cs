@@ -168,6 +168,10 @@ namespace Player
             {
                 return null;
             }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return Find(type.Name + ":" + text);
+            }
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text);

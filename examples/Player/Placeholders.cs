@@ -86,6 +86,8 @@ namespace Player
             { "DefaultProjects", prefab => prefab.GetComponent<DefaultProjectSet>().Projects.Add(SampleProject) },
             { "DefaultProjectViewPrefab", SetUpProjectView },
             { "TextPromptDialogPrefab", SetUpTextPrompt },
+            { "DefaultRoomObjectManagerPrefab", prefab => prefab.GetComponent<RoomObjectManager>().RoomObjectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>() },
+            { "ProductSelectionButtonPrefab", prefab => PersistentListener.Add(prefab.GetComponent<Toggle>(), prefab.GetComponent<ProductSelectionButton>(), "MaterialSelected") },
             { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
         };
 
@@ -352,7 +354,8 @@ namespace Player
                 {
                     return Prefab(name).GetComponent(type);
                 }
-                for (Transform t = owner.transform.parent; t != null; t = t.parent)
+                // A back-reference to an ancestor (a transform field is a child of its own).
+                for (Transform t = owner.transform.parent; t != null && !typeof(Transform).IsAssignableFrom(type); t = t.parent)
                 {
                     Component ancestor = t.GetComponent(type);
                     if (ancestor != null)
@@ -420,13 +423,22 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls and its editors, hidden until their mode;
-        // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
-        // mode, with a button for each choice.
+        // The project view holds the substance test controls, the filter panel (shown by its toolbar button,
+        // with a help button of its own) and its editors, hidden until their mode; its quad editor's image
+        // keeps its aspect, and its tray, which a button hides and shows, offers a choice of products per
+        // editing mode.
         private static void SetUpProjectView(GameObject prefab)
         {
             ProjectView view = prefab.GetComponent<ProjectView>();
             Fill(Child(view, "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            FilterEditorViewComponent filters = Child(view, "FilterEditorView").gameObject.AddComponent<FilterEditorViewComponent>();
+            Fill(filters);
+            filters.warmthColorRangeCounters = new[] { new Color(1f, 0.85f, 0.7f), Color.white, new Color(0.8f, 0.9f, 1f) };
+            filters.GetComponentInChildren<HelpToggle>().name = "FilterHelpToggle";
+            filters.gameObject.SetActive(false);
+            MaterialTrayVisibilityHandler trayVisibility = view.MaterialSelector.gameObject.AddComponent<MaterialTrayVisibilityHandler>();
+            trayVisibility.TrayTransform = (RectTransform)view.MaterialSelector.transform;
+            Fill(trayVisibility);
             foreach (Component editor in new Component[] { view.RoomEditorView, view.CounterEditorView, view.FurnitureEditorView, view.PaintingEditorView })
             {
                 editor.gameObject.SetActive(false);
@@ -438,7 +450,11 @@ namespace Player
             {
                 trayModes.OrderedChoices.Add(choice);
                 trayModes.DefaultsCategories.Add(new ExpandableTrayModeControl.DefaultSetting { label = choice.Label, mode = choice.RequiresMode });
-                UsageChoiceControl button = Child(trayModes, choice.Label + "Choice").gameObject.AddComponent<UsageChoiceControl>();
+            }
+            // The selected choice has its own button; the others one each, hidden while the tray is closed.
+            for (int i = 1; i < TrayChoices.Length; i++)
+            {
+                UsageChoiceControl button = Child(trayModes, "Choice" + i).gameObject.AddComponent<UsageChoiceControl>();
                 Fill(button);
                 trayModes.ChoiceButtons.Add(button);
             }

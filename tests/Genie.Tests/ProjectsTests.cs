@@ -8,12 +8,12 @@ using Xunit;
 
 public class ProjectsTests
 {
-    private static ProjectCache Projects
+    internal static ProjectCache Projects
     {
         get { return Singleton<ProjectEditor>.Instance.Projects; }
     }
 
-    private static string CurrentView
+    internal static string CurrentView
     {
         get
         {
@@ -29,9 +29,9 @@ public class ProjectsTests
     }
 
     // The app as the Player starts it: the home view is up.
-    private static AppScene Started()
+    internal static AppScene Started(string catalogPath = null)
     {
-        AppScene scene = new AppScene();
+        AppScene scene = new AppScene(catalogPath: catalogPath);
         Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
         return scene;
     }
@@ -55,7 +55,7 @@ public class ProjectsTests
         }
     }
 
-    private static void OpenSample(AppScene scene)
+    internal static void OpenSample(AppScene scene)
     {
         scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));

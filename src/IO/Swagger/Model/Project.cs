@@ -184,9 +184,10 @@ namespace IO.Swagger.Model {
       image.LoadImage(onLoaded);
     }
 
+    // The rendered room's thumbnail when there is one, else the photo's.
     public void DefaultThumbnail(Action<Texture2D> onLoaded)
     {
-      ImageItem image = DefaultPhotoImage();
+      ImageItem image = DefaultThumbnailImage();
       if (image == null)
       {
         onLoaded(null);
@@ -223,11 +224,17 @@ namespace IO.Swagger.Model {
 
     public void UnloadDefaultThumbnail()
     {
-      ImageItem image = DefaultPhotoImage();
+      ImageItem image = DefaultThumbnailImage();
       if (image != null)
       {
         image.UnloadThumbnail();
       }
+    }
+
+    private ImageItem DefaultThumbnailImage()
+    {
+      RoomView view = DefaultView();
+      return view != null && view.CompositeImage != null && view.CompositeImage.ImageTextureFileExists() ? view.CompositeImage : DefaultPhotoImage();
     }
 
     private ImageItem DefaultPhotoImage()
