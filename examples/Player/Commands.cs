@@ -4,7 +4,9 @@
 //                                 whose object or children show that text, else the one on a card
 //                                 showing it). An ARG that names a field of that component passes the
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
-//                                 passes that prefab, as a button wired to it in the inspector does.
+//                                 passes that prefab, as a button wired to it in the inspector does;
+//                                 for a component parameter, an ARG naming an object (or its label)
+//                                 passes that object's component.
 //   pause / resume                the user leaves the app / comes back to it.
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
