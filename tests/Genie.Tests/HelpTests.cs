@@ -81,6 +81,10 @@ public class HelpTests
             // Picking a tile in the tray is the tile lesson's first step.
             scene.Do("call Toggle:ProductSelectionButton(Clone) OnPointerClick null");
             Assert.True(lesson.HelpSteps[0].Affirmation.activeSelf);
+            // Its next step: turning the tiles.
+            scene.Do("call SequenceHelpPanel AffirmationCompleted 0");
+            scene.Do("call PaintingToolbar ButtonRotate");
+            Assert.True(lesson.HelpSteps[1].Affirmation.activeSelf);
 
             scene.Do("call ProjectView RequestEditGrid");
             scene.Do("frames 1");
