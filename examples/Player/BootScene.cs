@@ -27,6 +27,11 @@ namespace Player
             GameObject alertCanvas = Canvas("AlertCanvas", scene);
             Add<EventSystem>(scene);
             Add<Camera>(scene).gameObject.name = "Main Camera";
+            // Help's canvas above the views: the overlay panel it shows while help is on.
+            Help help = Canvas("HelpCanvas", scene).AddComponent<Help>();
+            help.MainUICanvas = rootCanvas.transform;
+            Placeholders.Fill(help);
+            help.NewHelpOverlayPanel.SetActive(false);
 
             ServiceConfiguration service = Add<ServiceConfiguration>(scene);
             service.ApiUrlBase = apiUrl;
@@ -42,6 +47,7 @@ namespace Player
             Placeholders.Fill(editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>());
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
+            RoomEditor.SetUpAnalysis(editor.Settings.DefaultAnalysisSettings);
 
             ApplicationModel app = Add<ApplicationModel>(scene);
             app.RootCanvas = rootCanvas;

@@ -4,13 +4,17 @@
 //                                 whose object or children show that text, else the one on a card
 //                                 showing it). An ARG that names a field of that component passes the
 //                                 field's value (a prefab, say); an ARG naming a prefab of Placeholders
-//                                 passes that prefab, as a button wired to it in the inspector does.
+//                                 passes that prefab, as a button wired to it in the inspector does;
+//                                 for a component parameter, an ARG naming an object (or its label)
+//                                 passes that object's component.
 //   pause / resume                the user leaves the app / comes back to it.
+//   drag TARGET X,Y X,Y           one finger drags from one screen point to the other over a few frames: on
+//                                 TARGET's ScreenTransformGesture, or pressing TARGET (a control taking
+//                                 pointer-down) and moving on the screen.
+//   drag SOURCE X,Y X,Y TARGET    a finger drags SOURCE (a tray button) onto TARGET (the room's drop zone).
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
-//   touch down|move X,Y [X,Y ...] fingers go down at, or move to, screen points; touch up lifts them.
-//   drag SOURCE X,Y X,Y TARGET    a finger drags SOURCE (a tray button) onto TARGET (the room's drop zone).
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -20,7 +24,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using TouchScript;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -47,6 +50,23 @@ namespace Player
                         return "usage: call TARGET METHOD [ARG ...]";
                     }
                     return Call(words[1], words[2], words.Skip(3).ToList());
+                case "drag":
+                    if (words.Count < 4)
+                    {
+                        return "usage: drag TARGET X,Y X,Y";
+                    }
+                    try
+                    {
+                        Vector2 from = (Vector2)Convert(words[2], typeof(Vector2), null);
+                        Vector2 to = (Vector2)Convert(words[3], typeof(Vector2), null);
+                        return words.Count > 4 ? DragAndDrop(words[1], from, to, words[4]) : Drag(words[1], from, to);
+                    }
+                    catch (Exception e)
+                    {
+                        // As Unity does for a touch handler that throws: the error is logged and the app goes on.
+                        Debug.LogException(e);
+                        return string.Empty;
+                    }
                 case "screen":
                     return Screen();
                 case "frames":
@@ -61,31 +81,6 @@ namespace Player
                     float[] xyz = words[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Input.SetAcceleration(new Vector3(xyz[0], xyz[1], xyz[2]));
                     return string.Empty;
-                case "touch":
-                    if (words.Count < 2)
-                    {
-                        return "usage: touch down|move X,Y [X,Y ...] | touch up";
-                    }
-                    Vector2[] points = words.Skip(2).Select(p => { float[] xy = Floats(p); return new Vector2(xy[0], xy[1]); }).ToArray();
-                    if (words[1] == "down")
-                    {
-                        ((TouchManagerInstance)TouchManager.Instance).BeginTouches(points);
-                    }
-                    else if (words[1] == "move")
-                    {
-                        ((TouchManagerInstance)TouchManager.Instance).MoveTouches(points);
-                    }
-                    else
-                    {
-                        ((TouchManagerInstance)TouchManager.Instance).EndTouches();
-                    }
-                    return string.Empty;
-                case "drag":
-                    if (words.Count < 5)
-                    {
-                        return "usage: drag SOURCE X,Y X,Y TARGET";
-                    }
-                    return Drag(words[1], Floats(words[2]), Floats(words[3]), words[4]);
                 case "pause":
                     PlayerLoop.SendApplicationFocus(false);
                     PlayerLoop.SendApplicationPause(true);
@@ -128,12 +123,19 @@ namespace Player
             {
                 return candidates.FirstOrDefault();
             }
-            // A hidden view is named by its object, as a button that shows it is wired to it.
             return candidates.FirstOrDefault(c => c.gameObject.name == parts[1])
                 ?? candidates.FirstOrDefault(c => Shows(c.gameObject, parts[1]))
-                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]))
-                ?? LiveObjects().SelectMany(go => go.GetComponentsInChildren<Component>(true))
-                    .FirstOrDefault(c => c.GetType().Name == parts[0] && c.gameObject.name == parts[1]);
+                ?? candidates.FirstOrDefault(c => c.transform.parent != null && Shows(c.transform.parent.gameObject, parts[1]));
+        }
+
+        // A hidden component that TARGET names by type or Type:ObjectName: a listener may call a panel that
+        // is not showing yet (a help panel's DisplayHelp).
+        private static Component FindHidden(string target)
+        {
+            string[] parts = target.Split(new[] { ':' }, 2);
+            return PlayerLoop.SceneObjects.Where(go => go.activeInHierarchy)
+                .SelectMany(go => go.GetComponentsInChildren<Component>(true))
+                .FirstOrDefault(c => c.GetType().Name == parts[0] && (parts.Length == 1 || c.gameObject.name == parts[1]));
         }
 
         // Whether a text of the object or of its children reads text: a button known by its label.
@@ -144,7 +146,7 @@ namespace Player
 
         private static string Call(string target, string methodName, List<string> args)
         {
-            Component component = Find(target);
+            Component component = Find(target) ?? FindHidden(target);
             if (component == null)
             {
                 return "no active " + target;
@@ -175,31 +177,62 @@ namespace Player
             return method.ReturnType == typeof(void) ? string.Empty : "= " + result;
         }
 
+        // A finger goes down at from, moves to to in a few steps a frame apart, and is lifted.
+        private static string Drag(string target, Vector2 from, Vector2 to)
+        {
+            const int steps = 8;
+            Component component = Find(target);
+            TouchScript.Gestures.ScreenTransformGesture gesture = component == null ? null : component.GetComponent<TouchScript.Gestures.ScreenTransformGesture>();
+            if (gesture == null && component is UnityEngine.EventSystems.IPointerDownHandler)
+            {
+                TouchScript.TouchManagerInstance touches = (TouchScript.TouchManagerInstance)TouchScript.TouchManager.Instance;
+                touches.BeginTouches(from);
+                ((UnityEngine.EventSystems.IPointerDownHandler)component).OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { position = from });
+                for (int i = 1; i <= steps; i++)
+                {
+                    touches.MoveTouches(from + (to - from) * i / steps);
+                    Frames(1);
+                }
+                touches.EndTouches();
+                return string.Empty;
+            }
+            if (gesture == null)
+            {
+                return "no active " + target + " with a ScreenTransformGesture or taking pointer-down";
+            }
+            gesture.BeginTransform(from, 1);
+            for (int i = 0; i < steps; i++)
+            {
+                gesture.Transform((to - from) / steps, 1f);
+                Frames(1);
+            }
+            gesture.EndTransform();
+            return string.Empty;
+        }
+
         /// <summary>
         /// A finger drags SOURCE (a tray button) from one screen point onto TARGET (a drop zone) and lets go at
         /// the other, in a few steps, as the event system sends it: a potential drag and its beginning to the
         /// source, the pointer entering the target, the drags, then the drop on the target and the drag's end.
         /// </summary>
-        private static string Drag(string sourceName, float[] from, float[] to, string targetName)
+        private static string DragAndDrop(string sourceName, Vector2 from, Vector2 to, string targetName)
         {
+            const int steps = 4;
             Component source = Find(sourceName);
             Component target = Find(targetName);
             if (source == null || target == null)
             {
                 return "no active " + (source == null ? sourceName : targetName);
             }
-            const int steps = 4;
-            Vector2 start = new Vector2(from[0], from[1]);
-            Vector2 end = new Vector2(to[0], to[1]);
-            PointerEventData pointer = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, delta = (end - start) / steps, pointerDrag = source.gameObject };
-            TouchManagerInstance touches = (TouchManagerInstance)TouchManager.Instance;
-            touches.BeginTouches(start);
+            PointerEventData pointer = new PointerEventData(EventSystem.current) { position = from, pressPosition = from, delta = (to - from) / steps, pointerDrag = source.gameObject };
+            TouchScript.TouchManagerInstance touches = (TouchScript.TouchManagerInstance)TouchScript.TouchManager.Instance;
+            touches.BeginTouches(from);
             Send<IInitializePotentialDragHandler>(source, h => h.OnInitializePotentialDrag(pointer));
             Send<IBeginDragHandler>(source, h => h.OnBeginDrag(pointer));
             Send<IPointerEnterHandler>(target, h => h.OnPointerEnter(pointer));
             for (int i = 1; i <= steps; i++)
             {
-                pointer.position = start + (end - start) * (i / (float)steps);
+                pointer.position = from + (to - from) * i / steps;
                 touches.MoveTouches(pointer.position);
                 Send<IDragHandler>(source, h => h.OnDrag(pointer));
                 Frames(1);
@@ -218,14 +251,9 @@ namespace Player
             }
         }
 
-        private static float[] Floats(string text)
-        {
-            return text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
-        }
-
         private static object Convert(string text, Type type, Component component)
         {
-            FieldInfo field = component.GetType().GetField(text, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo field = component == null ? null : component.GetType().GetField(text, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (field != null && type.IsAssignableFrom(field.FieldType))
             {
                 return field.GetValue(component);
@@ -240,22 +268,16 @@ namespace Player
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                return Find(text);
+                return Find(type.Name + ":" + text);
             }
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text);
             }
-            if (type == typeof(Vector2) || type == typeof(Vector3))
+            if (type == typeof(Vector2))
             {
-                float[] xyz = Floats(text);
-                return type == typeof(Vector2) ? (object)new Vector2(xyz[0], xyz[1]) : new Vector3(xyz[0], xyz[1], xyz.Length > 2 ? xyz[2] : 0f);
-            }
-            if (type == typeof(PointerEventData))
-            {
-                // A press on a button at a screen point.
-                float[] xy = Floats(text);
-                return new PointerEventData(EventSystem.current) { position = new Vector2(xy[0], xy[1]), pressPosition = new Vector2(xy[0], xy[1]) };
+                string[] xy = text.Split(',');
+                return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
             }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }

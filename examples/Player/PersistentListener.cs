@@ -11,25 +11,33 @@ namespace Player
         public Selectable Source;
         public MonoBehaviour Target;
         public string Method;
+        // The argument the inspector gave the call, if any (else the event's value is passed).
+        public Object Argument;
 
         /// <summary>
-        /// Wires source's event (a button's click, an input field's text change) to target's method.
+        /// Wires source's event (a button's click, a toggle's change, an input field's text change) to target's method.
         /// </summary>
-        public static void Add(Selectable source, MonoBehaviour target, string method)
+        public static void Add(Selectable source, MonoBehaviour target, string method, Object argument = null)
         {
             PersistentListener listener = source.gameObject.AddComponent<PersistentListener>();
             listener.Source = source;
             listener.Target = target;
             listener.Method = method;
+            listener.Argument = argument;
         }
 
         private void Awake()
         {
             Button button = Source as Button;
             InputField input = Source as InputField;
+            Toggle toggle = Source as Toggle;
             if (button != null)
             {
                 button.onClick.AddListener(() => Invoke());
+            }
+            else if (toggle != null)
+            {
+                toggle.onValueChanged.AddListener(value => Invoke(value));
             }
             else if (input != null)
             {
@@ -39,6 +47,10 @@ namespace Player
 
         private void Invoke(params object[] arguments)
         {
+            if (Argument != null)
+            {
+                arguments = new object[] { Argument };
+            }
             Target.GetType().GetMethod(Method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, arguments);
         }
     }

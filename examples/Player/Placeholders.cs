@@ -50,6 +50,19 @@ namespace Player
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
+            { "ControlPointPrefab", typeof(PolyEditorUIControlPoint) },
+            { "AnalysisTestViewPrefab", typeof(AnalysisTestView) },
+            { "IntroDialogPrefab", typeof(ScreenIntroDialogController) },
+            { "HomeHelpPanel", typeof(HelpPanels) },
+            { "NewProjectHelpPanel", typeof(HelpPanels) },
+            { "MyWorkshopViewHelpPanel", typeof(HelpPanels) },
+            { "MaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "MyMaterialBrowserHelpPanel", typeof(HelpPanels) },
+            { "FilterHelpPanel", typeof(HelpPanels) },
+            { "CounterHelpPanel", typeof(SequenceHelpPanel) },
+            { "TileHelpPanel", typeof(SequenceHelpPanel) },
+            { "RoomEditorComboHelpPanel", typeof(SequenceHelpPanel) },
+            { "FurnitureHelpPanel", typeof(SequenceHelpPanel) },
             { "RectangularCounterPrefab", typeof(Counter) },
             { "RoundEdgeCounterPrefab", typeof(CompositeCounter) },
             { "WaterfallCounterPrefab", typeof(CompositeCounter) },
@@ -86,7 +99,7 @@ namespace Player
             { "DefaultProjectViewPrefab", SetUpProjectView },
             { "TextPromptDialogPrefab", SetUpTextPrompt },
             { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
-            { "ProductSelectionButtonPrefab", prefab => Fill(prefab.AddComponent<Draggable>()) },
+            { "ProductSelectionButtonPrefab", SetUpProductButton },
             { "DefaultRoomObjectManagerPrefab", SetUpRoomObjectManager },
         };
 
@@ -180,6 +193,11 @@ namespace Player
             }
             UsageChoices(component as UsageButtonsControl);
             HelpTargets(component as HelpPanelTargets);
+            HelpButton(component);
+            HelpDialogs(component as HelpPanels);
+            HelpSteps(component as SequenceHelpPanel);
+            PromoVideo(component as PagedDesignBrowserView);
+            CameraRollHelp(component as NewProjectView);
             TableCells(component as ResizeableTextTableRow);
             DetailTable(component as MaterialDetailView);
         }
@@ -216,6 +234,75 @@ namespace Player
             {
                 targets.HelpPanelRectTransformTargets = new[] { (RectTransform)Child(targets, "HelpTarget"), (RectTransform)Child(targets, "LikeHelpTarget") };
             }
+        }
+
+        // A view's help button: a HelpToggle (with the image it hides while help shows) that the inspector
+        // wires to the view's HelpButtonToggle; the view holds the targets its help points at.
+        private static void HelpButton(Component view)
+        {
+            if (view.GetType().GetMethod("HelpButtonToggle", new[] { typeof(bool) }) == null)
+            {
+                return;
+            }
+            Transform button = Child(view, "HelpToggle");
+            button.gameObject.AddComponent<Image>();
+            PersistentListener.Add(button.gameObject.AddComponent<HelpToggle>(), (MonoBehaviour)view, "HelpButtonToggle");
+            if (view.GetComponent<HelpPanelTargets>() == null)
+            {
+                Fill(view.gameObject.AddComponent<HelpPanelTargets>());
+            }
+        }
+
+        // A help panel's dialogs: one for each of the view's two targets.
+        private static void HelpDialogs(HelpPanels panel)
+        {
+            if (panel != null && panel.ResizableHelpDialogs.Length == 0)
+            {
+                panel.ResizableHelpDialogs = new[] { HelpDialog(panel, "HelpDialog"), HelpDialog(panel, "LikeHelpDialog") };
+            }
+        }
+
+        // A lesson's steps (three): a message and its affirmation each, pointing at the step's target.
+        private static void HelpSteps(SequenceHelpPanel panel)
+        {
+            if (panel != null && panel.HelpSteps.Length == 0)
+            {
+                panel.HelpSteps = Enumerable.Range(1, 3).Select(i => new SequenceHelpPanel.HelpStep
+                {
+                    Message = HelpDialog(panel, "Step" + i).gameObject,
+                    Affirmation = HelpDialog(panel, "Step" + i + "Done").gameObject,
+                }).ToArray();
+            }
+        }
+
+        // A help dialog with its six arrows (top left, centre, right; bottom left, centre, right).
+        private static ResizableHelpDialog HelpDialog(Component panel, string name)
+        {
+            ResizableHelpDialog dialog = Child(panel, name).gameObject.AddComponent<ResizableHelpDialog>();
+            dialog.HelpArrows = Enumerable.Range(0, 6).Select(i => (RectTransform)Child(dialog, "Arrow" + i)).ToArray();
+            return dialog;
+        }
+
+        // The design browser's video button shows the promo video's name.
+        private static void PromoVideo(PagedDesignBrowserView view)
+        {
+            if (view != null && view.VideoButton.GetComponent<PromoVideoButton>() == null)
+            {
+                Fill(view.VideoButton.AddComponent<PromoVideoButton>());
+            }
+        }
+
+        // The camera roll's step-by-step help on the home view, hidden until asked for: a welcome page and
+        // two steps.
+        private static void CameraRollHelp(NewProjectView view)
+        {
+            if (view == null)
+            {
+                return;
+            }
+            CameraRollAssistance help = Child(view, "CameraRollAssistance").gameObject.AddComponent<CameraRollAssistance>();
+            help.Panels = Enumerable.Range(0, 3).Select(i => Child(help, "Panel" + i).gameObject).ToArray();
+            help.gameObject.SetActive(false);
         }
 
         // The usage bar of the material browsers as the inspector sets it up: "All", then one choice per
@@ -287,7 +374,7 @@ namespace Player
                 {
                     return Prefab(name).GetComponent(type);
                 }
-                // A transform field is a child of its own (a button's rectangle), never the back-reference.
+                // A back-reference to an ancestor (a transform field is a child of its own).
                 for (Transform t = owner.transform.parent; t != null && !typeof(Transform).IsAssignableFrom(type); t = t.parent)
                 {
                     Component ancestor = t.GetComponent(type);
@@ -356,30 +443,46 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls, the room's drop zone for products dragged from
-        // the tray, and its editors, hidden until their mode (the counter editor with its reflection controls)
-        // or their button (the photo look);
-        // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
-        // mode, with a button for each choice.
+        // The project view holds the substance test controls, the filter panel (shown by its toolbar button,
+        // with a help button of its own), the room's drop zone for products dragged from the tray, and its
+        // editors, hidden until their mode (the counter editor with its reflection controls); its room editor
+        // is set up by RoomEditor, and its tray, which a button hides and shows, offers a choice of products
+        // per editing mode.
         private static void SetUpProjectView(GameObject prefab)
         {
             ProjectView view = prefab.GetComponent<ProjectView>();
             Fill(Child(view, "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            FilterEditorViewComponent filters = Child(view, "FilterEditorView").gameObject.AddComponent<FilterEditorViewComponent>();
+            Fill(filters);
+            filters.warmthColorRangeCounters = new[] { new Color(1f, 0.85f, 0.7f), Color.white, new Color(0.8f, 0.9f, 1f) };
+            // The slider's ten steps span the ranges the inspector sets.
+            filters.controlSlider.maxValue = 10f;
+            filters.BrightnessRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
+            filters.WarmthRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
+            filters.ShadowsRange = new MinMaxRange { rangeStart = 0f, rangeEnd = 1f };
+            filters.BrightnessRangeCounters = new MinMaxRange { rangeStart = 0.5f, rangeEnd = 1.5f };
+            filters.GetComponentInChildren<HelpToggle>().name = "FilterHelpToggle";
+            filters.gameObject.SetActive(false);
+            MaterialTrayVisibilityHandler trayVisibility = view.MaterialSelector.gameObject.AddComponent<MaterialTrayVisibilityHandler>();
+            trayVisibility.TrayTransform = (RectTransform)view.MaterialSelector.transform;
+            Fill(trayVisibility);
             foreach (Component editor in new Component[] { view.RoomEditorView, view.CounterEditorView, view.FurnitureEditorView, view.PaintingEditorView })
             {
                 editor.gameObject.SetActive(false);
             }
             Child(view, "DropZone").gameObject.AddComponent<DropZone>();
             Fill(Child(view.CounterEditorView, "CounterReflectionControls").gameObject.AddComponent<CounterReflectionControls>());
-            SetUpFilterEditor(view);
-            ImageQuadEditor quadEditor = prefab.GetComponentInChildren<ImageQuadEditor>(true);
-            quadEditor.RoomImage.gameObject.AddComponent<RawImageAspectRatioFitter>();
+            RoomEditor.SetUp(view);
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
             foreach (UsageChoiceData choice in TrayChoices)
             {
                 trayModes.OrderedChoices.Add(choice);
                 trayModes.DefaultsCategories.Add(new ExpandableTrayModeControl.DefaultSetting { label = choice.Label, mode = choice.RequiresMode });
-                UsageChoiceControl button = Child(trayModes, choice.Label + "Choice").gameObject.AddComponent<UsageChoiceControl>();
+            }
+            // The selected choice has its own button; the others one each, hidden while the tray is closed.
+            for (int i = 1; i < TrayChoices.Length; i++)
+            {
+                UsageChoiceControl button = Child(trayModes, "Choice" + i).gameObject.AddComponent<UsageChoiceControl>();
                 Fill(button);
                 trayModes.ChoiceButtons.Add(button);
             }
@@ -394,20 +497,11 @@ namespace Player
             manager.RoomObjectsCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>();
         }
 
-        // The photo look's editor, opened by a toolbar button: its slider's steps and their ranges, and the counter light's
-        // colours from warm to cool.
-        private static void SetUpFilterEditor(ProjectView view)
+        // A product of the tray: its toggle selects it, and it can be dragged into the room.
+        private static void SetUpProductButton(GameObject prefab)
         {
-            FilterEditorViewComponent filters = Child(view, "FilterEditorView").gameObject.AddComponent<FilterEditorViewComponent>();
-            Fill(filters.gameObject.AddComponent<HelpPanelTargets>());
-            filters.BrightnessRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
-            filters.WarmthRange = new MinMaxRange { rangeStart = -1f, rangeEnd = 1f };
-            filters.ShadowsRange = new MinMaxRange { rangeStart = 0f, rangeEnd = 1f };
-            filters.BrightnessRangeCounters = new MinMaxRange { rangeStart = 0.5f, rangeEnd = 1.5f };
-            filters.warmthColorRangeCounters = new[] { new Color(1f, 0.8f, 0.6f), Color.white, new Color(0.8f, 0.9f, 1f) };
-            Fill(filters);
-            filters.controlSlider.maxValue = 10f;
-            filters.gameObject.SetActive(false);
+            PersistentListener.Add(prefab.GetComponent<Toggle>(), prefab.GetComponent<ProductSelectionButton>(), "MaterialSelected");
+            Fill(prefab.AddComponent<Draggable>());
         }
 
         // The text prompt's field and accept button call the dialog.

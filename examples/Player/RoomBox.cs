@@ -14,11 +14,13 @@ namespace Player
         private const float HalfSize = PlaneScale * SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT / 2f;
         private const int SurfaceCount = 6;
         private const int EdgeCount = 8;
+        private const float DefaultHeight = 3f;
 
         /// <summary>
         /// The room box: RoomManager and RoomGridView on the root, the room camera, and AllSurfaces
         /// holding the surfaces (five SurfaceManagers the room edits, and the front wall behind the
-        /// camera), the furniture and counter parents, the edge lines, the ruler and the sizer object.
+        /// camera), the furniture and counter parents, the edge lines, the ruler and the sizer object; and
+        /// the reflection probe.
         /// </summary>
         public static GameObject BuildRoom()
         {
@@ -60,15 +62,45 @@ namespace Player
             Placeholders.Fill(sizer);
             sizer.gameObject.SetActive(false);
 
+            ReflectionProbeHelper reflections = Reflections(root);
+
             RoomGridView grid = root.AddComponent<RoomGridView>();
             grid.roomParent = allSurfaces;
             grid.DefaultRoomCamera = camera;
             RoomManager room = root.AddComponent<RoomManager>();
+            // A room reset to its default size is as tall as a room (the camera at half its height), so the
+            // camera keeps RoomManager's minimum distance from the floor and the ceiling.
+            room.DefaultHeight = DefaultHeight;
             room.AllSurfaces = allSurfaces;
             room.EdgeRenderer = edges;
             room.RulerRenderer = ruler;
             room.SizerObject = sizer;
+            room.ReflectionProbeHelper = reflections;
             return root;
+        }
+
+        // The room's reflection probe: a probe at the camera inside six planes that take the photo's cut-up
+        // surfaces (ReflectionProbeHelper places them over the room's surfaces).
+        private static ReflectionProbeHelper Reflections(GameObject root)
+        {
+            GameObject probe = Child(root, "ReflectionProbe");
+            probe.AddComponent<ReflectionProbe>();
+            probe.AddComponent<ReflectionProbeUpdater>();
+            ReflectionProbeHelper helper = probe.AddComponent<ReflectionProbeHelper>();
+            helper.BackWall = ProbeWall(probe, "BackWall");
+            helper.LeftWall = ProbeWall(probe, "LeftWall");
+            helper.RightWall = ProbeWall(probe, "RightWall");
+            helper.FrontWall = ProbeWall(probe, "FrontWall");
+            helper.Ceiling = ProbeWall(probe, "Ceiling");
+            helper.Floor = ProbeWall(probe, "Floor");
+            return helper;
+        }
+
+        private static GameObject ProbeWall(GameObject probe, string name)
+        {
+            GameObject wall = Child(probe, name);
+            wall.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            return wall;
         }
 
         /// <summary>
@@ -121,7 +153,7 @@ namespace Player
             sensor.gameObject.AddComponent<Collider>().size = new Vector3(SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT, 0f, SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT);
             surface.Sensor = sensor;
             Placeholders.Fill(surface);
-            // The move widget's buttons are drawn: their materials change as the surface is (de)selected.
+            // The move widget's buttons are small meshes, coloured when the surface is selected.
             surface.MoveWidget.InnerButton.AddComponent<MeshRenderer>();
             surface.MoveWidget.OuterButton.AddComponent<MeshRenderer>();
             return surface;

@@ -52,16 +52,17 @@ public class RoomObjectsTests
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
         scene.Do("call ProjectSelectButton Select");
         Assert.True(scene.RunUntil(() => Singleton<ProjectEditor>.Instance.SharedRoomInstance != null && !scene.Do("screen").Contains("BusyDialog")));
-        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:SelectedChoice");
+        scene.Do("call ExpandableTrayModeControl OnChoiceTapped SelectedChoice");
         scene.Do("frames 30");
-        scene.Do("call ExpandableTrayModeControl OnChoiceTapped UsageChoiceControl:" + choice);
+        scene.Do("call ExpandableTrayModeControl OnChoiceTapped " + choice);
         scene.Do("frames 5");
         return scene;
     }
 
-    private static string ScreenPoint(Vector3 world)
+    // Where the point is seen on the screen, moved by the given pixels.
+    private static string ScreenPoint(Vector3 world, float dx = 0f, float dy = 0f)
     {
-        Vector3 point = Objects.RoomObjectsCamera.WorldToScreenPoint(world);
+        Vector3 point = Objects.RoomObjectsCamera.WorldToScreenPoint(world) + new Vector3(dx, dy, 0f);
         return point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
     }
 
@@ -84,18 +85,12 @@ public class RoomObjectsTests
             Assert.True(Selected.BaseOn);
 
             Vector3 before = Selected.transform.position;
-            string grab = ScreenPoint(Selected.transform.position);
-            scene.Do("call ScreenTransformGesture:PinchPanel BeginTransform " + grab + " 1");
-            scene.Do("call ScreenTransformGesture:PinchPanel Transform -40,-40,0 1");
-            scene.Do("call ScreenTransformGesture:PinchPanel EndTransform");
+            scene.Do("drag ScreenTransformGesture:PinchPanel " + ScreenPoint(before) + " " + ScreenPoint(before, -40f, -40f));
             Assert.NotEqual(before, Selected.transform.position);
             Assert.Equal(before.y, Selected.transform.position.y, 3);
 
             float height = Selected.transform.position.y;
-            scene.Do("touch down 900,300");
-            scene.Do("call GestureButton:LiftGestureButton OnPointerDown 900,300");
-            scene.Do("touch move 900,360");
-            scene.Do("touch up");
+            scene.Do("drag GestureButton:LiftGestureButton 900,300 900,360");
             Assert.True(Selected.transform.position.y > height);
 
             scene.Do("call UndoManager Undo");
@@ -169,13 +164,13 @@ public class RoomObjectsTests
         using (AppScene scene = InMode("Tiles"))
         {
             RoomView view = Singleton<ProjectEditor>.Instance.Projects.CurrentProject.DefaultView();
-            scene.Do("call FilterEditorViewComponent:FilterEditorView ShowComponent false");
+            scene.Do("call FilterEditorViewComponent ShowComponent false");
             scene.Do("call FilterEditorViewComponent ButtonBrightness");
             scene.Do("call SliderOnPointerUp set_value 8");
-            scene.Do("call SliderOnPointerUp OnPointerUp 0,0");
+            scene.Do("call SliderOnPointerUp OnPointerUp null");
             scene.Do("call FilterEditorViewComponent ButtonWarmth");
             scene.Do("call SliderOnPointerUp set_value 2");
-            scene.Do("call SliderOnPointerUp OnPointerUp 0,0");
+            scene.Do("call SliderOnPointerUp OnPointerUp null");
             scene.Do("call FilterEditorViewComponent ButtonReset");
             Assert.Equal(0f, view.GetBrightness());
 
@@ -204,16 +199,10 @@ public class RoomObjectsTests
             scene.Do("call CounterToolbar ButtonCounterChoice");
             Transform arm = Selected.GetComponentInChildren<SubCounterExtendable>().transform;
             float before = arm.lossyScale.z;
-            scene.Do("touch down 900,300");
-            scene.Do("call GestureButton:SecondaryScaleGestureButton OnPointerDown 900,300");
-            scene.Do("touch move 900,1270");
-            scene.Do("touch up");
+            scene.Do("drag GestureButton:SecondaryScaleGestureButton 900,300 900,1270");
             Assert.Equal(before + 200f, arm.lossyScale.z, 1);
 
-            scene.Do("touch down 900,1800");
-            scene.Do("call GestureButton:SecondaryScaleGestureButton OnPointerDown 900,1800");
-            scene.Do("touch move 900,0");
-            scene.Do("touch up");
+            scene.Do("drag GestureButton:SecondaryScaleGestureButton 900,1800 900,0");
             Assert.Equal(Singleton<ProjectEditor>.Instance.DefaultCounterSettings.MinCounterDepth, arm.lossyScale.z, 1);
         }
     }
