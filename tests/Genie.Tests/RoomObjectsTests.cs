@@ -67,6 +67,21 @@ public class RoomObjectsTests
     }
 
     [Fact]
+    public void UnfavouritingAProductTheRoomUsesIsRefused()
+    {
+        using (AppScene scene = InMode("Counters"))
+        {
+            Assert.True(scene.RunUntil(() => Selected != null));
+            string used = Selected.CurrentRoomObjectSelection.Product.Id;
+            string unused = used == "ro-granite" ? "ro-counter" : "ro-granite";
+            Assert.Equal("", scene.Do("call ProductSelectionButton:\"" + (used == "ro-granite" ? "Granite Counter" : "Quartz Counter") + "\" UnFavoriteButtonPressed"));
+            Assert.True(GenieDataLibrary.Instance.IsFavoriteProduct(used));
+            Assert.Equal("", scene.Do("call ProductSelectionButton:\"" + (unused == "ro-granite" ? "Granite Counter" : "Quartz Counter") + "\" UnFavoriteButtonPressed"));
+            Assert.False(GenieDataLibrary.Instance.IsFavoriteProduct(unused));
+        }
+    }
+
+    [Fact]
     public void CounterIsAddedReplacedReshapedMovedLiftedAndSavedAndUndoRevertsTheLastChange()
     {
         using (AppScene scene = InMode("Counters"))
