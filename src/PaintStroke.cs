@@ -3,7 +3,7 @@ using OpenCVForUnity;
 
 public class PaintStroke
 {
-    public enum StrokeType { Add, Subtract, DISCRETE };
+    public enum StrokeType { Add, Subtract };
 
     public List<Point> AllPoints;
 

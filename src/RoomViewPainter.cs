@@ -859,7 +859,7 @@ public class RoomViewPainter : MonoBehaviour, StateSequenceManager<PaintingState
             {
                 if ((treatmentOverride != null) || (fragmentPainter.SurfaceTreatmentApplication != null))
                 {
-                    if ((stroke.TypeOfStroke == PaintStroke.StrokeType.DISCRETE) && (stroke.ValidPoints.Count < 2) && fragmentPainter.ImageFragmentPainter.HasMask())
+                    if ((stroke.TypeOfStroke == PaintStroke.StrokeType.Add) && (stroke.ValidPoints.Count < 2) && fragmentPainter.ImageFragmentPainter.HasMask())
                     {
                         if (isUndoable)
                         {
@@ -894,7 +894,7 @@ public class RoomViewPainter : MonoBehaviour, StateSequenceManager<PaintingState
                             {
                                 AnalyticsEngine.ProductEvent("Product Used", treatmentOverride.Product);
                             }
-                            if (stroke.TypeOfStroke == PaintStroke.StrokeType.DISCRETE)
+                            if (stroke.TypeOfStroke == PaintStroke.StrokeType.Add)
                             {
                                 fragmentPainter.SurfaceTreatmentApplication = treatmentOverride;
                             }

@@ -37,9 +37,18 @@ namespace Player
             ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
             editor.gameObject.AddComponent<ProjectCache>();
-            editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>();
+            Placeholders.Fill(editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>());
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
+            // The drawing tools and the selected-surface outline cover the screen, over the room photo.
+            foreach (MaskableGraphic overlay in new MaskableGraphic[] { editor.DrawingBoard, editor.PolygonTool, editor.SelectedSurfaceUI })
+            {
+                overlay.rectTransform.sizeDelta = new Vector2(ScreenWidth, ScreenHeight);
+            }
+            // The room renderer works in the room's world space, around the origin.
+            editor.RoomViewPainterParent.position = Vector3.zero;
+            editor.DrawingBoard.ReferenceImage = editor.RoomImage;
+            editor.PolygonTool.ReferenceImage = editor.RoomImage;
 
             ApplicationModel app = Add<ApplicationModel>(scene);
             app.RootCanvas = rootCanvas;

@@ -9,6 +9,11 @@
 //   screen                        prints the live hierarchy of active objects with their texts.
 //   frames [N]                    runs N frames (1 by default).
 //   acceleration X,Y,Z            the phone's accelerometer reads X,Y,Z (in g) from now on.
+//   drag TARGET X,Y X,Y ...       one finger goes down at the first screen point on TARGET's transform
+//                                 gesture, moves through the others (a frame each) and is lifted.
+//   tap TARGET X,Y                a finger taps TARGET's tap gesture at the screen point.
+//   pinch TARGET X,Y SCALE        two fingers go down at X,Y on TARGET's transform gesture, spread
+//                                 by SCALE and are lifted.
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -18,6 +23,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -57,6 +63,10 @@ namespace Player
                     float[] xyz = words[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
                     Input.SetAcceleration(new Vector3(xyz[0], xyz[1], xyz[2]));
                     return string.Empty;
+                case "drag":
+                case "tap":
+                case "pinch":
+                    return Touch(words[0], words.Skip(1).ToList());
                 case "pause":
                     PlayerLoop.SendApplicationFocus(false);
                     PlayerLoop.SendApplicationPause(true);
@@ -70,6 +80,54 @@ namespace Player
                     return string.Empty;
             }
             return "unknown command: " + words[0];
+        }
+
+        // A gesture on the component that TARGET names: a drag or pinch on its ScreenTransformGesture,
+        // a tap on its TapGesture.
+        private static string Touch(string kind, List<string> args)
+        {
+            int needed = kind == "drag" ? 3 : kind == "tap" ? 2 : 3;
+            if (args.Count < needed)
+            {
+                return kind == "drag" ? "usage: drag TARGET X,Y X,Y ..." : kind == "tap" ? "usage: tap TARGET X,Y" : "usage: pinch TARGET X,Y SCALE";
+            }
+            Component component = Find(args[0]);
+            if (component == null)
+            {
+                return "no active " + args[0];
+            }
+            List<Vector2> points = args.Skip(1).Where(a => a.Contains(',')).Select(a => (Vector2)Convert(a, typeof(Vector2), component)).ToList();
+            if (kind == "tap")
+            {
+                TapGesture tap = component.GetComponent<TapGesture>();
+                if (tap == null)
+                {
+                    return args[0] + " has no tap gesture";
+                }
+                tap.Tap(points[0]);
+                return string.Empty;
+            }
+            ScreenTransformGesture gesture = component.GetComponent<ScreenTransformGesture>();
+            if (gesture == null)
+            {
+                return args[0] + " has no transform gesture";
+            }
+            if (kind == "drag")
+            {
+                gesture.BeginTransform(points[0], 1);
+                for (int i = 1; i < points.Count; i++)
+                {
+                    gesture.Transform(points[i] - points[i - 1], 1f);
+                    Frames(1);
+                }
+            }
+            else
+            {
+                gesture.BeginTransform(points[0], 2);
+                gesture.Transform(Vector3.zero, float.Parse(args[2], CultureInfo.InvariantCulture));
+            }
+            gesture.EndTransform();
+            return string.Empty;
         }
 
         /// <summary>

@@ -58,6 +58,7 @@ namespace Player
         {
             { "m_Placeholder", typeof(Text) },
             { "PaintingEditorView", typeof(PaintingEditorView) },
+            { "DrawingBoard", typeof(DrawingBoardTool) },
         };
 
         // Prefabs with more than one component, built whole.
@@ -247,6 +248,14 @@ namespace Player
             if (type == typeof(Sprite))
             {
                 return Sprite.Create(BlankTexture(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            }
+            if (type == typeof(ProceduralMaterial))
+            {
+                // The tile Substance: its graph takes the tile pattern as "input", and a seam colour.
+                ProceduralMaterial substance = new ProceduralMaterial(Shader.Find("Standard"));
+                substance.SetProceduralTexture("input", BlankTexture());
+                substance.SetProceduralColor("seamColor", Color.grey);
+                return substance;
             }
             if (type == typeof(Material))
             {

@@ -14,6 +14,7 @@ namespace Player
         private const float HalfSize = PlaneScale * SurfaceManager.UNITY_PLANEUNITS_PER_SCENE_UNIT / 2f;
         private const int SurfaceCount = 6;
         private const int EdgeCount = 8;
+        private const int FirstSurfaceLayer = 16;
 
         /// <summary>
         /// The room box: RoomManager and RoomGridView on the root, the room camera, and AllSurfaces
@@ -87,6 +88,8 @@ namespace Player
             }
             painter.RenderCamera = Child(root, "RenderCamera").AddComponent<Camera>();
             painter.RenderCamera.targetTexture = new RenderTexture(BootScene.ScreenWidth, BootScene.ScreenHeight, 24);
+            // The render camera draws only the surface copies, which RoomViewPainter puts on layers 16 and up.
+            painter.RenderCamera.cullingMask = ((1 << SurfaceCount) - 1) << FirstSurfaceLayer;
             painter.RoomPlaceholderParent = Child(root, "RoomPlaceholder").transform;
             painter.BumpmappedSurfaceLights = new Light[SurfaceCount];
             for (int i = 0; i < SurfaceCount; i++)

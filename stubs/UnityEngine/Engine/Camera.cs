@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.Camera: perspective projection maths with Unity's conventions (the camera
-// looks along +z of its transform, viewport (0,0) is bottom-left); Render only clears the target texture.
+// looks along +z of its transform, viewport (0,0) is bottom-left). Render draws, into the target texture,
+// each visible mesh renderer of the layers it culls for as Unity's 10 x 10 plane, filled with its material's
+// colour times its main texture (a Substance's input texture), nearest first; no lighting, no shaders.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,6 +15,7 @@ namespace UnityEngine
         [SerializeField] float m_NearClipPlane = 0.3f;
         [SerializeField] float m_FarClipPlane = 1000f;
         [SerializeField] RenderTexture m_TargetTexture;
+        [SerializeField] int m_CullingMask = -1;
 
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
 
@@ -20,6 +24,9 @@ namespace UnityEngine
         internal float farClipPlane => m_FarClipPlane;
 
         public RenderTexture targetTexture { get => m_TargetTexture; set => m_TargetTexture = value; }
+
+        // HOST: the layers the camera draws (all by default), set in the scene.
+        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
 
         // The first enabled camera of the live scene.
         public static Camera main
@@ -144,14 +151,102 @@ namespace UnityEngine
             };
         }
 
-        // No rasterizing: the target texture is cleared.
+        // Half the side of Unity's plane mesh, in its local x and z.
+        const float PlaneHalfSize = 5f;
+
+        // Casts a ray through each pixel's centre and keeps the nearest plane it hits inside the plane's
+        // square; the pixel takes that renderer's colour at the hit's texture coordinate. Unhit pixels
+        // are cleared to transparent black.
         public void Render()
         {
             if (targetTexture == null)
                 return;
+            List<PlaneDrawing> planes = new List<PlaneDrawing>();
+            foreach (GameObject root in PlayerLoop.SceneObjects)
+            {
+                foreach (MeshRenderer renderer in root.GetComponentsInChildren<MeshRenderer>())
+                {
+                    if (renderer.enabled && (m_CullingMask & (1 << renderer.gameObject.layer)) != 0 && renderer.sharedMaterial != null)
+                        planes.Add(new PlaneDrawing(renderer));
+                }
+            }
+            int width = targetTexture.width, height = targetTexture.height;
             Color32[] pixels = targetTexture.pixels;
-            for (int i = 0; i < pixels.Length; i++)
-                pixels[i] = new Color32(0, 0, 0, 0);
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    Ray ray = ViewportPointToRay(new Vector3((x + 0.5f) / width, (y + 0.5f) / height, 0f));
+                    Color32 colour = new Color32(0, 0, 0, 0);
+                    float nearest = float.MaxValue;
+                    foreach (PlaneDrawing plane in planes)
+                    {
+                        if (plane.Hit(ray, nearest, out float distance, out Color32 hitColour))
+                        {
+                            nearest = distance;
+                            colour = hitColour;
+                        }
+                    }
+                    pixels[y * width + x] = colour;
+                }
+            }
+        }
+
+        // A renderer drawn as the plane mesh: its local frame, colour and texture.
+        sealed class PlaneDrawing
+        {
+            readonly Transform transform;
+            readonly Color tint;
+            readonly Color32[] texels;
+            readonly int texWidth, texHeight;
+            readonly Vector2 scale, offset;
+
+            public PlaneDrawing(Renderer renderer)
+            {
+                transform = renderer.transform;
+                Material material = renderer.sharedMaterial;
+                tint = material.color;
+                Texture2D texture = material.mainTexture as Texture2D;
+                if (texture == null && material is ProceduralMaterial substance)
+                    texture = substance.InputTexture;
+                if (texture != null && texture.width > 0 && texture.height > 0)
+                {
+                    texels = texture.GetPixels32();
+                    texWidth = texture.width;
+                    texHeight = texture.height;
+                }
+                scale = material.mainTextureScale;
+                offset = material.mainTextureOffset;
+            }
+
+            public bool Hit(Ray ray, float nearerThan, out float distance, out Color32 colour)
+            {
+                distance = 0f;
+                colour = default(Color32);
+                Vector3 origin = transform.InverseTransformPoint(ray.origin);
+                Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+                // The plane is one-sided: seen only from the side its normal (local up) faces.
+                if (origin.y <= 0f || direction.y > -1e-6f)
+                    return false;
+                distance = -origin.y / direction.y;
+                if (distance <= 0f || distance >= nearerThan)
+                    return false;
+                Vector3 p = origin + direction * distance;
+                if (Mathf.Abs(p.x) > PlaneHalfSize || Mathf.Abs(p.z) > PlaneHalfSize)
+                    return false;
+                Color c = tint;
+                if (texels != null)
+                {
+                    float u = (p.x / (2f * PlaneHalfSize) + 0.5f) * scale.x + offset.x;
+                    float v = (p.z / (2f * PlaneHalfSize) + 0.5f) * scale.y + offset.y;
+                    int tx = (int)Math.Floor((u - Math.Floor(u)) * texWidth) % texWidth;
+                    int ty = (int)Math.Floor((v - Math.Floor(v)) * texHeight) % texHeight;
+                    c *= (Color)texels[ty * texWidth + tx];
+                }
+                c.a = 1f;
+                colour = c;
+                return true;
+            }
         }
     }
 }

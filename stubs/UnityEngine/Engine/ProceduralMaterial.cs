@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.ProceduralMaterial (Substance): input values kept as plain state; no
-// substance graph, so a property exists once it has been set and no textures are generated.
+// substance graph, so a property exists once it has been set and no textures are generated; a camera
+// draws the material with its input texture.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,6 +24,9 @@ namespace UnityEngine
             copy.inputs = new Dictionary<string, object>(inputs);
             return copy;
         }
+
+        // What a camera draws the material with: the texture given as its "input".
+        internal Texture2D InputTexture => inputs.TryGetValue("input", out object texture) ? texture as Texture2D : null;
 
         public bool HasProceduralProperty(string inputName) => inputs.ContainsKey(inputName);
 
