@@ -22,6 +22,7 @@ public class PolygonTool : PolyEditorUI
 
     protected override void OnEnable()
     {
+        base.OnEnable();
         OnPolyChanged += HandlePolyChanged;
         OnPolyDone += HandlePolyApplied;
         OnPolyCancel += HandlePolyCanceled;

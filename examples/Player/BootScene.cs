@@ -1,6 +1,7 @@
 // The boot scene that Unity would load: the canvases, ApplicationModel with its prefabs, and the
 // singletons that ApplicationModel.Start reaches, wired as the inspector would have them.
 using System.Collections.Generic;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -32,7 +33,9 @@ namespace Player
             service.ApiUrlBase = apiUrl;
             Add<LocalData>(scene);
             Add<InternetChecker>(scene);
-            Placeholders.Fill(Add<GenieDataLibrary>(scene));
+            GenieDataLibrary library = Add<GenieDataLibrary>(scene);
+            Placeholders.Fill(library);
+            library.TreatmentDefinitions.SurfaceDefaults.Add(Placeholders.NoMaterialTile());
             // The editor's room image and painting tools are drawn on its own screen canvas.
             ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
@@ -49,6 +52,15 @@ namespace Player
             editor.RoomViewPainterParent.position = Vector3.zero;
             editor.DrawingBoard.ReferenceImage = editor.RoomImage;
             editor.PolygonTool.ReferenceImage = editor.RoomImage;
+            // Taps add the polygon's points; its apply and cancel buttons show once it has three, and it fills.
+            editor.PolygonTool.AllowAdding = true;
+            editor.PolygonTool.FillPolygon = true;
+            PersistentListener.Add(CloseButton(editor.PolygonTool, "ApplyButton"), editor.PolygonTool, "OnPolyApplySelected");
+            PersistentListener.Add(CloseButton(editor.PolygonTool, "CancelButton"), editor.PolygonTool, "OnPolyCancelSelected");
+            // Two fingers on the drawing board pan and zoom the room image.
+            PanZoomController panZoom = editor.gameObject.AddComponent<PanZoomController>();
+            panZoom.PinchPanel = editor.DrawingBoard.GetComponent<ScreenTransformGesture>();
+            panZoom.Zoomable = editor.Zoomable;
 
             ApplicationModel app = Add<ApplicationModel>(scene);
             app.RootCanvas = rootCanvas;
@@ -60,6 +72,14 @@ namespace Player
                 go.SetActive(true);
             }
             return app;
+        }
+
+        private static Button CloseButton(PolyEditorUI editor, string name)
+        {
+            GameObject button = new GameObject(name);
+            button.AddComponent<RectTransform>();
+            button.transform.SetParent(editor.PolyCloseControls.transform, false);
+            return button.AddComponent<Button>();
         }
 
         private static T Add<T>(List<GameObject> scene) where T : Component

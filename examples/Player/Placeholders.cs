@@ -50,6 +50,7 @@ namespace Player
             { "DefaultRoomPrefab", typeof(RoomManager) },
             { "DefaultRoomRendererPrefab", typeof(RoomViewPainter) },
             { "AboutViewPrefab", typeof(AboutView) },
+            { "ControlPointPrefab", typeof(PolyEditorUIControlPoint) },
         };
 
         // Fields of an abstract or base type (by name) -> the component the scene puts there (the text
@@ -382,6 +383,24 @@ namespace Player
             new UsageChoiceData { Label = "Counters", RequiresMode = ProjectView.ProjectViewMode.EditingCounters, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Counter } },
             new UsageChoiceData { Label = "Furniture", RequiresMode = ProjectView.ProjectViewMode.EditingFurniture, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Furniture, ProductCategory.Category.Arearug, ProductCategory.Category.Wallart } },
         };
+
+        /// <summary>
+        /// The client-side tile that stands for no material (what clearing a surface applies): one plain tile.
+        /// </summary>
+        public static ClientSideSurfaceTreatmentDefinition NoMaterialTile()
+        {
+            return new ClientSideSurfaceTreatmentDefinition
+            {
+                id = "NoMaterialTile",
+                sizes = new List<OpenCVForUnity.Point>(),
+                widthMinMaxPercent = new OpenCVForUnity.Point(100, 100),
+                heightMinMaxPercent = new OpenCVForUnity.Point(100, 100),
+                surfaceVariations = new List<ClientSurfaceTreatmentVariationConfig>
+                {
+                    new ClientSurfaceTreatmentVariationConfig { sourceTexture = BlankTexture(), textureSizeInCm = new OpenCVForUnity.Size(30, 30), tileSizeInCm = new OpenCVForUnity.Size(30, 30) },
+                },
+            };
+        }
 
         private static Transform Child(Component owner, string name)
         {

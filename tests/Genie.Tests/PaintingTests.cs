@@ -1,0 +1,176 @@
+using System.IO;
+using System.Linq;
+using IO.Swagger.Model;
+using UnityEngine;
+using Xunit;
+
+// Painting the sample project's room from the Player: its photo shows a back wall (with a window)
+// between a floor, a ceiling and two side walls; the drawing board covers the screen at three screen
+// pixels a photo pixel.
+public class PaintingTests
+{
+    // A stroke across the back wall, below its window, in screen points.
+    private const string WallStroke = "300,800 400,800 500,800 600,800 700,800 700,900";
+
+    // Photo pixels (origin bottom-left): on the stroke, elsewhere on the back wall, the window, the floor.
+    private static readonly int[] OnStroke = { 167, 266 };
+    private static readonly int[] BackWall = { 180, 220 };
+    private static readonly int[] Window = { 180, 350 };
+    private static readonly int[] Floor = { 180, 100 };
+
+    private static ProjectEditor Editor
+    {
+        get { return Singleton<ProjectEditor>.Instance; }
+    }
+
+    private static bool Idle(AppScene scene)
+    {
+        return !scene.Do("screen").Contains("BusyDialog");
+    }
+
+    private static void OpenProject(AppScene scene, string projectsView)
+    {
+        Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is NewProjectView));
+        scene.Do("call NewProjectView TransitionToNewView " + projectsView);
+        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+        scene.Do("call ProjectSelectButton Select");
+        Assert.True(scene.RunUntil(() => Editor.RoomPainter != null && Editor.DrawingBoard.gameObject.activeInHierarchy && Idle(scene)));
+    }
+
+    // The sample open in the painting editor with the tray's first tile picked.
+    private static AppScene PaintingSample()
+    {
+        AppScene scene = new AppScene();
+        OpenProject(scene, "SampleProjectsView");
+        scene.Do("call ProductSelectionButton MaterialSelected true");
+        Assert.True(scene.RunUntil(() => Idle(scene)));
+        return scene;
+    }
+
+    private static void Run(AppScene scene, string command)
+    {
+        Assert.Equal(string.Empty, scene.Do(command));
+        Assert.True(scene.RunUntil(() => Idle(scene)));
+    }
+
+    private static Color32 Pixel(Texture texture, int[] at)
+    {
+        Texture2D image = (Texture2D)texture;
+        return image.GetPixels32()[at[1] * image.width + at[0]];
+    }
+
+    // Whether the output shows the photo at that pixel.
+    private static bool ShowsPhoto(int[] at)
+    {
+        return Editor.OutputImageIsEmpty || Pixel(Editor.OutputImage.texture, at).Equals(Pixel(Editor.RoomImage.texture, at));
+    }
+
+    [Fact]
+    public void StrokeTilesTheWallsColourOnlyAndEraseAndClearRemoveIt()
+    {
+        using (AppScene scene = PaintingSample())
+        {
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            Assert.False(ShowsPhoto(BackWall));
+            Assert.False(ShowsPhoto(OnStroke));
+            Assert.True(ShowsPhoto(Window));
+            Assert.True(ShowsPhoto(Floor));
+            Assert.Equal(SurfaceManager.SurfaceType.BACKWALL, Editor.RoomPainter.CurrentlySelectedSurfaceRenderFragmentPainter.RoomSurfaceType);
+            Assert.True(Editor.SelectedSurfaceUI.Outline.gameObject.activeInHierarchy);
+
+            scene.Do("call PaintingToolbar ButtonEraseToolEnabled true");
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            Assert.True(ShowsPhoto(OnStroke));
+            Assert.False(ShowsPhoto(BackWall));
+
+            Run(scene, "call PaintingToolbar ButtonDeleteSurface");
+            Assert.True(ShowsPhoto(BackWall));
+        }
+    }
+
+    [Fact]
+    public void PolygonFillsItsAreaOfTheWallOnlyOnceItHasThreePoints()
+    {
+        using (AppScene scene = PaintingSample())
+        {
+            scene.Do("call ProjectEditor SetPolygonToolActive true");
+            scene.Do("tap PolygonTool 240,1500");
+            scene.Do("tap PolygonTool 840,1500");
+            Assert.StartsWith("no active", scene.Do("call Button:ApplyButton OnPointerClick null"));
+            Assert.True(ShowsPhoto(BackWall));
+
+            scene.Do("tap PolygonTool 540,500");
+            Run(scene, "call Button:ApplyButton OnPointerClick null");
+            Assert.False(ShowsPhoto(BackWall));
+            Assert.False(ShowsPhoto(Window));
+            Assert.True(ShowsPhoto(Floor));
+            Assert.Equal(1, Editor.UndoManager.UndoableCommandCount);
+        }
+    }
+
+    [Fact]
+    public void TileOptionsMakeANewTreatmentWithItsOwnSavedPattern()
+    {
+        using (AppScene scene = PaintingSample())
+        {
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            SurfaceTreatmentApplication first = Editor.CurrentlySelectedSurfaceTreatmentApplication;
+
+            Run(scene, "call PaintingToolbar ButtonRotate");
+            SurfaceTreatmentApplication rotated = Editor.CurrentlySelectedSurfaceTreatmentApplication;
+            Assert.Equal(45f, rotated.TileRotation);
+            Assert.NotEqual(first.Id, rotated.Id);
+            Assert.Equal(rotated.Id, Editor.RoomPainter.CurrentlySelectedSurfaceRenderFragmentPainter.SurfaceTreatmentApplication.Id);
+
+            Run(scene, "call PaintingToolbar ButtonToggleLayout");
+            SurfaceTreatmentApplication changed = Editor.CurrentlySelectedSurfaceTreatmentApplication;
+            Assert.Equal("tp-hoffset", changed.GetTilePatternId());
+            // The tile comes in one size only: the size button keeps the treatment.
+            Run(scene, "call PaintingToolbar ButtonToggleSize");
+            Assert.Same(changed, Editor.CurrentlySelectedSurfaceTreatmentApplication);
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, changed.GetGeneratedPatternTextureId() + ".json")) || Directory.GetFiles(scene.DataPath, "*" + changed.GetGeneratedPatternTextureId() + "*").Length > 0);
+            Assert.False(ShowsPhoto(BackWall));
+        }
+    }
+
+    [Fact]
+    public void UndoRestoresRedoReappliesAndSavedStrokesReopen()
+    {
+        using (AppScene scene = PaintingSample())
+        {
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            Color32 painted = Pixel(Editor.OutputImage.texture, BackWall);
+            Assert.Equal(1, Editor.UndoManager.UndoableCommandCount);
+
+            Run(scene, "call UndoManager Undo");
+            Assert.True(ShowsPhoto(BackWall));
+            Run(scene, "call UndoManager Redo");
+            Assert.Equal(painted, Pixel(Editor.OutputImage.texture, BackWall));
+
+            Run(scene, "call ProjectView SaveProjectAndFinishEditing");
+            Project saved = Editor.Projects.LoadProject(Editor.Projects.CurrentProjectId);
+            Assert.Single(saved.DefaultView().PaintStrokes);
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, saved.DefaultView().Surfaces.First(s => s.Id.EndsWith("back")).GetMaskTextureFilename())));
+
+            scene.Start();
+            OpenProject(scene, "MyProjectsViewPrefab");
+            Assert.Equal(painted, Pixel(Editor.OutputImage.texture, BackWall));
+        }
+    }
+
+    [Fact]
+    public void PinchZoomsAboutTheFingersAndTheMagnifierFollowsTheStroke()
+    {
+        using (AppScene scene = PaintingSample())
+        {
+            scene.Do("pinch DrawingBoardTool 540,960 2");
+            Assert.Equal(2f, Editor.Zoomable.CurrentZoom);
+            Assert.Equal(new Vector2(0.5f, 0.5f), ((RectTransform)Editor.transform).pivot);
+
+            MagnifyingGlass magnifier = ((DrawingBoardTool)Editor.DrawingBoard).Magnifier;
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            Assert.Same(Editor.RoomImage.texture, magnifier.MagnifiedImage.texture);
+            Assert.False(magnifier.gameObject.activeSelf);
+        }
+    }
+}
