@@ -36,11 +36,23 @@ namespace Player
             GenieDataLibrary library = Add<GenieDataLibrary>(scene);
             Placeholders.Fill(library);
             library.TreatmentDefinitions.SurfaceDefaults.Add(Placeholders.NoMaterialTile());
-            // The editor's room image and painting tools are drawn on its own screen canvas.
-            ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
+            // The editor's room image and painting tools are drawn on its own screen canvas, in a panel
+            // stretched over it that pan and zoom resize.
+            GameObject editorPanel = new GameObject("ProjectEditor");
+            RectTransform editorRect = editorPanel.AddComponent<RectTransform>();
+            editorRect.SetParent(Canvas("ProjectEditorCanvas", scene).transform, false);
+            editorRect.anchorMin = Vector2.zero;
+            editorRect.anchorMax = Vector2.one;
+            editorRect.sizeDelta = Vector2.zero;
+            ProjectEditor editor = editorPanel.AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
             editor.gameObject.AddComponent<ProjectCache>();
             Placeholders.Fill(editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>());
+            // The room renderer works in the room's world space, around the origin, apart from the UI.
+            GameObject painterParent = new GameObject("RoomViewPainterParent");
+            painterParent.SetActive(false);
+            scene.Add(painterParent);
+            editor.RoomViewPainterParent = painterParent.transform;
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
             // The drawing tools and the selected-surface outline cover the screen, over the room photo.
@@ -48,10 +60,14 @@ namespace Player
             {
                 overlay.rectTransform.sizeDelta = new Vector2(ScreenWidth, ScreenHeight);
             }
-            // The room renderer works in the room's world space, around the origin.
-            editor.RoomViewPainterParent.position = Vector3.zero;
             editor.DrawingBoard.ReferenceImage = editor.RoomImage;
             editor.PolygonTool.ReferenceImage = editor.RoomImage;
+            // A poly editor draws its line with the line it carries, and its control points on itself.
+            foreach (PolyEditorUI poly in editor.PolygonTool.GetComponentsInChildren<PolyEditorUI>(true))
+            {
+                poly.PolyLine = poly.GetComponent<PolyEditorUIPolyLine>();
+                poly.ControlPointParent = poly.transform;
+            }
             // Taps add the polygon's points; its apply and cancel buttons show once it has three, and it fills.
             editor.PolygonTool.AllowAdding = true;
             editor.PolygonTool.FillPolygon = true;

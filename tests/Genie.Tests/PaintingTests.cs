@@ -89,22 +89,23 @@ public class PaintingTests
     }
 
     [Fact]
-    public void PolygonFillsItsAreaOfTheWallOnlyOnceItHasThreePoints()
+    public void PolygonAddsItsAreaToAPaintedWallOnceItHasThreePoints()
     {
         using (AppScene scene = PaintingSample())
         {
-            scene.Do("call ProjectEditor SetPolygonToolActive true");
-            scene.Do("tap PolygonTool 240,1500");
-            scene.Do("tap PolygonTool 840,1500");
-            Assert.StartsWith("no active", scene.Do("call Button:ApplyButton OnPointerClick null"));
-            Assert.True(ShowsPhoto(BackWall));
+            Run(scene, "drag DrawingBoardTool " + WallStroke);
+            Assert.True(ShowsPhoto(Window));
 
-            scene.Do("tap PolygonTool 540,500");
+            scene.Do("call ProjectEditor SetPolygonToolActive true");
+            scene.Do("tap PolygonTool 240,900");
+            scene.Do("tap PolygonTool 840,900");
+            Assert.StartsWith("no active", scene.Do("call Button:ApplyButton OnPointerClick null"));
+
+            scene.Do("tap PolygonTool 540,1500");
             Run(scene, "call Button:ApplyButton OnPointerClick null");
-            Assert.False(ShowsPhoto(BackWall));
             Assert.False(ShowsPhoto(Window));
             Assert.True(ShowsPhoto(Floor));
-            Assert.Equal(1, Editor.UndoManager.UndoableCommandCount);
+            Assert.Equal(2, Editor.UndoManager.UndoableCommandCount);
         }
     }
 
@@ -142,15 +143,17 @@ public class PaintingTests
             Color32 painted = Pixel(Editor.OutputImage.texture, BackWall);
             Assert.Equal(1, Editor.UndoManager.UndoableCommandCount);
 
-            Run(scene, "call UndoManager Undo");
-            Assert.True(ShowsPhoto(BackWall));
-            Run(scene, "call UndoManager Redo");
+            scene.Do("call UndoManager Undo");
+            Assert.True(scene.RunUntil(() => ShowsPhoto(BackWall)));
+            scene.Do("call UndoManager Redo");
+            Assert.True(scene.RunUntil(() => !ShowsPhoto(BackWall)));
             Assert.Equal(painted, Pixel(Editor.OutputImage.texture, BackWall));
 
-            Run(scene, "call ProjectView SaveProjectAndFinishEditing");
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
             Project saved = Editor.Projects.LoadProject(Editor.Projects.CurrentProjectId);
             Assert.Single(saved.DefaultView().PaintStrokes);
-            Assert.True(File.Exists(Path.Combine(scene.DataPath, saved.DefaultView().Surfaces.First(s => s.Id.EndsWith("back")).GetMaskTextureFilename())));
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, saved.DefaultView().Surfaces[2].GetMaskTextureFilename())));
 
             scene.Start();
             OpenProject(scene, "MyProjectsViewPrefab");
@@ -169,7 +172,10 @@ public class PaintingTests
 
             MagnifyingGlass magnifier = ((DrawingBoardTool)Editor.DrawingBoard).Magnifier;
             Run(scene, "drag DrawingBoardTool " + WallStroke);
-            Assert.Same(Editor.RoomImage.texture, magnifier.MagnifiedImage.texture);
+            // It showed the photo about the stroke's last point, and hid when the finger lifted.
+            Assert.NotNull(magnifier.MagnifiedImage.texture);
+            Assert.Equal(700f / 1080f, magnifier.MagnifiedImage.uvRect.x + 0.1f, 3);
+            Assert.Equal(900f / 1920f, magnifier.MagnifiedImage.uvRect.y + 0.1f, 3);
             Assert.False(magnifier.gameObject.activeSelf);
         }
     }

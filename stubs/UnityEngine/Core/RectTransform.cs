@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.RectTransform: a Transform with a UI rectangle. Layout is not computed:
-// the size is sizeDelta and anchoredPosition is the local position's x and y.
+// the size is sizeDelta plus the span between the anchors of the parent rectangle (so a rectangle
+// stretched over its parent, anchors 0 to 1, is the parent's size plus sizeDelta), and
+// anchoredPosition is the local position's x and y.
 
 namespace UnityEngine
 {
@@ -18,7 +20,19 @@ namespace UnityEngine
 
         RectTransform() { }
 
-        public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = m_SizeDelta;
+                RectTransform parentRect = parent as RectTransform;
+                if (parentRect != null && m_AnchorMin != m_AnchorMax)
+                {
+                    size += Vector2.Scale(m_AnchorMax - m_AnchorMin, parentRect.rect.size);
+                }
+                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
+            }
+        }
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
