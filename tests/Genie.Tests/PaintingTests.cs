@@ -28,20 +28,21 @@ public class PaintingTests
         return !scene.Do("screen").Contains("BusyDialog");
     }
 
-    private static void OpenProject(AppScene scene, string projectsView)
+    // The project view shows the painting editor and is done loading.
+    private static bool Painting(AppScene scene)
     {
-        Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is NewProjectView));
-        scene.Do("call NewProjectView TransitionToNewView " + projectsView);
-        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
-        scene.Do("call ProjectSelectButton Select");
-        Assert.True(scene.RunUntil(() => Editor.RoomPainter != null && Editor.DrawingBoard.gameObject.activeInHierarchy && Idle(scene)));
+        return Editor.RoomPainter != null && Editor.DrawingBoard.gameObject.activeInHierarchy && Idle(scene);
     }
 
     // The sample open in the painting editor with the tray's first tile picked.
     private static AppScene PaintingSample()
     {
         AppScene scene = new AppScene();
-        OpenProject(scene, "SampleProjectsView");
+        Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is NewProjectView));
+        scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+        Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+        scene.Do("call ProjectSelectButton Select");
+        Assert.True(scene.RunUntil(() => Painting(scene)));
         scene.Do("call ProductSelectionButton MaterialSelected true");
         Assert.True(scene.RunUntil(() => Idle(scene)));
         return scene;
@@ -156,7 +157,13 @@ public class PaintingTests
             Assert.True(File.Exists(Path.Combine(scene.DataPath, saved.DefaultView().Surfaces[2].GetMaskTextureFilename())));
 
             scene.Start();
-            OpenProject(scene, "MyProjectsViewPrefab");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is NewProjectView));
+            scene.Do("call NewProjectView TransitionToNewView MyProjectsViewPrefab");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectSummaryView));
+            scene.Do("call ProjectSummaryView ProjectButtonPressed");
+            Assert.True(scene.RunUntil(() => Painting(scene)));
             Assert.Equal(painted, Pixel(Editor.OutputImage.texture, BackWall));
         }
     }
