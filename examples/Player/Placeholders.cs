@@ -345,13 +345,14 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls and its editors, hidden until their mode;
+        // The project view holds the substance test controls, the save-or-cancel button and its editors, hidden until their mode;
         // its quad editor's image keeps its aspect, and its tray offers a choice of products per editing
         // mode, with a button for each choice.
         private static void SetUpProjectView(GameObject prefab)
         {
             ProjectView view = prefab.GetComponent<ProjectView>();
             Fill(Child(view, "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            Fill(Child(view, "SaveOrCancelButton").gameObject.AddComponent<ProjectSaveOrCancelButton>());
             foreach (Component editor in new Component[] { view.RoomEditorView, view.CounterEditorView, view.FurnitureEditorView, view.PaintingEditorView })
             {
                 editor.gameObject.SetActive(false);

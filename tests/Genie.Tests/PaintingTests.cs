@@ -140,9 +140,13 @@ public class PaintingTests
     {
         using (AppScene scene = PaintingSample())
         {
+            // An untouched sample clone is cancelled; once painted it is saved.
+            ProjectSaveOrCancelButton saveOrCancel = (ProjectSaveOrCancelButton)Player.Commands.Find("ProjectSaveOrCancelButton");
+            Assert.Same(saveOrCancel.CancelSprite, saveOrCancel.ButtonIcon.sprite);
             Run(scene, "drag DrawingBoardTool " + WallStroke);
             Color32 painted = Pixel(Editor.OutputImage.texture, BackWall);
             Assert.Equal(1, Editor.UndoManager.UndoableCommandCount);
+            Assert.Same(saveOrCancel.SaveSprite, saveOrCancel.ButtonIcon.sprite);
 
             scene.Do("call UndoManager Undo");
             Assert.True(scene.RunUntil(() => ShowsPhoto(BackWall)));
