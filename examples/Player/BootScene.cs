@@ -1,6 +1,7 @@
 // The boot scene that Unity would load: the canvases, ApplicationModel with its prefabs, and the
 // singletons that ApplicationModel.Start reaches, wired as the inspector would have them.
 using System.Collections.Generic;
+using TouchScript.Gestures;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -40,13 +41,48 @@ namespace Player
             GenieDataLibrary library = Add<GenieDataLibrary>(scene);
             Placeholders.Fill(library);
             library.TreatmentDefinitions.RoomObjectDefaults.Add(DefaultCounter());
-            // The editor's room image and painting tools are drawn on its own screen canvas.
-            ProjectEditor editor = Canvas("ProjectEditor", scene).AddComponent<ProjectEditor>();
+            library.TreatmentDefinitions.SurfaceDefaults.Add(Placeholders.NoMaterialTile());
+            // The editor's room image and painting tools are drawn on its own screen canvas, in a panel
+            // stretched over it that pan and zoom resize.
+            GameObject editorPanel = new GameObject("ProjectEditor");
+            RectTransform editorRect = editorPanel.AddComponent<RectTransform>();
+            editorRect.SetParent(Canvas("ProjectEditorCanvas", scene).transform, false);
+            editorRect.anchorMin = Vector2.zero;
+            editorRect.anchorMax = Vector2.one;
+            editorRect.sizeDelta = Vector2.zero;
+            ProjectEditor editor = editorPanel.AddComponent<ProjectEditor>();
             editor.gameObject.AddComponent<PanZoomable>();
             editor.gameObject.AddComponent<ProjectCache>();
             Placeholders.Fill(editor.gameObject.AddComponent<SurfaceTreatmentApplicationCache>());
+            // The room renderer works in the room's world space, around the origin, apart from the UI.
+            GameObject painterParent = new GameObject("RoomViewPainterParent");
+            painterParent.SetActive(false);
+            scene.Add(painterParent);
+            editor.RoomViewPainterParent = painterParent.transform;
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
+            // The drawing tools and the selected-surface outline cover the screen, over the room photo.
+            foreach (MaskableGraphic overlay in new MaskableGraphic[] { editor.DrawingBoard, editor.PolygonTool, editor.SelectedSurfaceUI })
+            {
+                overlay.rectTransform.sizeDelta = new Vector2(ScreenWidth, ScreenHeight);
+            }
+            editor.DrawingBoard.ReferenceImage = editor.RoomImage;
+            editor.PolygonTool.ReferenceImage = editor.RoomImage;
+            // A poly editor draws its line with the line it carries, and its control points on itself.
+            foreach (PolyEditorUI poly in editor.PolygonTool.GetComponentsInChildren<PolyEditorUI>(true))
+            {
+                poly.PolyLine = poly.GetComponent<PolyEditorUIPolyLine>();
+                poly.ControlPointParent = poly.transform;
+            }
+            // Taps add the polygon's points; its apply and cancel buttons show once it has three, and it fills.
+            editor.PolygonTool.AllowAdding = true;
+            editor.PolygonTool.FillPolygon = true;
+            PersistentListener.Add(CloseButton(editor.PolygonTool, "ApplyButton"), editor.PolygonTool, "OnPolyApplySelected");
+            PersistentListener.Add(CloseButton(editor.PolygonTool, "CancelButton"), editor.PolygonTool, "OnPolyCancelSelected");
+            // Two fingers on the drawing board pan and zoom the room image.
+            PanZoomController panZoom = editor.gameObject.AddComponent<PanZoomController>();
+            panZoom.PinchPanel = editor.DrawingBoard.GetComponent<ScreenTransformGesture>();
+            panZoom.Zoomable = editor.Zoomable;
             RoomEditor.SetUpAnalysis(editor.Settings.DefaultAnalysisSettings);
 
             ApplicationModel app = Add<ApplicationModel>(scene);
@@ -81,6 +117,14 @@ namespace Player
                 textureSizeInCm = new OpenCVForUnity.Size(100, 100),
                 geometryVariations = variations,
             };
+        }
+
+        private static Button CloseButton(PolyEditorUI editor, string name)
+        {
+            GameObject button = new GameObject(name);
+            button.AddComponent<RectTransform>();
+            button.transform.SetParent(editor.PolyCloseControls.transform, false);
+            return button.AddComponent<Button>();
         }
 
         private static T Add<T>(List<GameObject> scene) where T : Component

@@ -76,6 +76,7 @@ namespace Player
         {
             { "m_Placeholder", typeof(Text) },
             { "PaintingEditorView", typeof(PaintingEditorView) },
+            { "DrawingBoard", typeof(DrawingBoardTool) },
         };
 
         // Prefabs with more than one component, built whole.
@@ -353,7 +354,11 @@ namespace Player
             }
             if (type == typeof(ProceduralMaterial))
             {
-                return new ProceduralMaterial(Shader.Find("Standard"));
+                // The tile Substance: its graph takes the tile pattern as "input", and a seam colour.
+                ProceduralMaterial substance = new ProceduralMaterial(Shader.Find("Standard"));
+                substance.SetProceduralTexture("input", BlankTexture());
+                substance.SetProceduralColor("seamColor", Color.grey);
+                return substance;
             }
             if (type == typeof(Material))
             {
@@ -443,15 +448,16 @@ namespace Player
             }
         }
 
-        // The project view holds the substance test controls, the filter panel (shown by its toolbar button,
-        // with a help button of its own), the room's drop zone for products dragged from the tray, and its
-        // editors, hidden until their mode (the counter editor with its reflection controls); its room editor
-        // is set up by RoomEditor, and its tray, which a button hides and shows, offers a choice of products
-        // per editing mode.
+        // The project view holds the substance test controls, the save-or-cancel button, the filter panel
+        // (shown by its toolbar button, with a help button of its own), the room's drop zone for products
+        // dragged from the tray, and its editors, hidden until their mode (the counter editor with its
+        // reflection controls); its room editor is set up by RoomEditor, and its tray, which a button hides
+        // and shows, offers a choice of products per editing mode.
         private static void SetUpProjectView(GameObject prefab)
         {
             ProjectView view = prefab.GetComponent<ProjectView>();
             Fill(Child(view, "SubstanceTestControls").gameObject.AddComponent<SubstanceTestControls>());
+            Fill(Child(view, "SaveOrCancelButton").gameObject.AddComponent<ProjectSaveOrCancelButton>());
             FilterEditorViewComponent filters = Child(view, "FilterEditorView").gameObject.AddComponent<FilterEditorViewComponent>();
             Fill(filters);
             filters.warmthColorRangeCounters = new[] { new Color(1f, 0.85f, 0.7f), Color.white, new Color(0.8f, 0.9f, 1f) };
@@ -518,6 +524,24 @@ namespace Player
             new UsageChoiceData { Label = "Counters", RequiresMode = ProjectView.ProjectViewMode.EditingCounters, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Counter } },
             new UsageChoiceData { Label = "Furniture", RequiresMode = ProjectView.ProjectViewMode.EditingFurniture, Usages = new List<ProductCategory.Category> { ProductCategory.Category.Furniture, ProductCategory.Category.Arearug, ProductCategory.Category.Wallart } },
         };
+
+        /// <summary>
+        /// The client-side tile that stands for no material (what clearing a surface applies): one plain tile.
+        /// </summary>
+        public static ClientSideSurfaceTreatmentDefinition NoMaterialTile()
+        {
+            return new ClientSideSurfaceTreatmentDefinition
+            {
+                id = "NoMaterialTile",
+                sizes = new List<OpenCVForUnity.Point>(),
+                widthMinMaxPercent = new OpenCVForUnity.Point(100, 100),
+                heightMinMaxPercent = new OpenCVForUnity.Point(100, 100),
+                surfaceVariations = new List<ClientSurfaceTreatmentVariationConfig>
+                {
+                    new ClientSurfaceTreatmentVariationConfig { sourceTexture = BlankTexture(), textureSizeInCm = new OpenCVForUnity.Size(30, 30), tileSizeInCm = new OpenCVForUnity.Size(30, 30) },
+                },
+            };
+        }
 
         private static Transform Child(Component owner, string name)
         {

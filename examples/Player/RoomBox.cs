@@ -15,6 +15,7 @@ namespace Player
         private const int SurfaceCount = 6;
         private const int EdgeCount = 8;
         private const float DefaultHeight = 3f;
+        private const int FirstSurfaceLayer = 16;
 
         /// <summary>
         /// The room box: RoomManager and RoomGridView on the root, the room camera, and AllSurfaces
@@ -121,6 +122,8 @@ namespace Player
             // The photo look's brightness and warmth grade what the render camera sees.
             painter.RenderCamera.gameObject.AddComponent<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>();
             painter.RenderCamera.targetTexture = new RenderTexture(BootScene.ScreenWidth, BootScene.ScreenHeight, 24);
+            // The render camera draws only the surface copies, which RoomViewPainter puts on layers 16 and up.
+            painter.RenderCamera.cullingMask = ((1 << SurfaceCount) - 1) << FirstSurfaceLayer;
             painter.RoomPlaceholderParent = Child(root, "RoomPlaceholder").transform;
             painter.BumpmappedSurfaceLights = new Light[SurfaceCount];
             for (int i = 0; i < SurfaceCount; i++)
