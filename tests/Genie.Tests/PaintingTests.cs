@@ -100,9 +100,10 @@ public class PaintingTests
             scene.Do("call ProjectEditor SetPolygonToolActive true");
             scene.Do("tap PolygonTool 240,900");
             scene.Do("tap PolygonTool 840,900");
-            Assert.StartsWith("no active", scene.Do("call Button:ApplyButton OnPointerClick null"));
+            Assert.DoesNotContain("ApplyButton", scene.Do("screen"));
 
             scene.Do("tap PolygonTool 540,1500");
+            Assert.Contains("ApplyButton", scene.Do("screen"));
             Run(scene, "call Button:ApplyButton OnPointerClick null");
             Assert.False(ShowsPhoto(Window));
             Assert.True(ShowsPhoto(Floor));

@@ -172,11 +172,16 @@ namespace UnityEngine
             }
             int width = targetTexture.width, height = targetTexture.height;
             Color32[] pixels = targetTexture.pixels;
+            // The viewport's corners one unit in front of the eye: a pixel's ray passes through their blend.
+            Vector3 eye = transform.position;
+            Vector3 corner = UnitAhead(ViewportPointToRay(Vector3.zero), eye);
+            Vector3 across = UnitAhead(ViewportPointToRay(new Vector3(1f, 0f, 0f)), eye) - corner;
+            Vector3 up = UnitAhead(ViewportPointToRay(new Vector3(0f, 1f, 0f)), eye) - corner;
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
                 {
-                    Ray ray = ViewportPointToRay(new Vector3((x + 0.5f) / width, (y + 0.5f) / height, 0f));
+                    Ray ray = new Ray(eye, corner + across * ((x + 0.5f) / width) + up * ((y + 0.5f) / height) - eye);
                     Color32 colour = new Color32(0, 0, 0, 0);
                     float nearest = float.MaxValue;
                     foreach (PlaneDrawing plane in planes)
@@ -192,10 +197,16 @@ namespace UnityEngine
             }
         }
 
+        Vector3 UnitAhead(Ray ray, Vector3 eye)
+        {
+            Vector3 forward = transform.forward;
+            return ray.origin + ray.direction * ((1f - Vector3.Dot(ray.origin - eye, forward)) / Vector3.Dot(ray.direction, forward));
+        }
+
         // A renderer drawn as the plane mesh: its local frame, colour and texture.
         sealed class PlaneDrawing
         {
-            readonly Transform transform;
+            readonly Matrix4x4 worldToLocal;
             readonly Color tint;
             readonly Color32[] texels;
             readonly int texWidth, texHeight;
@@ -203,7 +214,7 @@ namespace UnityEngine
 
             public PlaneDrawing(Renderer renderer)
             {
-                transform = renderer.transform;
+                worldToLocal = renderer.transform.worldToLocalMatrix;
                 Material material = renderer.sharedMaterial;
                 tint = material.color;
                 Texture2D texture = material.mainTexture as Texture2D;
@@ -223,8 +234,8 @@ namespace UnityEngine
             {
                 distance = 0f;
                 colour = default(Color32);
-                Vector3 origin = transform.InverseTransformPoint(ray.origin);
-                Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - origin;
+                Vector3 origin = worldToLocal.MultiplyPoint3x4(ray.origin);
+                Vector3 direction = worldToLocal.MultiplyVector(ray.direction);
                 // The plane is one-sided: seen only from the side its normal (local up) faces.
                 if (origin.y <= 0f || direction.y > -1e-6f)
                     return false;
