@@ -59,10 +59,10 @@ public class RoomObjectsTests
         return scene;
     }
 
-    // Where the point is seen on the screen, moved by the given pixels.
-    private static string ScreenPoint(Vector3 world, float dx = 0f, float dy = 0f)
+    // Where the point is seen on the screen.
+    private static string ScreenPoint(Vector3 world)
     {
-        Vector3 point = Objects.RoomObjectsCamera.WorldToScreenPoint(world) + new Vector3(dx, dy, 0f);
+        Vector3 point = Objects.RoomObjectsCamera.WorldToScreenPoint(world);
         return point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
     }
 
@@ -100,7 +100,9 @@ public class RoomObjectsTests
             Assert.True(Selected.BaseOn);
 
             Vector3 before = Selected.transform.position;
-            scene.Do("drag ScreenTransformGesture:PinchPanel " + ScreenPoint(before) + " " + ScreenPoint(before, -40f, -40f));
+            // The counter is wider than the sample room, so it stays snapped to a wall unless the finger takes it
+            // past the snap distance: it is dragged 30 cm towards the camera along the floor.
+            scene.Do("drag ScreenTransformGesture:PinchPanel " + ScreenPoint(before) + " " + ScreenPoint(before + new Vector3(0f, 0f, -30f)));
             Assert.NotEqual(before, Selected.transform.position);
             Assert.Equal(before.y, Selected.transform.position.y, 3);
 
