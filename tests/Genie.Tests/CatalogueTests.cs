@@ -17,14 +17,14 @@ public class CatalogueTests
         using (AppScene scene = new AppScene())
         {
             Open(scene, "DefaultMaterialBrowserPrefab");
-            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Forest Print", "Kilim Rug" }, Cards(scene, "NameText"));
+            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Forest Print", "Granite Counter" }, Cards(scene, "NameText"));
 
             scene.Do("call MaterialPageScrollerController NextPage");
             Assert.True(scene.RunUntil(() => Shown(scene, "NameText").Contains("Loft Sofa")));
-            Assert.Equal(new[] { "Linen Wallpaper", "Loft Sofa", "Slate Grey", "Terracotta" }, Shown(scene, "NameText"));
+            Assert.Equal(new[] { "Kilim Rug", "Linen Wallpaper", "Loft Sofa", "Quartz Counter" }, Shown(scene, "NameText"));
 
             scene.Do("call MaterialPageScrollerController PreviousPage");
-            Assert.True(scene.RunUntil(() => Shown(scene, "NameText").Contains("Kilim Rug")));
+            Assert.True(scene.RunUntil(() => Shown(scene, "NameText").Contains("Granite Counter")));
 
             // Counter tiles are left out of the browser by the page parser.
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
@@ -38,7 +38,7 @@ public class CatalogueTests
             scene.Do("call FilterTagButton:Cotto OnPointerClick null");
             Assert.Equal(new[] { "Blue Mosaic", "Terracotta" }, Cards(scene, "NameText"));
             scene.Do("call PagedMaterialBrowserFilters ClearAllFilterTags");
-            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Forest Print", "Kilim Rug" }, Cards(scene, "NameText"));
+            Assert.Equal(new[] { "Blue Mosaic", "Carrara Marble", "Forest Print", "Granite Counter" }, Cards(scene, "NameText"));
         }
     }
 
@@ -89,7 +89,7 @@ public class CatalogueTests
 
             scene.Start();
             Open(scene, "MyMaterialsBrowserViewPrefab");
-            Assert.Equal(new[] { "Kilim Rug", "Blue Mosaic" }, Cards(scene, "NameText"));
+            Assert.Equal(new[] { "Quartz Counter", "Granite Counter", "Kilim Rug", "Loft Sofa" }, Cards(scene, "NameText"));
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
             Assert.Equal("Blue Mosaic", Cards(scene, "NameText").Single());
         }
@@ -172,10 +172,10 @@ public class CatalogueTests
             scene.Do("call PartnerSettingsView TransitionBack");
 
             Open(scene, "DefaultMaterialBrowserPrefab");
-            Assert.Equal(new[] { "Carrara Marble", "Slate Grey" }, Cards(scene, "NameText"));
+            Assert.Equal(new[] { "Carrara Marble", "Granite Counter", "Quartz Counter", "Slate Grey" }, Cards(scene, "NameText"));
             scene.Do("call PagedMaterialBrowserView TransitionBack");
             Open(scene, "MyMaterialsBrowserViewPrefab");
-            Assert.Equal("Carrara Marble", Cards(scene, "NameText").Single());
+            Assert.Equal(new[] { "Carrara Marble", "Quartz Counter", "Granite Counter" }, Cards(scene, "NameText"));
             scene.Do("call MyMaterialsBrowserView TransitionBack");
             Open(scene, "DesignBrowserViewPrefab");
             Assert.Equal("Bright Kitchen", Cards(scene, "TitleText").Single());

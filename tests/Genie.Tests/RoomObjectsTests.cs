@@ -1,8 +1,6 @@
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using IO.Swagger.Model;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -18,35 +16,10 @@ public class RoomObjectsTests
         get { return Objects.CurrentlySelectedRoomObject as Counter; }
     }
 
-    // The server's catalogue with two counters of the four types the toolbar offers, a sofa and wall art among the app's favourites.
-    private static string CounterCatalogue()
-    {
-        JObject catalogue = JObject.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json")));
-        JObject counter = (JObject)catalogue["roomObjects"][0].DeepClone();
-        counter["id"] = "ro-counter";
-        counter["friendlyName"] = "Quartz Counter";
-        counter["category"] = "counter";
-        counter.Remove("surfaceConstraint");
-        counter["variations"] = new JArray(new[] { "rectangle", "l-shape", "rounded", "waterfall" }.Select(source =>
-            new JObject { ["id"] = "ro-counter-" + source, ["geometrySource"] = source, ["boundsInCm"] = new JObject { ["x"] = 183, ["y"] = 4, ["z"] = 64 } }));
-        JObject granite = (JObject)counter.DeepClone();
-        granite["id"] = "ro-granite";
-        granite["friendlyName"] = "Granite Counter";
-        ((JArray)catalogue["roomObjects"]).Insert(0, counter);
-        ((JArray)catalogue["roomObjects"]).Insert(1, granite);
-        catalogue["appClient"]["favoriteProducts"] = new JArray("t-marble", "ro-counter", "ro-granite", "ro-rug", "ro-sofa", "ro-art");
-        // Beside the server's own, whose files it serves.
-        string path = Path.Combine(System.AppContext.BaseDirectory, "catalog-" + System.Guid.NewGuid().ToString("N") + ".json");
-        File.WriteAllText(path, catalogue.ToString());
-        return path;
-    }
-
     // The sample project open, in the mode the tray's mode choice picks.
     private static AppScene InMode(string choice)
     {
-        string catalogue = CounterCatalogue();
-        AppScene scene = new AppScene(true, catalogue);
-        File.Delete(catalogue);
+        AppScene scene = new AppScene();
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("HomeView")));
         scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
