@@ -11,7 +11,7 @@ namespace Player
         /// <summary>
         /// A counter: a unit box on the Counter layer (the factory scales it to the counter's size in cm)
         /// with its base below it on the CounterBase layer; a composite counter carries its parts as
-        /// children, beyond the top's ends (a rounded counter has one at each end).
+        /// children, beyond the top's ends (a rounded counter has one at each end), typed as sub-counters.
         /// </summary>
         public static GameObject BuildCounter<TCounter, TPart>(string name, int parts = 1) where TCounter : Counter where TPart : Counter
         {
@@ -27,6 +27,7 @@ namespace Player
                     partObject.transform.SetParent(root.transform, false);
                     partObject.transform.localPosition = new Vector3(i == 0 ? 1f : -1f, 0f, 0f);
                     composite.SubCounters.Add(Part<TPart>(partObject));
+                    composite.SubCounters[i].Type = CounterConstants.CounterType.SUBCOUNTER;
                 }
             }
             return root;
@@ -34,12 +35,14 @@ namespace Player
 
         /// <summary>
         /// A furniture object: RoomObject with its dummy, a unit box on the Furniture layer that the object
-        /// scales to the product's bounds and that stands for it until its model loads.
+        /// scales to the product's bounds and that stands for it until its model loads; the root's own unit box is what a
+        /// tap hits, as the app looks for the RoomObject on the hit object.
         /// </summary>
         public static GameObject BuildFurniture()
         {
             GameObject root = PlayerLoop.MakePrefab(new GameObject("DefaultRoomObject"));
             root.layer = LayerMask.NameToLayer("Furniture");
+            root.AddComponent<Collider>();
             RoomObject roomObject = root.AddComponent<RoomObject>();
             roomObject.RoomObjectDummy = Box(root, "RoomObjectDummy", "Furniture");
             Placeholders.Fill(roomObject);

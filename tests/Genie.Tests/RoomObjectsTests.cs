@@ -25,11 +25,17 @@ public class RoomObjectsTests
         Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("\"Living Room\"")));
         scene.Do("call ProjectSelectButton Select");
         Assert.True(scene.RunUntil(() => Singleton<ProjectEditor>.Instance.SharedRoomInstance != null && !scene.Do("screen").Contains("BusyDialog")));
+        ToMode(scene, choice);
+        return scene;
+    }
+
+    // The tray's mode choices opened and one picked.
+    private static void ToMode(AppScene scene, string choice)
+    {
         scene.Do("call ExpandableTrayModeControl OnChoiceTapped SelectedChoice");
         scene.Do("frames 30");
         scene.Do("call ExpandableTrayModeControl OnChoiceTapped " + choice);
-        scene.Do("frames 5");
-        return scene;
+        scene.Do("frames 30");
     }
 
     // Where the point is seen on the screen.
@@ -68,7 +74,11 @@ public class RoomObjectsTests
             Assert.Equal(CounterConstants.CounterType.RECTANGULAR, Selected.Type);
             scene.Do("call CounterToolbar ButtonCounterChoice");
             Assert.Equal(CounterConstants.CounterType.LSHAPE, Selected.Type);
-            Assert.NotNull(Selected.GetComponentInChildren<SubCounterExtendable>());
+            SubCounterExtendable arm = Selected.GetComponentInChildren<SubCounterExtendable>();
+            scene.Do("call TapGesture:TapPanel Tap " + ScreenPoint(arm.transform.position));
+            Assert.Same(arm, Selected);
+            Assert.False(((CounterToolbar)Player.Commands.Find("CounterToolbar")).CounterToggleBaseButton.interactable);
+            scene.Do("call TapGesture:TapPanel Tap " + ScreenPoint(arm.TopCounter.transform.position));
             scene.Do("call CounterToolbar ButtonToggleBaseCounter true");
             Assert.True(Selected.BaseOn);
 
@@ -118,6 +128,14 @@ public class RoomObjectsTests
             Transform backWall = Singleton<ProjectEditor>.Instance.SharedRoomInstance.Surfaces[SurfaceManager.SurfaceType.BACKWALL].transform;
             Assert.True(art.transform.position.x < 0f);
             Assert.Equal(backWall.up.z, art.transform.forward.z, 3);
+            // A tap on the placed art selects it, and a drag slides it along the wall.
+            scene.Do("call TapGesture:TapPanel Tap 540,1900");
+            string onArt = ScreenPoint(art.RoomObjectDummy.transform.position);
+            scene.Do("call TapGesture:TapPanel Tap " + onArt);
+            Assert.Same(art, Objects.CurrentlySelectedRoomObject);
+            float x = art.transform.position.x;
+            scene.Do("drag ScreenTransformGesture:PinchPanel " + onArt + " " + ScreenPoint(art.RoomObjectDummy.transform.position + new Vector3(20f, 0f, 0f)));
+            Assert.True(art.transform.position.x > x);
 
             scene.Do("call FurnitureEditorViewComponent DeleteRoomObjectButton");
             scene.Do("call ProjectView SaveProjectAndFinishEditing");
@@ -187,9 +205,14 @@ public class RoomObjectsTests
         {
             Assert.True(scene.RunUntil(() => Selected != null));
             scene.Do("call CounterToolbar ButtonCounterChoice");
+            Counter counter = Selected;
             Transform arm = Selected.GetComponentInChildren<SubCounterExtendable>().transform;
             float before = arm.lossyScale.z;
             scene.Do("drag GestureButton:SecondaryScaleGestureButton 900,300 900,1270");
+            Assert.Equal(before + 200f, arm.lossyScale.z, 1);
+            ToMode(scene, "Furniture");
+            ToMode(scene, "Counters");
+            Assert.Same(counter, Selected);
             Assert.Equal(before + 200f, arm.lossyScale.z, 1);
 
             scene.Do("drag GestureButton:SecondaryScaleGestureButton 900,1800 900,0");

@@ -68,14 +68,14 @@ namespace IO.Swagger.Model {
       return Product.Id + "|" + SubstanceConfigId;
     }
 
-    // This selection, or a copy of the other one when it is a selection of the same product.
+    // This selection, or the other one when it is a selection of the same product.
     public ProductSelection InheritCommonProperties(ProductSelection other)
     {
       if (other == null || other.GetType() != GetType() || other.Product == null || Product == null || other.Product.Id != Product.Id)
       {
         return this;
       }
-      return other.ShallowCopy();
+      return other;
     }
 
     public ProductSelection ShallowCopy()
