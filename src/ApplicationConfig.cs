@@ -30,8 +30,8 @@ public static class ApplicationConfig
     // Test and debug screens are for development builds only
     public static bool AllowTestScreens() { return false; }
 
-    // The app has no VR experience
-    public static bool AllowVRButton() { return false; }
+    // The inspirations browser links to the VR experience
+    public static bool AllowVRButton() { return true; }
 
     /// <summary>
     /// The device's class, from its number of processor cores.

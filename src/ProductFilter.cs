@@ -86,14 +86,14 @@ public class ProductFilter : IServerObjectFilter<Product>
                 }
             }
         }
-        if (colors != null)
+        if (colors != null && colors.Count > 0)
         {
                 if (!colors.Contains(item.Color))
                 {
                     return false;
                 }
         }
-        if (suitabilities != null)
+        if (suitabilities != null && suitabilities.Count > 0)
         {
             if (!suitabilities.Contains(item.Suitability))
                 {

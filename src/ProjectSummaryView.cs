@@ -109,7 +109,7 @@ public class ProjectSummaryView : StayInPlaceViewController
         MyCanvasGroup.blocksRaycasts = false;
 
         ProjectImage.sprite = Singleton<ProjectEditor>.Instance.DefaultNullSprite;
-        Singleton<ProjectEditor>.Instance.Projects.CurrentProject.UnloadDefaultRoomImage();
+        Singleton<ProjectEditor>.Instance.Projects.CurrentProject?.UnloadDefaultRoomImage();
 
         MaterialBrowserButton.OnMaterialSelected -= MaterialSelected;
         MaterialBrowserButton.OnMaterialFavorited -= MaterialFavorited;

@@ -36,6 +36,7 @@ namespace Player
 
             ServiceConfiguration service = Add<ServiceConfiguration>(scene);
             service.ApiUrlBase = apiUrl;
+            service.TermsAndConditionsURL = "https://genie.example/terms";
             Add<LocalData>(scene);
             Add<InternetChecker>(scene);
             GenieDataLibrary library = Add<GenieDataLibrary>(scene);

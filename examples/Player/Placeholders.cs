@@ -102,6 +102,8 @@ namespace Player
             { "HomeViewPrefab", prefab => prefab.GetComponent<NewProjectView>().cameraPanel.gameObject.AddComponent<AccelerometerReader>() },
             { "ProductSelectionButtonPrefab", SetUpProductButton },
             { "DefaultRoomObjectManagerPrefab", SetUpRoomObjectManager },
+            { "DesignBrowserViewPrefab", prefab => prefab.GetComponent<PagedDesignBrowserView>().VRExperienceLaunchURL = "genievr://launch" },
+            { "AboutViewPrefab", SetUpAboutView },
         };
 
         // The sample project shipped in StreamingAssets.
@@ -508,6 +510,13 @@ namespace Player
         {
             PersistentListener.Add(prefab.GetComponent<Toggle>(), prefab.GetComponent<ProductSelectionButton>(), "MaterialSelected");
             Fill(prefab.AddComponent<Draggable>());
+        }
+
+        // The about view's button sends the crash reports.
+        private static void SetUpAboutView(GameObject prefab)
+        {
+            Transform button = Child(prefab.GetComponent<AboutView>(), "CrashReportButton");
+            PersistentListener.Add(button.gameObject.AddComponent<Button>(), button.gameObject.AddComponent<CrashReportButton>(), "ReportCrashesViaEmail");
         }
 
         // The text prompt's field and accept button call the dialog.

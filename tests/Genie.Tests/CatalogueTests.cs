@@ -49,6 +49,9 @@ public class CatalogueTests
         {
             Open(scene, "DefaultMaterialBrowserPrefab");
             Cards(scene, "NameText");
+            scene.Do("call MaterialBrowserButton:\"Granite Counter\" MaterialButtonPressed");
+            Assert.Equal(new[] { "Size", "Finish" }.Concat(Enumerable.Repeat("183 x 4 x 64 cm", 4)), Shown(scene, "Cell\\d"));
+            scene.Do("call MaterialDetailView TransitionBack");
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
             Cards(scene, "NameText");
             scene.Do("call MaterialBrowserButton:\"Slate Grey\" MaterialButtonPressed");
@@ -89,6 +92,11 @@ public class CatalogueTests
 
             scene.Start();
             Open(scene, "MyMaterialsBrowserViewPrefab");
+            Assert.Equal(new[] { "Quartz Counter", "Granite Counter", "Kilim Rug", "Loft Sofa" }, Cards(scene, "NameText"));
+            // Unchoosing the last colour shows all the favourites again.
+            scene.Do("call FilterDropdownButton:Color DropdownSelected");
+            scene.Do("call FilterTagButton:Red OnPointerClick null");
+            scene.Do("call FilterTagButton:Red OnPointerClick null");
             Assert.Equal(new[] { "Quartz Counter", "Granite Counter", "Kilim Rug", "Loft Sofa" }, Cards(scene, "NameText"));
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
             Assert.Equal("Blue Mosaic", Cards(scene, "NameText").Single());

@@ -192,6 +192,12 @@ public class ProjectsTests
             scene.Do("call MaterialBrowserButton MaterialButtonPressed");
             Assert.True(scene.RunUntil(() => CurrentView == "MaterialDetailView"));
             Assert.Equal(product.Id, Singleton<ProjectEditor>.Instance.CurrentlySelectedProduct.Id);
+
+            // Deleting it from its summary returns to my projects without its card.
+            scene.Do("call MaterialDetailView TransitionBack");
+            scene.Do("call ProjectSummaryView DeleteButtonPressed");
+            scene.Do("call AlertDialog ButtonOnePressed");
+            Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView" && scene.Do("screen").Contains("NoProjectsPanel") && !scene.Do("screen").Contains("ProjectNameText")));
         }
     }
 
