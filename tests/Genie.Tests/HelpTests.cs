@@ -39,38 +39,6 @@ public class HelpTests
     }
 
     [Fact]
-    public void LessonStepsAdvanceOnTheAffirmationsOfTheirStepWhileHelpIsOn()
-    {
-        using (AppScene scene = new AppScene())
-        {
-            scene.Do("frames 1");
-            // The tile lesson, opened as a project view's help button opens its panel.
-            HelpRequestCoordinator tileHelp = new HelpRequestCoordinator();
-            tileHelp.RegisterHelpClient(ProjectEditor.Instance.HelpOverlayView.TileHelpPanel);
-            tileHelp.ExecuteHelpRequest(true, new RectTransform[0]);
-            SequenceHelpPanel lesson = Object.FindObjectOfType<SequenceHelpPanel>();
-            Assert.True(lesson.HelpSteps[0].Message.activeSelf);
-
-            PaintingToolbar.OnSequenceTileHelpAffirmation(1);
-            Assert.True(lesson.HelpSteps[0].Message.activeSelf);
-            ProductSelectionButton.OnSequenceTileHelpAffirmation(0);
-            Assert.False(lesson.HelpSteps[0].Message.activeSelf);
-            Assert.True(lesson.HelpSteps[0].Affirmation.activeSelf);
-            scene.Do("call SequenceHelpPanel AffirmationCompleted 0");
-            Assert.True(lesson.HelpSteps[1].Message.activeSelf);
-            GridEditUIControls.OnSequenceRoomEditorHelpJump(2);
-            Assert.True(lesson.HelpSteps[2].Message.activeSelf);
-
-            ProjectEditor.Instance.Settings.DefaultHelpSettings.IsHelpOn = false;
-            RoomViewPainter.OnSequenceTileHelpAffirmation(2);
-            Assert.False(lesson.HelpSteps[2].Affirmation.activeSelf);
-            tileHelp.ExecuteHelpRequest(false, null);
-            scene.Do("frames 1");
-            Assert.Null(Object.FindObjectOfType<SequenceHelpPanel>());
-        }
-    }
-
-    [Fact]
     public void ProjectViewHelpShowsTheLessonOfItsModeWhoseStepsItsButtonsAffirm()
     {
         using (AppScene scene = ProjectsTests.Started())

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 

@@ -131,7 +131,7 @@ public class PaintingTests
             // The tile comes in one size only: the size button keeps the treatment.
             Run(scene, "call PaintingToolbar ButtonToggleSize");
             Assert.Same(changed, Editor.CurrentlySelectedSurfaceTreatmentApplication);
-            Assert.True(File.Exists(Path.Combine(scene.DataPath, changed.GetGeneratedPatternTextureId() + ".json")) || Directory.GetFiles(scene.DataPath, "*" + changed.GetGeneratedPatternTextureId() + "*").Length > 0);
+            Assert.True(File.Exists(Path.Combine(scene.DataPath, changed.GetGeneratedPatternTextureId() + ".json")));
             Assert.False(ShowsPhoto(BackWall));
         }
     }

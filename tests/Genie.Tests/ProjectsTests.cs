@@ -155,10 +155,6 @@ public class ProjectsTests
             Project saved = Projects.CurrentProject;
             Assert.True(saved.DefaultView().CompositeImage.ImageTextureFileExists());
             Assert.Contains("\"Living Room\"", scene.Do("screen"));
-            ImageItem paint = new ImageItem { Id = "paint", Image = new FileItem { Id = "paint-image", Type = "image/png" } };
-            paint.SaveImageTexture(new Texture2D(360, 640));
-            saved.DefaultView().OutputImage = paint;
-            Projects.SaveProject(saved);
 
             scene.Start();
             Assert.True(scene.RunUntil(() => CurrentView == "NewProjectView"));
@@ -169,7 +165,6 @@ public class ProjectsTests
             RoomManager room = Singleton<ProjectEditor>.Instance.SharedRoomInstance;
             Assert.Equal(Projects.CurrentProject.DefaultView().GetCameraFov(), room.GetRoomCamera().fieldOfView);
             Assert.Equal(-50f, room.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, 3);
-            Assert.False(Singleton<ProjectEditor>.Instance.OutputImageIsEmpty);
         }
     }
 

@@ -230,20 +230,13 @@ public class RoomBoxTests
             FitToBackWall(scene);
             scene.Do("call RoomEditorViewComponent SaveAndClose");
             Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("PaintingEditorView") && !scene.Do("screen").Contains("BusyDialog")));
-            // The project as painting leaves it: its output image (here the photo itself, as nothing is painted).
-            Project project = Editor.Projects.CurrentProject;
-            Texture2D photo = null;
-            project.DefaultRoomImage(texture => photo = texture);
-            ImageItem painted = new ImageItem { Id = "painted", Image = new FileItem { Id = "painted-image", Type = "image/png" } };
-            painted.SaveImageTexture(photo);
-            project.DefaultView().OutputImage = painted;
-            scene.Do("call ProjectView SaveProjectAndFinishEditing");
-            Assert.True(scene.RunUntil(() => CurrentView is ProjectsView));
-            scene.Do("call ProjectSelectButton:\"New Project\" Select");
-            Assert.True(scene.RunUntil(() => CurrentView is ProjectView && !Editor.OutputImageIsEmpty && !scene.Do("screen").Contains("BusyDialog")));
+            // A stroke paints the back wall: the probe is cut from the painted image.
+            scene.Do("call ProductSelectionButton MaterialSelected true");
+            scene.Do("drag DrawingBoardTool 400,1000 500,1000 600,1000 700,1000");
+            Assert.True(scene.RunUntil(() => !Editor.OutputImageIsEmpty && !scene.Do("screen").Contains("BusyDialog")));
 
             ReflectionProbeHelper probe = Room.ReflectionProbeHelper;
-            AssertCut(probe.BackWall, BackWall);
+            AssertCut(probe.BackWall, ((Texture2D)Editor.OutputImage.texture).GetPixels()[950 * ImageWidth + 512]);
             AssertCut(probe.Floor, Floor);
             AssertCut(probe.Ceiling, Ceiling);
             AssertCut(probe.LeftWall, SideWall);

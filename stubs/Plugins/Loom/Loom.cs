@@ -30,11 +30,6 @@ public class Loom : MonoBehaviour
         }
     }
 
-    public static void QueueOnMainThread(Action action)
-    {
-        QueueOnMainThread(action, 0f);
-    }
-
     public static void QueueOnMainThread(Action action, float time)
     {
         Initialize();

@@ -21,11 +21,6 @@ namespace UnityEngine
             m_Shader = shader;
         }
 
-        public Material(Material source)
-        {
-            CopyState(source, this);
-        }
-
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 
         public Color color

@@ -77,11 +77,6 @@ namespace UnityEngine
             s_GameObjects.RemoveAll(g => g.m_Destroyed);
         }
 
-        public static void RunFrames(int n)
-        {
-            for (int i = 0; i < n; i++) RunFrame();
-        }
-
         // Runs frames until cond() is true (checked before each frame); false if maxFrames ran out.
         public static bool RunUntil(Func<bool> cond, int maxFrames)
         {

@@ -8,8 +8,5 @@ namespace UnityEngine
 
         // Inclusive of both ends, as Unity's float overload.
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
-
-        // Max is exclusive, as Unity's int overload.
-        public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
     }
 }

@@ -5,14 +5,12 @@ namespace UnityEngine
     public struct RaycastHit
     {
         Vector3 m_Point;
-        Vector3 m_Normal;
         float m_Distance;
 
         // The component that was hit (a Collider); set by the Physics stand-in.
         internal Component m_Collider;
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
         public Collider collider => m_Collider as Collider;

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public Texture2D texture => m_Texture;
 
-        public Rect rect => m_Rect;
-
         internal override Object CloneObject() => Create(m_Texture, m_Rect, m_Pivot);
     }
 }

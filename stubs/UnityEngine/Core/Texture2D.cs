@@ -129,8 +129,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] EncodeToJPG() => EncodeToJPG(75);
-
         public byte[] EncodeToJPG(int quality)
         {
             byte[] data = TopDownBytes(3);

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Input: touch, mouse, key and motion state, fed by the host through the
-// HOST setters below (a desktop without input by default).
+// Stand-in for UnityEngine.Input: touch, mouse, key and motion state (no touches, mouse or keys; the host
+// sets the accelerometer through the HOST setter below).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,45 +30,10 @@ namespace UnityEngine
 
         public static DeviceOrientation deviceOrientation { get; private set; }
 
-        // HOST: the touches of the current frame (none clears them).
-        public static void SetTouches(params Touch[] current)
-        {
-            touches = current ?? new Touch[0];
-        }
-
-        // HOST: the pointer position in screen pixels.
-        public static void SetMousePosition(Vector3 position)
-        {
-            mousePosition = position;
-        }
-
-        // HOST: a mouse button's state for the current frame: held, pressed this frame, released this frame.
-        public static void SetMouseButton(int button, bool held, bool down, bool up)
-        {
-            mouseHeld[button] = held;
-            mouseDown[button] = down;
-            mouseUp[button] = up;
-        }
-
-        // HOST: whether a key is held.
-        public static void SetKey(KeyCode key, bool held)
-        {
-            if (held)
-                keysHeld.Add(key);
-            else
-                keysHeld.Remove(key);
-        }
-
         // HOST: the accelerometer reading.
         public static void SetAcceleration(Vector3 value)
         {
             acceleration = value;
-        }
-
-        // HOST: the device orientation.
-        public static void SetDeviceOrientation(DeviceOrientation value)
-        {
-            deviceOrientation = value;
         }
     }
 }

@@ -1,14 +1,11 @@
-// Stand-in for UnityEngine.CanvasGroup: alpha, interactivity and raycast blocking for a UI subtree
+// Stand-in for UnityEngine.CanvasGroup: interactivity and raycast blocking for a UI subtree
 // (plain state; Selectable.IsInteractable honours `interactable`).
 namespace UnityEngine
 {
     public sealed class CanvasGroup : Behaviour
     {
-        [SerializeField] private float m_Alpha = 1f;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private bool m_BlocksRaycasts = true;
-
-        public float alpha { get { return m_Alpha; } set { m_Alpha = value; } }
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
