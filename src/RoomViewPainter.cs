@@ -1010,6 +1010,7 @@ public class RoomViewPainter : MonoBehaviour, StateSequenceManager<PaintingState
                     && addToMask
                    )
                 {
+                    fragmentPainter.SurfaceTreatmentApplication = ProjectEditor.Instance.CurrentlySelectedSurfaceTreatmentApplication;
                     needsRepaint.Add(fragmentPainter);
                 }
                 affectedPainters.Add(fragmentPainter);

@@ -8,6 +8,20 @@ public class ViewComponent : MonoBehaviour
 {
     public GameObject IntroDialogPrefab;
 
+    // The component whose intro dialog showed last: it goes when that component's view is left.
+    private static ViewComponent introShownBy;
+
+    static ViewComponent()
+    {
+        ApplicationModel.OnApplicationStateTransition += (transition, pushedOntoStack, OnTransitionComplete) =>
+        {
+            if (introShownBy != null && transition.FromViewController != null && introShownBy.transform.IsChildOf(transition.FromViewController.transform))
+            {
+                ScreenIntroDialogController.DestroyCurrentDialog();
+            }
+        };
+    }
+
     public void ShowComponent(bool immediate)
     {
         WillAppear(immediate);
@@ -37,7 +51,8 @@ public class ViewComponent : MonoBehaviour
 
     /// <summary>
     /// Shows the intro dialog of this component, unless it has been shown enough times already.
-    /// Its localization terms are named after the component's type: IntroDialog/&lt;Type&gt;/Header and /Body.
+    /// It is keyed by the component's type, or a plain view panel's by its screen, and its localization
+    /// terms are named after the key: IntroDialog/&lt;Key&gt;/Header and /Body.
     /// </summary>
     public void AttemptShowIntroDialog(Vector2? position = null)
     {
@@ -46,7 +61,10 @@ public class ViewComponent : MonoBehaviour
             return;
         }
 
-        string screenKey = GetType().Name;
-        ScreenIntroDialogController.ShowDialog(IntroDialogPrefab, screenKey, "IntroDialog/" + screenKey + "/Header", "IntroDialog/" + screenKey + "/Body", position);
+        string screenKey = GetType() == typeof(ViewComponent) ? GetComponentInParent<ViewController>().ScreenName : GetType().Name;
+        if (ScreenIntroDialogController.ShowDialog(IntroDialogPrefab, screenKey, "IntroDialog/" + screenKey + "/Header", "IntroDialog/" + screenKey + "/Body", position))
+        {
+            introShownBy = this;
+        }
     }
 }

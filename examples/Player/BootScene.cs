@@ -61,17 +61,24 @@ namespace Player
             editor.RoomViewPainterParent = painterParent.transform;
             Placeholders.Fill(editor);
             editor.RoomImage.gameObject.AddComponent<AspectRatioFitter>();
-            // The drawing tools and the selected-surface outline cover the screen, over the room photo.
+            // The drawing tools and the selected-surface outline are stretched over the editor panel, over the
+            // room photo, so that pan and zoom move them with it.
             foreach (MaskableGraphic overlay in new MaskableGraphic[] { editor.DrawingBoard, editor.PolygonTool, editor.SelectedSurfaceUI })
             {
-                overlay.rectTransform.sizeDelta = new Vector2(ScreenWidth, ScreenHeight);
+                overlay.rectTransform.anchorMin = Vector2.zero;
+                overlay.rectTransform.anchorMax = Vector2.one;
+                overlay.rectTransform.sizeDelta = Vector2.zero;
             }
             editor.DrawingBoard.ReferenceImage = editor.RoomImage;
             editor.PolygonTool.ReferenceImage = editor.RoomImage;
-            // A poly editor draws its line with the line it carries, and its control points on itself.
+            // The polygon tool draws its line on the child that carries it, sized to the (stretched) tool; a poly
+            // editor inside it draws with the line it carries. Each puts its control points on itself.
             foreach (PolyEditorUI poly in editor.PolygonTool.GetComponentsInChildren<PolyEditorUI>(true))
             {
-                poly.PolyLine = poly.GetComponent<PolyEditorUIPolyLine>();
+                if (poly != editor.PolygonTool)
+                {
+                    poly.PolyLine = poly.GetComponent<PolyEditorUIPolyLine>();
+                }
                 poly.ControlPointParent = poly.transform;
             }
             // Taps add the polygon's points; its apply and cancel buttons show once it has three, and it fills.

@@ -18,8 +18,8 @@
 //   drag TARGET X,Y X,Y ...       one finger goes down at the first screen point on TARGET's transform
 //                                 gesture, moves through the others (a frame each) and is lifted.
 //   tap TARGET X,Y                a finger taps TARGET's tap gesture at the screen point.
-//   pinch TARGET X,Y SCALE        two fingers go down at X,Y on TARGET's transform gesture, spread
-//                                 by SCALE and are lifted.
+//   pinch TARGET X,Y SCALE [DX,DY]  two fingers go down at X,Y on TARGET's transform gesture, spread
+//                                 by SCALE, move together by DX,DY if given, and are lifted.
 //   quit                          leaves.
 using System;
 using System.Collections.Generic;
@@ -116,7 +116,7 @@ namespace Player
             int needed = kind == "drag" ? 3 : kind == "tap" ? 2 : 3;
             if (args.Count < needed)
             {
-                return kind == "tap" ? "usage: tap TARGET X,Y" : "usage: pinch TARGET X,Y SCALE";
+                return kind == "tap" ? "usage: tap TARGET X,Y" : "usage: pinch TARGET X,Y SCALE [DX,DY]";
             }
             Component component = Find(args[0]);
             if (component == null)
@@ -152,6 +152,10 @@ namespace Player
             {
                 gesture.BeginTransform(points[0], 2);
                 gesture.Transform(Vector3.zero, float.Parse(args[2], CultureInfo.InvariantCulture));
+                if (points.Count > 1)
+                {
+                    gesture.Transform(points[1], 1f);
+                }
             }
             gesture.EndTransform();
             return string.Empty;

@@ -263,12 +263,13 @@ namespace Player
             }
         }
 
-        // A lesson's steps (three): a message and its affirmation each, pointing at the step's target.
+        // A lesson's steps (three; the room editor's thirteen, as far as GridEditUIControls jumps): a
+        // message and its affirmation each, pointing at the step's target.
         private static void HelpSteps(SequenceHelpPanel panel)
         {
             if (panel != null && panel.HelpSteps.Length == 0)
             {
-                panel.HelpSteps = Enumerable.Range(1, 3).Select(i => new SequenceHelpPanel.HelpStep
+                panel.HelpSteps = Enumerable.Range(1, panel.name == "RoomEditorComboHelpPanel" ? 13 : 3).Select(i => new SequenceHelpPanel.HelpStep
                 {
                     Message = HelpDialog(panel, "Step" + i).gameObject,
                     Affirmation = HelpDialog(panel, "Step" + i + "Done").gameObject,

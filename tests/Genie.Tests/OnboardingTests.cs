@@ -41,13 +41,22 @@ public class OnboardingTests
             Assert.True(scene.RunUntil(() => Showing(scene, "AppIntro")));
             Assert.False(Showing(scene, "IntroDialog"));
             scene.Do("call FeatureIntroducerController Hide");
-            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("HeaderField \"IntroDialog/ViewComponent/Header\"")));
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("HeaderField \"IntroDialog/HomeView/Header\"")));
 
+            // Left open, it goes with the home view; a project's painting intro goes with the project, and My
+            // Projects shows its own.
+            scene.Do("call NewProjectView TransitionToNewView SampleProjectsView");
+            scene.Do("frames 10");
+            scene.Do("call ProjectSelectButton Select");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("IntroDialog/PaintingEditorView/Header")));
+            scene.Do("call ScreenIntroDialogController:\"IntroDialog/PaintingEditorView/Header\" CloseDialog");
+            scene.Do("call ProjectView SaveProjectAndFinishEditing");
+            scene.Do("frames 60");
+            Assert.Single(Regex.Matches(scene.Do("screen"), "HeaderField \"IntroDialog/MyProjectsView/Header\""));
             scene.Do("call ScreenIntroDialogController CloseDialog");
-            scene.Do("call NewProjectView TransitionToNewView MyProjectsViewPrefab");
-            scene.Do("frames 30");
+            scene.Do("frames 1");
             Assert.False(Showing(scene, "IntroDialog"));
-            Assert.Equal(1, PlayerPrefs.GetInt("IntroDialogScrViewComponent", 0));
+            Assert.Equal(1, PlayerPrefs.GetInt("IntroDialogScrMyProjectsView", 0));
         }
     }
 

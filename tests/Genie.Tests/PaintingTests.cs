@@ -73,6 +73,7 @@ public class PaintingTests
         {
             Run(scene, "drag DrawingBoardTool " + WallStroke);
             Assert.False(ShowsPhoto(BackWall));
+            Assert.NotEqual(new Color32(255, 255, 255, 255), Pixel(Editor.OutputImage.texture, BackWall));
             Assert.False(ShowsPhoto(OnStroke));
             Assert.True(ShowsPhoto(Window));
             Assert.True(ShowsPhoto(Floor));
@@ -108,6 +109,13 @@ public class PaintingTests
             Assert.False(ShowsPhoto(Window));
             Assert.True(ShowsPhoto(Floor));
             Assert.Equal(2, Editor.UndoManager.UndoableCommandCount);
+
+            // On the unpainted floor it brings the selected tile.
+            scene.Do("tap PolygonTool 240,150");
+            scene.Do("tap PolygonTool 840,150");
+            scene.Do("tap PolygonTool 540,450");
+            Run(scene, "call Button:ApplyButton OnPointerClick null");
+            Assert.False(ShowsPhoto(Floor));
         }
     }
 
@@ -184,10 +192,11 @@ public class PaintingTests
 
             MagnifyingGlass magnifier = ((DrawingBoardTool)Editor.DrawingBoard).Magnifier;
             Run(scene, "drag DrawingBoardTool " + WallStroke);
-            // It showed the photo about the stroke's last point, and hid when the finger lifted.
+            // It showed the photo about the stroke's last point (700,900 on the screen: 620,930 unzoomed), and hid
+            // when the finger lifted.
             Assert.NotNull(magnifier.MagnifiedImage.texture);
-            Assert.Equal(700f / 1080f, magnifier.MagnifiedImage.uvRect.x + 0.1f, 3);
-            Assert.Equal(900f / 1920f, magnifier.MagnifiedImage.uvRect.y + 0.1f, 3);
+            Assert.Equal(620f / 1080f, magnifier.MagnifiedImage.uvRect.x + 0.1f, 3);
+            Assert.Equal(930f / 1920f, magnifier.MagnifiedImage.uvRect.y + 0.1f, 3);
             Assert.False(magnifier.gameObject.activeSelf);
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.ProceduralMaterial (Substance): input values kept as plain state; no
-// substance graph, so a property exists once it has been set and no textures are generated; a camera
-// draws the material with its input texture.
+// substance graph, so a property exists once it has been set; a rebuild keeps a copy of the input
+// texture as what it generated, which a camera draws the material with.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,6 +8,7 @@ namespace UnityEngine
     public sealed class ProceduralMaterial : Material
     {
         Dictionary<string, object> inputs = new Dictionary<string, object>();
+        Texture2D generated;
 
         ProceduralMaterial()
         {
@@ -22,11 +23,12 @@ namespace UnityEngine
         {
             ProceduralMaterial copy = (ProceduralMaterial)base.CloneObject();
             copy.inputs = new Dictionary<string, object>(inputs);
+            copy.generated = generated;
             return copy;
         }
 
-        // What a camera draws the material with: the texture given as its "input".
-        internal Texture2D InputTexture => inputs.TryGetValue("input", out object texture) ? texture as Texture2D : null;
+        // What a camera draws the material with: the "input" texture as it was at the last rebuild.
+        internal Texture2D InputTexture => generated;
 
         public bool HasProceduralProperty(string inputName) => inputs.ContainsKey(inputName);
 
@@ -44,6 +46,7 @@ namespace UnityEngine
 
         public void RebuildTexturesImmediately()
         {
+            generated = inputs.TryGetValue("input", out object texture) && texture is Texture2D input ? (Texture2D)input.CloneObject() : null;
         }
     }
 }
