@@ -86,7 +86,7 @@ namespace UnityEngine
             if (componentType == typeof(RectTransform)) return UseRectTransform();
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                foreach (Type required in new[] { require.m_Type0, require.m_Type1 })
                 {
                     if (required == null || required.IsAbstract || GetComponent(required) != null) continue;
                     AddComponent(required);
