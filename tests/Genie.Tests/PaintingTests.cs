@@ -186,17 +186,17 @@ public class PaintingTests
     {
         using (AppScene scene = PaintingSample())
         {
-            scene.Do("pinch DrawingBoardTool 540,960 2");
+            // Away from the centre, at the stroke's last point.
+            scene.Do("pinch DrawingBoardTool 700,900 2");
             Assert.Equal(2f, Editor.Zoomable.CurrentZoom);
-            Assert.Equal(new Vector2(0.5f, 0.5f), ((RectTransform)Editor.transform).pivot);
 
             MagnifyingGlass magnifier = ((DrawingBoardTool)Editor.DrawingBoard).Magnifier;
             Run(scene, "drag DrawingBoardTool " + WallStroke);
-            // It showed the photo about the stroke's last point (700,900 on the screen: 620,930 unzoomed), and hid
-            // when the finger lifted.
+            // It showed the photo about the stroke's last point, the photo point that was under the fingers (700,900
+            // unzoomed), and hid when the finger lifted.
             Assert.NotNull(magnifier.MagnifiedImage.texture);
-            Assert.Equal(620f / 1080f, magnifier.MagnifiedImage.uvRect.x + 0.1f, 3);
-            Assert.Equal(930f / 1920f, magnifier.MagnifiedImage.uvRect.y + 0.1f, 3);
+            Assert.Equal(700f / 1080f, magnifier.MagnifiedImage.uvRect.x + 0.1f, 3);
+            Assert.Equal(900f / 1920f, magnifier.MagnifiedImage.uvRect.y + 0.1f, 3);
             Assert.False(magnifier.gameObject.activeSelf);
         }
     }

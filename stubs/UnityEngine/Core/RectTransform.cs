@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.RectTransform: a Transform with a UI rectangle. Layout is not computed:
 // the size is sizeDelta plus the span between the anchors of the parent rectangle (so a rectangle
-// stretched over its parent, anchors 0 to 1, is the parent's size plus sizeDelta), and
-// anchoredPosition is the local position's x and y.
+// stretched over its parent, anchors 0 to 1, is the parent's size plus sizeDelta). As in Unity the
+// anchoredPosition is kept: the local position is the anchor reference point (the point between the
+// anchors that the pivot names, in the parent's rectangle) plus anchoredPosition, so it follows the pivot.
 
 namespace UnityEngine
 {
@@ -17,6 +18,7 @@ namespace UnityEngine
         Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
         Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        Vector3 m_AnchoredPosition = Vector3.zero;
 
         RectTransform() { }
 
@@ -39,16 +41,34 @@ namespace UnityEngine
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
+        Vector3 AnchorReferencePoint
+        {
+            get
+            {
+                RectTransform parentRect = parent as RectTransform;
+                if (parentRect == null) return Vector3.zero;
+                Rect r = parentRect.rect;
+                Vector2 anchor = m_AnchorMin + Vector2.Scale(m_AnchorMax - m_AnchorMin, m_Pivot);
+                return new Vector3(r.x + anchor.x * r.width, r.y + anchor.y * r.height, 0f);
+            }
+        }
+
+        internal override Vector3 LocalPositionValue
+        {
+            get { return AnchorReferencePoint + m_AnchoredPosition; }
+            set { m_AnchoredPosition = value - AnchorReferencePoint; }
+        }
+
         public Vector2 anchoredPosition
         {
-            get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
-            set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
+            get { return new Vector2(m_AnchoredPosition.x, m_AnchoredPosition.y); }
+            set { m_AnchoredPosition = new Vector3(value.x, value.y, m_AnchoredPosition.z); }
         }
 
         public Vector3 anchoredPosition3D
         {
-            get { return m_LocalPosition; }
-            set { m_LocalPosition = value; }
+            get { return m_AnchoredPosition; }
+            set { m_AnchoredPosition = value; }
         }
 
         public Vector2 offsetMin
@@ -107,6 +127,7 @@ namespace UnityEngine
             m_AnchorMax = rt.m_AnchorMax;
             m_SizeDelta = rt.m_SizeDelta;
             m_Pivot = rt.m_Pivot;
+            m_AnchoredPosition = rt.m_AnchoredPosition;
         }
     }
 }

@@ -8,7 +8,8 @@ namespace UnityEngine
 {
     public class Transform : Component, IEnumerable
     {
-        internal Vector3 m_LocalPosition = Vector3.zero;
+        // The local position as kept; a RectTransform keeps its anchoredPosition and works it out.
+        internal virtual Vector3 LocalPositionValue { get; set; }
         internal Quaternion m_LocalRotation = Quaternion.identity;
         internal Vector3 m_LocalScale = Vector3.one;
         internal Transform m_Parent;
@@ -16,14 +17,14 @@ namespace UnityEngine
 
         protected Transform() { }
 
-        public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
+        public Vector3 localPosition { get { return LocalPositionValue; } set { LocalPositionValue = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
         public Vector3 position
         {
-            get { return (object)m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
-            set { m_LocalPosition = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            get { return (object)m_Parent == null ? LocalPositionValue : m_Parent.TransformPoint(LocalPositionValue); }
+            set { LocalPositionValue = (object)m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
@@ -49,7 +50,7 @@ namespace UnityEngine
         {
             get
             {
-                Matrix4x4 local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+                Matrix4x4 local = Matrix4x4.TRS(LocalPositionValue, m_LocalRotation, m_LocalScale);
                 return (object)m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
             }
         }
@@ -58,14 +59,14 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 position)
         {
-            Vector3 p = m_LocalRotation * Vector3.Scale(m_LocalScale, position) + m_LocalPosition;
+            Vector3 p = m_LocalRotation * Vector3.Scale(m_LocalScale, position) + LocalPositionValue;
             return (object)m_Parent == null ? p : m_Parent.TransformPoint(p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 p = (object)m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
-            p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
+            p = Quaternion.Inverse(m_LocalRotation) * (p - LocalPositionValue);
             return new Vector3(SafeDivide(p.x, m_LocalScale.x), SafeDivide(p.y, m_LocalScale.y), SafeDivide(p.z, m_LocalScale.z));
         }
 
@@ -161,7 +162,7 @@ namespace UnityEngine
 
         internal virtual void CopyFrom(Transform source)
         {
-            m_LocalPosition = source.m_LocalPosition;
+            LocalPositionValue = source.LocalPositionValue;
             m_LocalRotation = source.m_LocalRotation;
             m_LocalScale = source.m_LocalScale;
         }
