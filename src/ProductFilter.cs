@@ -100,7 +100,7 @@ public class ProductFilter : IServerObjectFilter<Product>
                     return false;
                 }
         }
-        if (substanceConfigIds != null)
+        if (substanceConfigIds != null && substanceConfigIds.Count > 0)
         {
             List<string> SCids = item.SubstanceConfigIds;
             if (SCids != null)

@@ -93,10 +93,13 @@ public class CatalogueTests
             scene.Start();
             Open(scene, "MyMaterialsBrowserViewPrefab");
             Assert.Equal(new[] { "Quartz Counter", "Granite Counter", "Kilim Rug", "Loft Sofa" }, Cards(scene, "NameText"));
-            // Unchoosing the last colour shows all the favourites again.
+            // Unchoosing the last colour, and the last finish, shows all the favourites again.
             scene.Do("call FilterDropdownButton:Color DropdownSelected");
             scene.Do("call FilterTagButton:Red OnPointerClick null");
             scene.Do("call FilterTagButton:Red OnPointerClick null");
+            scene.Do("call FilterDropdownButton:Finish DropdownSelected");
+            scene.Do("call FilterTagButton:Gloss OnPointerClick null");
+            scene.Do("call FilterTagButton:Gloss OnPointerClick null");
             Assert.Equal(new[] { "Quartz Counter", "Granite Counter", "Kilim Rug", "Loft Sofa" }, Cards(scene, "NameText"));
             scene.Do("call UsageChoiceToggle:Tile UsageToggle true");
             Assert.Equal("Blue Mosaic", Cards(scene, "NameText").Single());
