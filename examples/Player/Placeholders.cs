@@ -481,6 +481,15 @@ namespace Player
             }
             Child(view, "DropZone").gameObject.AddComponent<DropZone>();
             Fill(Child(view.CounterEditorView, "CounterReflectionControls").gameObject.AddComponent<CounterReflectionControls>());
+            // The editors' gesture buttons are the floating icons beside the selected object, in their trackers'
+            // icons (the arm's scale button beside the arm), shown and hidden with the selection.
+            CounterEditorViewComponent counters = view.CounterEditorView;
+            foreach (GestureButton button in new[] { counters.LiftGestureButton, counters.RotateGestureButton, counters.PrimaryScaleGestureButton })
+            {
+                button.transform.SetParent(counters.FloatingIconsTracker.mainButtonTransform, false);
+            }
+            counters.SecondaryScaleGestureButton.transform.SetParent(counters.FloatingIconsTracker.subsidiaryButtonTransform, false);
+            view.FurnitureEditorView.RotateGestureButton.transform.SetParent(view.FurnitureEditorView.FloatingIconsTracker.mainButtonTransform, false);
             RoomEditor.SetUp(view);
             ExpandableTrayModeControl trayModes = prefab.GetComponentInChildren<ExpandableTrayModeControl>(true);
             foreach (UsageChoiceData choice in TrayChoices)

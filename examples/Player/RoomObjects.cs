@@ -35,14 +35,14 @@ namespace Player
 
         /// <summary>
         /// A furniture object: RoomObject with its dummy, a unit box on the Furniture layer that the object
-        /// scales to the product's bounds and that stands for it until its model loads; the root's own unit box is what a
-        /// tap hits, as the app looks for the RoomObject on the hit object.
+        /// scales to the product's bounds and that stands for it until its model loads; a Rigidbody on the root makes a tap
+        /// on the dummy hit the root, as the app looks for the RoomObject on the hit object.
         /// </summary>
         public static GameObject BuildFurniture()
         {
             GameObject root = PlayerLoop.MakePrefab(new GameObject("DefaultRoomObject"));
             root.layer = LayerMask.NameToLayer("Furniture");
-            root.AddComponent<Collider>();
+            root.AddComponent<Rigidbody>();
             RoomObject roomObject = root.AddComponent<RoomObject>();
             roomObject.RoomObjectDummy = Box(root, "RoomObjectDummy", "Furniture");
             Placeholders.Fill(roomObject);

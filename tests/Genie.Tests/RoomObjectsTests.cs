@@ -96,6 +96,9 @@ public class RoomObjectsTests
             scene.Do("call UndoManager Undo");
             scene.Do("frames 2");
             Assert.Equal(height, Selected.transform.position.y, 3);
+            // A tap away selects nothing, and the counter's buttons go.
+            scene.Do("call TapGesture:TapPanel Tap 540,1900");
+            Assert.False(((CounterEditorViewComponent)Player.Commands.Find("CounterEditorViewComponent")).PrimaryScaleGestureButton.gameObject.activeInHierarchy);
 
             scene.Do("call ProjectView SaveProjectAndFinishEditing");
             Assert.True(scene.RunUntil(() => Singleton<ApplicationModel>.Instance.CurrentViewController is ProjectsView));
@@ -112,6 +115,13 @@ public class RoomObjectsTests
     {
         using (AppScene scene = InMode("Furniture"))
         {
+            // The room made 2.5 m wide, the most its dimensions step allows.
+            scene.Do("call ProjectView RequestEditGrid");
+            scene.Do("call RoomEditorViewComponent NextStep");
+            scene.Do("drag ScreenTransformGesture:PinchPanel 540,100 540,1900");
+            scene.Do("drag ScreenTransformGesture:PinchPanel 540,100 540,1900");
+            scene.Do("call RoomEditorViewComponent NextStep");
+            Assert.True(scene.RunUntil(() => scene.Do("screen").Contains("FurnitureEditorView") && !scene.Do("screen").Contains("BusyDialog")));
             scene.Do("drag \"ProductSelectionButton:Kilim Rug\" 540,1800 300,500 DropZone");
             RoomObject rug = Objects.CurrentlySelectedRoomObject;
             Assert.Equal(Singleton<ProjectEditor>.Instance.SharedRoomInstance.Surfaces[SurfaceManager.SurfaceType.FLOOR].transform.position.y, rug.transform.position.y, 3);
@@ -121,6 +131,10 @@ public class RoomObjectsTests
             RoomObject sofa = Objects.CurrentlySelectedRoomObject;
             Assert.True(scene.RunUntil(() => sofa.LoadState == RoomObject.ContentState.Loaded, 60));
             Assert.False(sofa.RoomObjectDummy.GetComponent<MeshRenderer>().enabled);
+            // A tap on its seat, the middle of its box, selects it.
+            scene.Do("call TapGesture:TapPanel Tap 540,1900");
+            scene.Do("call TapGesture:TapPanel Tap " + ScreenPoint(sofa.RoomObjectDummy.transform.position));
+            Assert.Same(sofa, Objects.CurrentlySelectedRoomObject);
             scene.Do("call FurnitureEditorViewComponent DeleteRoomObjectButton");
 
             scene.Do("drag \"ProductSelectionButton:Forest Print\" 540,1800 300,1300 DropZone");

@@ -15,6 +15,15 @@ namespace UnityEngine
 
         public Collider collider => m_Collider as Collider;
 
-        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        // As in Unity: the transform of the collider's Rigidbody (on its object or a parent) if it has one, else its own.
+        public Transform transform
+        {
+            get
+            {
+                if (m_Collider == null) return null;
+                Rigidbody body = m_Collider.GetComponentInParent<Rigidbody>();
+                return body != null ? body.transform : m_Collider.transform;
+            }
+        }
     }
 }
