@@ -137,7 +137,7 @@ public class BaseAPIRequestHandler<T> : IAPIRequestHandler<T> where T : APIResul
 			Debug.LogWarning(">>>> Exception when retrieving from: "+wwwRequest.url+"("+typeof(T)+") from server: "+ex+"). Full text from server: "+wwwRequest.downloadHandler.text);
 		}
 		
-		bool success = apiResult != null && apiResult.Error.Code == 0;
+		bool success = apiResult != null && apiResult.Error != null && apiResult.Error.Code == 0;
 		if (success)
 		{
 			if (responseHandler != null)
