@@ -169,6 +169,7 @@ public class CameraPanel : BaseTextureSource
 		}
 
 		initDone_ = false;
+		isInitializing_ = false;
     }
 
     Quaternion CameraOrientation
@@ -437,7 +438,9 @@ public class CameraPanel : BaseTextureSource
         {
             case DeviceOrientation.Portrait:
             case DeviceOrientation.PortraitUpsideDown:
-                texture_ = new Texture2D((int)croppedRect.height, (int)croppedRect.width, TextureFormat.RGBA32, false);
+                bool cropped = croppedRect.width != webCamTexture.width || croppedRect.height != webCamTexture.height;
+                texture_ = cropped ? new Texture2D((int)croppedRect.height, (int)croppedRect.width, TextureFormat.RGBA32, false)
+                                   : new Texture2D((int)croppedRect.width, (int)croppedRect.height, TextureFormat.RGBA32, false);
                 break;
             default:
                 texture_ = new Texture2D((int)croppedRect.width, (int)croppedRect.height, TextureFormat.RGBA32, false);
@@ -452,7 +455,11 @@ public class CameraPanel : BaseTextureSource
 
 		if (Input.deviceOrientation != lastKnownOrientation)
 		{
-            lastKnownOrientation = Input.deviceOrientation;
+            if (texture_ != null)
+            {
+                Destroy(texture_);
+            }
+            RemakeTargetTexture();
         }
 
         if (webCamTexture.didUpdateThisFrame)
