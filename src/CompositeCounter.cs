@@ -65,14 +65,17 @@ public class CompositeCounter : Counter
         float liftConstant = counterSettings.DefaultCounterThickness / modelScaleToRoomScale;
         float flippedLift = base.transform.localPosition.y - floorLocalPosition.y;
 
-        float finalWidthScale = CounterBase.localScale.x;
-        if (InsetBase)
+        if (CounterBase != null)
         {
-            finalWidthScale = widthScale;
-        }
+            float finalWidthScale = CounterBase.localScale.x;
+            if (InsetBase)
+            {
+                finalWidthScale = widthScale;
+            }
 
-        Vector3 localScale = new Vector3(finalWidthScale, flippedLift / liftConstant, depthScale);
-        CounterBase.localScale = localScale;
+            Vector3 localScale = new Vector3(finalWidthScale, flippedLift / liftConstant, depthScale);
+            CounterBase.localScale = localScale;
+        }
 
         // In a CompositeCounter we want to find the "width"/scale in the z-axis and inset the other
         // base to fit that, and deal then with calculating the scale in the x.

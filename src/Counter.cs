@@ -331,7 +331,10 @@ public class Counter : RoomObject
         float flippedLift = base.transform.localPosition.y - floorLocalPosition.y;
 
         Vector3 localScale = new Vector3(widthScale, flippedLift / liftConstant, depthScale);
-        CounterBase.localScale = localScale;
+        if (CounterBase != null)
+        {
+            CounterBase.localScale = localScale;
+        }
     }
 
     public override bool HandleLiftRequest(Vector3 floorLocalPosition, float deltaLift, Dictionary<SurfaceManager.SurfaceType, SurfaceManager> surfaces)
