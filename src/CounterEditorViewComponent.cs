@@ -120,6 +120,7 @@ public class CounterEditorViewComponent : RoomObjectEditorViewComponent
 
         if (scaleTarget == null) {
             Debug.LogWarning("HandleSecondaryScale called, but there is no secondary compoennt!");
+            return;
         }
 
         HandleScaleStart(eventData);
