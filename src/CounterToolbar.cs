@@ -106,7 +106,7 @@ public class CounterToolbar : MaterialToolbar {
     }
 
     void EnableCounterButtons(bool value) {
-        CounterChoiceButton.interactable = AllowedTypes().Count > 1;
+        CounterChoiceButton.interactable = value && AllowedTypes().Count > 1;
         CounterToggleBaseButton.interactable = value;
     }
 
