@@ -40,6 +40,7 @@ public class DesignIdeaDetailView : StayInPlaceViewController
             FavoriteButton.OnFavoriteStateChanged += HandleFavoriteStateChanged;
             if (myDesignInspiration.Id != null)
             {
+                FavoriteButton.gameObject.SetActive(true);
                 FavoriteButton.Id = myDesignInspiration.Id;
                 FavoriteButton.IsFavorited = Singleton<GenieDataLibrary>.Instance.IsFavoriteInspiration(myDesignInspiration.Id);
             }
@@ -50,6 +51,7 @@ public class DesignIdeaDetailView : StayInPlaceViewController
 
             if (myDesignInspiration.ProductsUsed != null && myDesignInspiration.ProductsUsed.Count > 0)
             {
+                MaterialBrowserButtonGrid.transform.parent.gameObject.SetActive(true);
                 Singleton<GenieDataLibrary>.Instance.FetchProducts(myDesignInspiration.ProductsUsed, HandleSurfaceTreatmentsAvailable);
             }
             else
