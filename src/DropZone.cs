@@ -95,8 +95,11 @@ public class DropZone : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPoin
 			{
 				if (category == "wallart")
 				{
-					roomObjectManager.CurrentlySelectedRoomObject.MovedFirstTime += () => { Draggable.Ghost.SetActive(false); };
-					roomObjectManager.CurrentlySelectedRoomObject.gameObject.SetActive(false);
+					if (roomObjectManager.CurrentlySelectedRoomObject != null)
+					{
+						roomObjectManager.CurrentlySelectedRoomObject.MovedFirstTime += () => { Draggable.Ghost.SetActive(false); };
+						roomObjectManager.CurrentlySelectedRoomObject.gameObject.SetActive(false);
+					}
 				}
 				else
 				{
