@@ -19,6 +19,7 @@ public class DynamicGridLayout : MonoBehaviour
 		}
 	}
 	private RectTransform lastUpdateParentRectTransform;
+	private Vector2 lastUpdateParentSize;
 
 	public int minimumPadding = 15;
 	public int maximumPadding = 20;
@@ -44,10 +45,11 @@ public class DynamicGridLayout : MonoBehaviour
 		RectTransform parentRectTransform = (RectTransform)transform.parent;
 
 		if (lastUpdateParentRectTransform == null || 
-			!Mathf.Approximately(lastUpdateParentRectTransform.rect.width, parentRectTransform.rect.width) ||
-			!Mathf.Approximately(lastUpdateParentRectTransform.rect.height, parentRectTransform.rect.height))
+			!Mathf.Approximately(lastUpdateParentSize.x, parentRectTransform.rect.width) ||
+			!Mathf.Approximately(lastUpdateParentSize.y, parentRectTransform.rect.height))
 		{
 			lastUpdateParentRectTransform = parentRectTransform;
+			lastUpdateParentSize = parentRectTransform.rect.size;
 			if(parentRectTransform.rect.width == 0)
 			{
 				return;
