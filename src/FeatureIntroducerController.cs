@@ -108,7 +108,7 @@ public class FeatureIntroducerController : MonoBehaviour
                 return false;
             if (timesShown >= NumShowsLifetime)
                 return false;
-            if (ApplicationModel.DaysSinceLastSession < NumberOfInactiveDaysToReintroduce)
+            if (timesShown > 0 && ApplicationModel.DaysSinceLastSession < NumberOfInactiveDaysToReintroduce)
                 return false;
 
             return true;

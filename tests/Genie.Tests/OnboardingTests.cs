@@ -13,6 +13,9 @@ public class OnboardingTests
         {
             NewProcess();
             Assert.True(scene.RunUntil(() => Showing(scene, "AppIntro")));
+            // Left before it is gone through, it shows again at the next start.
+            Reopen(scene);
+            Assert.True(scene.RunUntil(() => Showing(scene, "AppIntro")));
             scene.Do("call FeatureIntroducerController PageControllerPageChanged 2");
             Assert.True(Showing(scene, "AppIntro"));
             scene.Do("call FeatureIntroducerController PageControllerPageChanged 3");
