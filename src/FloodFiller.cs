@@ -80,8 +80,13 @@ public class FloodFiller {
 			
 			Imgproc.threshold(maskFilter, maskFilter, 50, 255, Imgproc.THRESH_BINARY);
 			
+			mask.Dispose();
 			mask = new Mat(maskFilter, new OpenCVForUnity.Rect(1, 1, floodTarget.cols(), floodTarget.rows()));
 			mask.copyTo(floodTarget, mask);
+			mask.Dispose();
+			maskFilter.Dispose();
+			disableMat.Dispose();
+			mysteryMat.Dispose();
 		}
 		
 		if(pruneRedundantStrokePoints)
