@@ -57,7 +57,7 @@ public class GenieAPIUtils
         // add all the parameters into our url query
         foreach(KeyValuePair<string, string> dictionaryEntry in parameters)
         {
-            platformSuffix += "&"+dictionaryEntry.Key +"=" + dictionaryEntry.Value;
+            platformSuffix += "&" + WWW.EscapeURL(dictionaryEntry.Key) + "=" + WWW.EscapeURL(dictionaryEntry.Value);
         }
         
         UnityWebRequest request = UnityWebRequest.Get(
