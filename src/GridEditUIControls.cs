@@ -110,8 +110,8 @@ public class GridEditUIControls : MonoBehaviour
     {
         RollMode.gameObject.SetActive(allow);
         PitchMode.gameObject.SetActive(allow);
-        YawMode.gameObject.SetActive(allow);
-        MoveMode.gameObject.SetActive(allow);
+        YawMode.gameObject.SetActive(true);
+        MoveMode.gameObject.SetActive(true);
 
         isAdvancedView = allow;
 
