@@ -36,7 +36,7 @@ public class HorizontalGridLayoutScaler : MonoBehaviour
 		}
 
 		RectTransform t = (RectTransform)transform;
-		float columnWidth = (t.rect.width - spacingX) / t.childCount;
+		float columnWidth = (t.rect.width - spacingX * (t.childCount - 1)) / t.childCount;
 
 		MyGroup.cellSize = new Vector2 (columnWidth, MyGroup.cellSize.y);
 
