@@ -111,6 +111,7 @@ namespace IO.Swagger.Model {
             
     public TileSeamColorType SeamColorTypeEnum()
     {        
+      if (SeamColorType == null) return TileSeamColorType.Darker;
       if (SeamColorType.ToLower().Equals("average"))
       {
         return TileSeamColorType.Average;
