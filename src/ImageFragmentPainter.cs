@@ -821,7 +821,7 @@ public class ImageFragmentPainter : ScriptableObject, StateSequenceManager<MatSt
             switch (addedStroke.TypeOfStroke)
             {
                 case PaintStroke.StrokeType.Add:
-                    CreateFloodFillForStroke(stroke);
+                    CreateFloodFillForStroke(addedStroke);
                     break;
                 case PaintStroke.StrokeType.Subtract:
                     CreateEraseForStroke(stroke);
@@ -887,7 +887,7 @@ public class ImageFragmentPainter : ScriptableObject, StateSequenceManager<MatSt
             switch (addedStroke.TypeOfStroke)
             {
                 case PaintStroke.StrokeType.Add:
-                    CreateFloodFillForStroke(stroke);
+                    CreateFloodFillForStroke(addedStroke);
                     break;
                 case PaintStroke.StrokeType.Subtract:
                     CreateEraseForStroke(stroke);
