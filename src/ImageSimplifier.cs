@@ -73,7 +73,7 @@ public class ImageSimplifier : MonoBehaviour
 
     public static Mat SimplifySource(Mat target, BlurSettings blurSettings, BlurStrategy blurStrategy, ColorSpace colorSpace, Mat original)
     {
-        if (blurSettings.KernalSize == 0 && blurSettings.DownscalePercent >= 1.0f && target == null)
+        if (blurSettings.KernalSize == 0 && blurSettings.DownscalePercent >= 1.0f && target == null && !blurSettings.BlurRGB)
             return original.clone(); // no blur could have been specified
         
         Profiler P = Singleton<Profiler>.Instance;
