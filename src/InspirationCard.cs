@@ -55,7 +55,7 @@ public class InspirationCard : MonoBehaviour
         get => designInspiration;
         set
         {
-            if (designInspiration == null || (designInspiration != null && !value.Equals(designInspiration)))
+            if (designInspiration == null || (designInspiration != null && !designInspiration.Equals(value)))
             {
                 designInspiration = value;
                 if (designInspiration != null)
