@@ -246,7 +246,8 @@ public class LineSegment
 
 	public static bool CanMergeSegments(LineSegment a, LineSegment b, float slopeTolerance=Mathf.Deg2Rad,float seperationDistanceTolerance=5f,float segmentOverlapTolerance=-25f)
 	{
-		if (Math.Abs (AngleBetween (a, b)) > slopeTolerance) {
+		float angle = AngleBetween (a, b);
+		if (Math.Min (angle, Mathf.PI - angle) > slopeTolerance) {
 			return false;
 		}
 

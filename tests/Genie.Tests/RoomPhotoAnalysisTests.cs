@@ -69,15 +69,19 @@ public class RoomPhotoAnalysisTests
             new LineSegment(new Point(10, 100), new Point(300, 100), "a"),
             new LineSegment(new Point(14, 103), new Point(320, 103), "b"),
             new LineSegment(new Point(40, 140), new Point(280, 140), "parallel"),
-            new LineSegment(new Point(200, 10), new Point(200, 90), "upright")
+            new LineSegment(new Point(200, 10), new Point(200, 90), "upright"),
+            // and an edge found in two pieces, end to end with a gap
+            new LineSegment(new Point(10, 200), new Point(150, 200), "left piece"),
+            new LineSegment(new Point(160, 200), new Point(320, 200), "right piece")
         };
 
         List<LineSegment> output = new LineSegmentSetFilter(input).OutputSet;
 
-        Assert.Equal(3, output.Count);
+        Assert.Equal(4, output.Count);
         LineSegment joined = output[0];
         Assert.Equal(10, joined.Pt1.x, 1);
         Assert.Equal(320, joined.Pt2.x, 1);
+        Assert.Contains(output, s => s.Pt1.x == 10 && s.Pt2.x == 320 && s.Pt1.y == 200);
         Assert.Contains(output, s => s.Id == "parallel");
         Assert.Contains(output, s => s.Id == "upright");
     }
