@@ -38,6 +38,7 @@ public class MaterialDetailView : StayInPlaceViewController
     public override void WillResignActiveView(ApplicationStateTransition.ApplicationStateTransitionDirection transitionDirection)
     {
         base.WillResignActiveView(transitionDirection);
+        FavoriteButton.OnFavoriteButtonChanged -= HandleFavoriteStateChanged;
 
         if (currentProduct != null && currentProduct.HeroImage != null)
         {
@@ -82,6 +83,14 @@ public class MaterialDetailView : StayInPlaceViewController
     {
         GridContent.SetActive(false);
         GridTitle.SetActive(false);
+        for (int i = GridContent.transform.childCount - 1; i >= 0; i--)
+        {
+            Transform child = GridContent.transform.GetChild(i);
+            if (VariationsTableHeader.transform.IsChildOf(child))
+                continue;
+            child.SetParent(null);
+            Destroy(child.gameObject);
+        }
 
         string category;
         RoomObjectDefinition roomObject = currentProduct as RoomObjectDefinition;
@@ -191,6 +200,7 @@ public class MaterialDetailView : StayInPlaceViewController
     {
         LoadingIndicator.SetActive(true);
         RefreshButton.SetActive(false);
+        OrderButton.SetActive(false);
 
         currentProduct.HeroImage.LoadImage((Texture2D imageTexture) =>
         {
