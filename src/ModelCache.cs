@@ -75,6 +75,7 @@ public class ModelCache
         {
             GeometryCallbacks[definition.Id].CallAndClear(null, null);
             GeometryCallbacks.Remove(definition.Id);
+            GeometryLoaders.Remove(definition.Id);
         }
     }
 
@@ -216,6 +217,15 @@ public class ModelCache
 
             bundle.Unload(true);
             callbackQueue.CallAndClear(null, null);
+        }
+        else
+        {
+            GeometryCallbacks.Remove(clientId);
+            GeometryLoaders.Remove(clientId);
+            if (callbackQueue != null)
+            {
+                callbackQueue.CallAndClear(null, null);
+            }
         }
     }
 
