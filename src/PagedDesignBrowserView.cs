@@ -378,7 +378,7 @@ public class PagedDesignBrowserView : ViewController, IPointerDownHandler {
 
 	public void SetButtonDividerState()
 	{
-		ButtonDivider1.SetActive(VideoButton.activeSelf && VRExperienceButton.activeSelf);
-		ButtonDivider2.SetActive(VideoButton.activeSelf || VRExperienceButton.activeSelf);
+		ButtonDivider1.SetActive(VideoButton != null && VideoButton.activeSelf && VRExperienceButton.activeSelf);
+		ButtonDivider2.SetActive((VideoButton != null && VideoButton.activeSelf) || VRExperienceButton.activeSelf);
 	}
 }
