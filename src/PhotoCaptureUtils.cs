@@ -154,7 +154,7 @@ public class PhotoCaptureUtils {
     ResizeAndCropMat(ref sourceMat, targetWidth, targetHeight);
 
     // Create the new resized and optionally cropped copy of the texture.
-    Texture2D result = new Texture2D(targetWidth, targetHeight, TextureFormat.RGB24, false);
+    Texture2D result = new Texture2D(sourceMat.cols(), sourceMat.rows(), TextureFormat.RGB24, false);
     Utils.matToTexture2D(sourceMat, result);
     sourceMat.Dispose();
 
