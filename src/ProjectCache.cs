@@ -230,8 +230,8 @@ public class ProjectCache : MonoBehaviour
 			yield break;
 		}
 
-		var imageSuccessful = false;
-		var thumbSuccessful = false;
+		var imageSuccessful = true;
+		var thumbSuccessful = true;
 		// this part is a bit handy - copy the imgs in!
 		if (newProj != null && newProj.DefaultView() != null)
 		{
@@ -249,6 +249,8 @@ public class ProjectCache : MonoBehaviour
 
 				if (image != null)
 				{
+					imageSuccessful = false;
+					thumbSuccessful = false;
 					var imageId = image.Id;
 					// prevent duplicate ids
 					if (!MarkImageObjIdUsed(imageId, newProj.Id))
