@@ -555,6 +555,11 @@ public class ProjectEditor : Singleton<ProjectEditor>, IProjectRoomConfigurator
 
 	public bool ConfigureProject(Project p)
 	{
+		if (p.DefaultView() == null)
+		{
+			return false;
+		}
+
 		//Populate the default project file 
 		p.DefaultView().CameraFov = p.DefaultView().CameraFov == null ? Settings.DefaultCameraSettings.DefaultFOV : p.DefaultView().CameraFov;
 		p.DefaultView().Brightness = Settings.DefaultFilterSettings.DefaultBrightness;
