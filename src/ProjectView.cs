@@ -372,7 +372,6 @@ public class ProjectView : ViewController, IPointerDownHandler {
 
     public override void WillResignActiveView(ApplicationStateTransition.ApplicationStateTransitionDirection transitionDirection) {
 		base.WillResignActiveView(transitionDirection);
-		SetLatestProjectSource(ProjectSource.Unknown);
 		UnRegisterListeners();
 		HelpRequestManager.ExecuteResignActiveHelpRequest();
 
@@ -461,6 +460,7 @@ public class ProjectView : ViewController, IPointerDownHandler {
     }
 
     private void OnDestroy() {
+		SetLatestProjectSource(ProjectSource.Unknown);
 		if (Singleton<ProjectEditor>.Instance == null) {
 			return;
 		}
@@ -510,6 +510,10 @@ public class ProjectView : ViewController, IPointerDownHandler {
 
 		TouchableImageOverlay.OnTouchStart -= HandleDrawingStarted;
         TouchableImageOverlay.OnTouchEnded -= HandleDrawingEnded;
+
+		SurfaceTreatmentApplicationCache.OnProductLoadFailed -= HandleProductAssetLoadFailure;
+		RoomObject.OnLoadFailed -= HandleProductAssetLoadFailure;
+		RoomObjectManager.OnProductLoadFailure -= HandleProductAssetLoadFailure;
     }
 
     void HandleProductAssetLoadFailure(Product product) {

@@ -232,6 +232,11 @@ public class ProjectsTests
         {
             OpenSample(scene);
             string clone = Projects.CurrentProjectId;
+            // a visit to the material browser and back leaves it a sample's clone
+            scene.Do("call ProjectView ShowMaterialBrowser");
+            Assert.True(scene.RunUntil(() => CurrentView == "PagedMaterialBrowserView"));
+            scene.Do("call PagedMaterialBrowserView TransitionBack");
+            Assert.True(scene.RunUntil(() => ProjectOpen(scene)));
             scene.Do("call ProjectView CleanupProjectAndTransitionBack");
             Assert.True(scene.RunUntil(() => CurrentView == "ProjectsView"));
             Assert.Null(Projects.GetProject(clone));
