@@ -181,6 +181,7 @@ public class ProjectsView : StayInPlaceViewController
 			int myProjectCount = GetNumMyProjects ();
 			
 			List<ProjectSelectButton> child = new List<ProjectSelectButton> (ProjectSelectButtons);
+			List<Project> shownProjects = new List<Project> ();
 
 			// Update if already exists
 			foreach (Project p in projects)
@@ -190,6 +191,7 @@ public class ProjectsView : StayInPlaceViewController
                 if (foundButton != null)
                 {
                     child.Remove(foundButton);
+                    shownProjects.Add(p);
 
                     // Enable interactions in case of builds
                     if (foundButton.SelectButton != null)
@@ -206,11 +208,13 @@ public class ProjectsView : StayInPlaceViewController
                     if (ShowMyProjectsOnly && !IsDefault)
                     {
                         AddProjectButton(p);
+                        shownProjects.Add(p);
                         myProjectCount++;
                     }
                     else if (!ShowMyProjectsOnly && IsDefault)
                     {
                         var selectButton = AddProjectButton(p);
+                        shownProjects.Add(p);
                         selectButton.ShowControls  = false;
                     }
                 }
@@ -220,16 +224,16 @@ public class ProjectsView : StayInPlaceViewController
 			{
 				if (HorizontalScrollSnap.Loop)
 				{
-					int total = ProjectButtons.transform.childCount;
+					int total = shownProjects.Count;
 					for (int i = 0;i<2; i++)
 					{
 						if (total > i)
-							AddProjectButton(projects[i]).ShowControls = false;
+							AddProjectButton(shownProjects[i]).ShowControls = false;
 					}
 					for (int i = 0;i<2; i++)
 					{
 						if (total > i)
-							AddProjectButton(projects[total-1-i], true).ShowControls = false;
+							AddProjectButton(shownProjects[total-1-i], true).ShowControls = false;
 					}
 					HorizontalScrollSnap.StartingScreen+=2;
 				}
