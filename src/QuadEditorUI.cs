@@ -214,7 +214,7 @@ public class QuadEditorUI : TouchableImageOverlay, IPointerDownHandler
                 return;
             }
 
-            PolyArea.OnCursorMove(imgPoint);
+            PolyArea.OnCursorMove(constrainedPoint);
             DrawPolygons(true);
         }
     }
