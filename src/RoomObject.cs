@@ -130,6 +130,7 @@ public class RoomObject : UserMovableObject
     protected virtual void LoadContents()
     {
         LoadedRoomObjectSelection = CurrentRoomObjectSelection;
+        LoadState = ContentState.Loading;
 
 		Vector3 size = CurrentRoomObjectSelection.GeometryDefinition.BoundsInCm.ToVector3 ()/FURNITURE_DESIGN_UNIT_TO_CM;
 
@@ -151,6 +152,7 @@ public class RoomObject : UserMovableObject
 
         if (prefab == null) {
             Debug.LogError("No prefab available from geometry for product: " + CurrentRoomObjectSelection.Product.FriendlyName);
+            LoadState = ContentState.Unloaded;
             if (OnLoadFailed != null) {
                 OnLoadFailed(CurrentRoomObjectSelection.RoomObjectDefinition());
             }
