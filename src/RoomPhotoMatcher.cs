@@ -181,6 +181,7 @@ public class RoomPhotoMatcher
         }
 
         currentMatchRequest = type;
+        state = RequestProcessingState.NONE;
 
         switch (currentMatchRequest)
         {
@@ -453,6 +454,8 @@ public class RoomPhotoMatcher
             // cascade to done - if we can no longer move forward
             if (matchIndex >= matchers.Count)
             {
+                state = RequestProcessingState.NONE;
+                currentMatchRequest = MatchRequestType.NONE;
                 MatchingUpdate(RoomMatchStatus.MATCH_COMPLETED);
 
                 return;
