@@ -249,7 +249,7 @@ public class RoomViewPainter : MonoBehaviour, StateSequenceManager<PaintingState
                         Type = "image/png"
                     }
                 };
-                ProjectEditor.Instance.Projects.CurrentProject.DefaultView().OutputImage = outputImageItem;
+                projectToSave.DefaultView().OutputImage = outputImageItem;
             }
             outputImageItem.SaveImageTexture(ProjectEditor.Instance.OutputImage.texture as Texture2D);
         }
