@@ -48,6 +48,7 @@ public class ScreenIntroDialogController : MonoBehaviour
 			return false;
 		}
 
+		DestroyCurrentDialog();
 		currentDialog = instantiatedDialog;
 		currentlyShowing = screenKey;
 
