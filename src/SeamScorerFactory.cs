@@ -249,7 +249,7 @@ public class SeamScorerFactory
 
 	protected static PositionConditionScorer BottomEndPositionCondition(Vector2 dimensions)
 	{
-		return new PositionConditionScorer(LINE_QUALITY_SCORE, false, (dimensions.y / 2), PhotoMatchEnums.Dimension.Y, PhotoMatchEnums.PointType.Top, dimensions.y);
+		return new PositionConditionScorer(LINE_QUALITY_SCORE, false, (dimensions.y / 2), PhotoMatchEnums.Dimension.Y, PhotoMatchEnums.PointType.Bottom, dimensions.y);
 	}
 	#endregion
 }
