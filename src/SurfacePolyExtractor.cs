@@ -119,7 +119,7 @@ public class SurfacePolyExtractor
         List<Point> cornerPoints = PointsBetweenEdges(sEdge, eEdge, surfaceType);
         if (cornerPoints.Count > 0) {
           for (int j = 0; j < cornerPoints.Count; j++) {
-            polyCornered.Insert(i + added, cornerPoints[j]);
+            polyCornered.Insert(i + added, new Point(cornerPoints[j].x, cornerPoints[j].y));
           }
           added += cornerPoints.Count;
         }
