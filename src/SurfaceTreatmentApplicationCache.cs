@@ -122,6 +122,7 @@ public class SurfaceTreatmentApplicationCache : MonoBehaviour {
 		TextureItem textureItem = roomObjectSelection.RoomObjectDefinition ().Texture;
 		if (textureItem == null) {
 			Debug.LogWarning ("Texture of RoomObjectDefinition is null.");
+			NotifyCallbacks (key, null);
 			return;
 		}
 		textureItem.LoadImage ((Texture2D texture) => {
