@@ -171,9 +171,9 @@ public static class TextureExtensions
     byte[] bgPx = new byte[4];
 
     // Iterate through the logo mat and alpha-blend it on top of the background
-    for (int row = 0; row < bgArea.rows(); row++)
+    for (int row = 0; row < Math.Min(bgArea.rows(), logoMat.rows()); row++)
     {
-      for (int col = 0; col < bgArea.cols(); col++)
+      for (int col = 0; col < Math.Min(bgArea.cols(), logoMat.cols()); col++)
       {
         // Get the RGBA values of the current texel
         logoMat.get(row, col, logoPx);
