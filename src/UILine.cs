@@ -46,7 +46,7 @@ public class UILine : MonoBehaviour
         }
     }
 
-    private List<OpenCVForUnity.Point> cvPoints;
+    private List<OpenCVForUnity.Point> cvPoints = new List<OpenCVForUnity.Point> ();
 
     protected UILineRenderer lineRenderer;
     protected UILineRenderer LineRenderer {
