@@ -69,7 +69,7 @@ namespace UnityEngine.UI.Extensions
             get
             {
                 int wide = Mathf.FloorToInt((rectTransform.rect.width - padding.left - padding.right) / (PreferredColumnWidth + MaximumSpacingX));
-                wide = wide < MinimumColumnsWide ? MinimumColumnsWide : wide;
+                wide = Mathf.Max(wide < MinimumColumnsWide ? MinimumColumnsWide : wide, 1);
                 return wide;
             }
         }
