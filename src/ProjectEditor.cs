@@ -577,12 +577,6 @@ public class ProjectEditor : Singleton<ProjectEditor>, IProjectRoomConfigurator
 			return false;
 		}
 
-		if (p.DefaultView() == null)
-		{
-			Destroy(rm.gameObject);
-			return false;
-		}
-
 		rm.ConfigureRoomView(p.DefaultView());
 
 		Destroy(rm.gameObject);

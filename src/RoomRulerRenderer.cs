@@ -333,12 +333,6 @@ public class RoomRulerRenderer : MonoBehaviour
 		Point outputEnd = new Point();
 		Point outputStart = new Point();
 		float lineLengthOrig = (float)screenPt0.minus(screenPt1).magnitude();
-		screenCorners = new Point[] {
-			new Point(1, 1),
-			new Point(Screen.width - 1, 1),
-			new Point(Screen.width - 1, Screen.height - 1),
-			new Point(1, Screen.height - 1)
-		};
 		if (CVUtils.IntersectLineWithQuad(screenPt0, screenPt1, screenCorners, ref outputStart, ref outputEnd))
 		{
 			float lineLengthNew = (float)outputStart.minus(outputEnd).magnitude();
@@ -447,7 +441,7 @@ public class RoomRulerRenderer : MonoBehaviour
 		}
 	}
 
-	protected static Point[] screenCorners = {
+	protected static Point[] screenCorners => new Point[] {
 		new Point(1, 1),
 		new Point(Screen.width - 1, 1),
 		new Point(Screen.width - 1, Screen.height - 1),
