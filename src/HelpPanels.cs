@@ -13,8 +13,8 @@ public class HelpPanels : MonoBehaviour
             if (i < HelpRectTransformTargets.Length && HelpRectTransformTargets[i] != null)
             {
                 resizableHelpDialog.UpdateHelpTarget(HelpRectTransformTargets[i]);
-                ++i;
             }
+            ++i;
         }
     }
 }

@@ -158,10 +158,10 @@ public class ProductSelectionButton : MonoBehaviour
             ApplicationModel.Instance.ShowBusy();
             AssignedProductSelection.Product.HeroImage.LoadThumbnail(tileTexture =>
                 {
+                    ApplicationModel.Instance.DismissBusy();
+
                     if (this == null)
                         return;
-
-                    ApplicationModel.Instance.DismissBusy();
 
                     if (tileTexture == null)
                     {

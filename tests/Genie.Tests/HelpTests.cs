@@ -35,6 +35,14 @@ public class HelpTests
             Assert.Empty(ProjectEditor.Instance.HelpOverlayView.GetComponentsInChildren<HelpPanels>());
             Assert.False(ProjectEditor.Instance.Settings.DefaultHelpSettings.IsHelpOn);
             Assert.False(Object.FindObjectOfType<PagedMaterialBrowserView>().GetComponentInChildren<HelpToggle>().isOn);
+
+            // A target left unset leaves its dialog as it is; the dialogs after it still get theirs.
+            RectTransform[] targets = Object.FindObjectOfType<PagedMaterialBrowserView>().HelpPanelTargetsMaterials.HelpPanelRectTransformTargets;
+            targets[0] = null;
+            scene.Do("call HelpToggle OnPointerClick null");
+            scene.Do("frames 1");
+            panel = Assert.Single(ProjectEditor.Instance.HelpOverlayView.GetComponentsInChildren<HelpPanels>());
+            Assert.Same(targets[1], panel.ResizableHelpDialogs[1].HelpTargetRectTransform);
         }
     }
 
